@@ -295,3 +295,23 @@ namespace VenomIDE2
         StayAtPrompt
     }
 }
+
+namespace VenomIDE2
+{
+    /// <summary>
+    /// Flags of a program packet's header, sent in hex (VenomProgramPacket).
+    /// </summary>
+    [Flags]
+    internal enum DLflags
+    {
+        DontReport = 0x01,
+        DeleteOld = 0x02,
+        NoEcho = 0x04,
+        AnalyseCode = 0x08,
+        ShowWarnings = 0x10,
+        HandshakeHW = 0x20,
+        HandshakeSW = 0x40,
+        LastFile = 0x80,
+        FirstFile = 0x100
+    }
+}

@@ -71,9 +71,9 @@ namespace VenomIDE2
                             // be seen in the terminal output.
                             this.SendVm2Line(";VenomIDE: Reset VM2 before download.");
 
-                            // A changed-files download resets with MODPROTECT, while a full
-                            // project download resets with NOMODHIST.
-                            VM2ResetType resetType = (ChangedFilesOnly) ? VM2ResetType.MODPROTECT : VM2ResetType.NOMODHIST;
+                            // A changed-files download keeps what is on the board, while a full
+                            // project download clears it.
+                            VM2ResetType resetType = (ChangedFilesOnly) ? VM2ResetType.ClearMemoryNo : VM2ResetType.ClearMemoryYes;
                             // If the reset gets no response, the download stops here and nothing
                             // more is sent.
                             if(await ResetVM2(resetType) == false)

@@ -19,6 +19,138 @@ namespace VenomIDE2
 
         #region Constructor and basic IDE stuff
 
+        internal static VenomIdeMDI MainForm;
+
+        internal TerminalForm terminalForm;
+        internal NavPanel navPanel;
+        internal VenomProject project;
+        internal VenomParser venomParser;
+        internal TargetType targetType;
+        internal Properties.Settings settings;
+        internal Encoding VideEncoding = Encoding.GetEncoding(1252);
+        internal List<VenomCodeStyle> VenomCodeStyleList;
+        internal RecentFileList RecentFiles;
+        internal RecentFileList RecentProjects;
+        internal VenomIdeInvokationData videArgumentList;
+        internal bool SecondaryInstance;
+        internal volatile bool ParsingNeeded;
+        internal bool ParseNewlyOpenedProject;
+        internal bool ParserExeptionFlag = true;
+        private bool UnhandledExceptionFlag = true;
+        private int LastActivityHash;
+        private int ActivityCounter;
+        internal bool UpdateErrorPanelAfterParsing;
+        internal bool UpdateSourceMapAfterParsing;
+        internal EditorForm AutoCompleteEditFormAfterParsing;
+        internal EditorForm AutoIndentAfterParsing;
+        private bool extModLockout;
+        private EditorForm _lastActiveEditForm;
+        private FindDialog _findDialogue;
+        private VisualDesigner VisualDesigner;
+        internal Form ActiveFormAtClose;
+        internal bool StripCommentsBeforeDownload;
+        internal bool ResetBeforeDownload;
+
+        /// <summary>
+        /// MainForm and the project come first: the parser's lexer reads the project's Venom version
+        /// and VenomNativeNames.txt while it is built, and the terminal reads the settings when it
+        /// loads.
+        /// </summary>
+        internal VenomIdeMDI(VenomIdeInvokationData invokationData)
+        {
+            MainForm = this;
+            videArgumentList = invokationData;
+            SecondaryInstance = invokationData.SecondaryInstance;
+            settings = Properties.Settings.Default;
+            InitializeComponent();
+
+            project = new VenomProject(this);
+            venomParser = new VenomParser();
+            targetType = settings.TargetType;
+            ResetBeforeDownload = settings.ResetBeforeDownload;
+            StripCommentsBeforeDownload = settings.StripCommentsBeforeDownload;
+            VenomCodeStyleList = ReadStylesFromEmbeddedXML();
+            if (VenomCodeStyleList.Count == 0) VenomCodeStyleList = VenomStyleLexer.DefaultCodeStyleList();
+            RecentFiles = new RecentFileList(recentFilesToolStripMenuItem, settings.RecentFiles, path => OpenForEditingAsUser(path));
+            RecentProjects = new RecentFileList(recentProjectsToolStripMenuItem, settings.RecentProjects, OpenProject);
+
+            terminalForm = new TerminalForm(this);
+            navPanel = new NavPanel(this);
+            setMdiFormTitle();
+        }
+
+        private void VenomIdeMDI_Load(object sender, EventArgs e)
+        {
+            RestoreChildWindows();
+            ToolTips();
+            UnhandledExceptionHandlers();
+        }
+
+        private void VenomIdeMDI_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (!SaveModifiedFiles_PreCheck(EditorForms))
+            {
+                e.Cancel = true;
+                return;
+            }
+            ActiveFormAtClose = ActiveMdiChild;
+            if (SecondaryInstance) return;
+            SaveChildWindowState();
+            terminalForm.SaveInSettings(settings);
+            settings.TargetType = targetType;
+            settings.ResetBeforeDownload = ResetBeforeDownload;
+            settings.StripCommentsBeforeDownload = StripCommentsBeforeDownload;
+            settings.RecentFiles = RecentFiles.ToString();
+            settings.RecentProjects = RecentProjects.ToString();
+            settings.Save();
+        }
+
+        /// <summary>
+        /// Shows a report with a "show again" choice; the caller keeps the choice in its own flag.
+        /// Reports from other threads are shown on the UI thread.
+        /// </summary>
+        internal void DeveloperDebugExceptionDialogue(string report, string title, out bool again)
+        {
+            if (InvokeRequired)
+            {
+                bool showAgain = true;
+                Invoke((Action)(() => DeveloperDebugExceptionDialogue(report, title, out showAgain)));
+                again = showAgain;
+                return;
+            }
+            using (var dialogue = new Form { Text = title, Size = new System.Drawing.Size(640, 420), StartPosition = FormStartPosition.CenterParent,
+                                             MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                var reportBox = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false,
+                                              Dock = DockStyle.Fill, Text = report };
+                var againBox = new CheckBox { Text = "Show reports like this again", Checked = true, Dock = DockStyle.Bottom };
+                var okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                dialogue.Controls.AddRange(new Control[] { reportBox, againBox, okButton });
+                dialogue.AcceptButton = okButton;
+                dialogue.ShowDialog(this);
+                again = againBox.Checked;
+            }
+        }
+
+        internal string ParserExceptionReport(string title, Exception exception)
+        {
+            SourceCode sourceCode = venomParser.Lex.SourceCode;
+            string where = sourceCode == null ? "" : " in " + sourceCode.FileName + ", line " + venomParser.Lex.LineNumber;
+            return title + where + ":\r\n" + exception;
+        }
+
+        private void UiThreadUnhandleException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        {
+            if (UnhandledExceptionFlag)
+                DeveloperDebugExceptionDialogue(e.Exception.ToString(), "Unhandled exception", out UnhandledExceptionFlag);
+        }
+
+        private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            if (UnhandledExceptionFlag)
+                DeveloperDebugExceptionDialogue(e.ExceptionObject.ToString(), "Unhandled exception (other thread)", out UnhandledExceptionFlag);
+        }
+
         private void ToolTips()
         {
             toolTip1 = new ToolTip
@@ -387,81 +519,84 @@ namespace VenomIDE2
 
         #region Downloads and comms
 
-        internal async Task downloadCurrentEditWindow()
-        {
-            EditorForm ef = ActiveEditForm;
-            if (ef == null || ef.FileName == null)
-            {
-                MessageBox.Show("No source code to download.", "Download");
-                return;
-            }
+        // Commands of the board's command line.
+        internal const string VenomRunCommand = "Run";
+        internal const string VenomResetCommand = "Reset";
+        internal const string VenomRxDisableString = "RxDisable";
+        /// <summary>
+        /// How long ResetVM2 and InstallHelperInTarget wait for the board's '#' answer.
+        /// </summary>
+        private const int SignalTimeoutMs = 5000;
+        private TaskCompletionSource<string> awaitedSignal;
 
-            await DownLoadProcedure(ef.Text, ef.FileName, 0);
+        internal void SendVm2Line(string line)
+        {
+            terminalForm.SendString(line + "\r");
         }
 
-        internal async Task DownloadProject(bool ChangedFilesOnly)
+        /// <summary>
+        /// Sends a command line and completes once everything queued has left for the board.
+        /// </summary>
+        internal async Task ExplicitSubmitCommand(string command)
         {
-            if (!project.SourceCodeLoaded)
+            SendVm2Line(command);
+            while (terminalForm.OutputQueueSize() > 0)
+                await Task.Delay(10);
+        }
+
+        /// <summary>
+        /// Breaks into the board and resets it; false when no '#' answer comes back in time.
+        /// </summary>
+        internal async Task<bool> ResetVM2(VM2ResetType resetType)
+        {
+            await Ctrl_C_Break();
+            return await AwaitSignalAfter(() => ExplicitSubmitCommand(VenomResetCommand + " " + (int)resetType));
+        }
+
+        /// <summary>
+        /// Downloads a helper program from the installation folder; true once the board answers
+        /// '#' after loading it.
+        /// </summary>
+        internal async Task<bool> InstallHelperInTarget(string fileName)
+        {
+            string filePathName = Path.Combine(Directory.GetCurrentDirectory(), fileName);
+            if (!File.Exists(filePathName))
             {
-                MessageBox.Show("There are no files to download: the project is empty.", "Download");
-                return;
+                MessageBox.Show("Can't find " + filePathName, "Install helper");
+                return false;
             }
-            // PrepareForDownload returns early on syntax errors, but that return only ends
-            // PrepareForDownload itself; the caller carries on downloading.
+            if (!terminalForm.CanTransmit()) return false;
             await PrepareForDownload();
-            var list = ProjectDownLoadList(ChangedFilesOnly);
-            // The count is taken before any download starts, so it reflects the whole list even if
-            // a later step returns early or throws.
-            FilesChangedCount_URGENT = list.Count();    //  Needed for the display in the nav panel
-            foreach (SourceCode sc in list) sc.DownloadCondition = SourceCode.DownloadConditionEnum.ReadyForDownloaded;
-            // Ensure all changed source files are syntax checked, and update NeedsDownLoading.
-            project.UpdateStatusWithoutSyntaxCheck();
-            // Output Venom programs
-            int firstFunctionStart = 0;
-            // The list is walked twice, Venom programs first and then compiled output, and every
-            // file is reset to ReadyForDownloaded before each pass so the nav panel shows per-pass
-            // progress.
-            for (int i = 0; i < list.Count; i++)
-            {
-                SourceCode sc = list[i];
-                if (sc.IsNotCpp)
-                    await DownLoadProcedure(sc.AltCode ?? sc.SaveCode, sc.FilePathName, firstFunctionStart);
-                // Each file's packet start line is the previous file's LastFunctionStart, so list
-                // order must match project order; the first file always starts at 0, which also
-                // marks it as FirstFile in the packet flags.
-                firstFunctionStart = sc.LastFunctionStart;
-                sc.DownloadCondition = SourceCode.DownloadConditionEnum.Success;
-            }
-            // Now compile and output C files
-            if (terminalForm.AvoidRedundantCompiles) project.UpdateStatusWithoutSyntaxCheck();     // Just sets target.fileExtension - no longer depends in CVS!
-            foreach (SourceCode sc in list) sc.DownloadCondition = SourceCode.DownloadConditionEnum.ReadyForDownloaded;
-            for (int i = 0; i < list.Count; i++)
-            {
-                SourceCode sc = list[i];
-                if (sc.IsCpp)
-                {
-                    // A non-null result means compilation failed; lines[0] is shown in the error
-                    // colour and the download stops, leaving this file and any after it at
-                    // ReadyForDownloaded.
-                    string[] lines = target.CompileAndShowErrors(sc.DownloadCode, sc.FilePathName);
-                    if (lines != null)
-                    {
-                        terminalForm.InsertCommandPrompt();
-                        terminalForm.AppendRtfText(lines[0], terminalForm.CodeErrorColor);
-                        // A single break character is sent after a compile failure so the device
-                        // discards whatever partial transmission it was buffering.
-                        terminalForm.SubmitCommand(new string(terminalForm.breakChar, 1));  // Reset transmit buffer
-                        return;
-                    }
-                    // The last two arguments tell the flash output whether this is the first and
-                    // the last file of the list, e.g. with three files only i == 0 is first and
-                    // only i == 2 is last.
-                    target.OutputForFlash(sc.FilePathName, (int)sc.SourceType, true, i == 0, i + 1 == list.Count);  // Can throw exception
-                }
-                else
-                    target.OutputForFlash(sc.FilePathName, (int)sc.SourceType, false, i == 0, i + 1 == list.Count);  // Can throw exception
-                sc.DownloadCondition = SourceCode.DownloadConditionEnum.Success;
-            }
+            var helper = new SourceCode(filePathName, 0);
+            return await AwaitSignalAfter(() => { helper.Download(true, true, project); return Task.CompletedTask; });
+        }
+
+        private async Task<bool> AwaitSignalAfter(Func<Task> send)
+        {
+            var signal = awaitedSignal = new TaskCompletionSource<string>();
+            await send();
+            Task first = await Task.WhenAny(signal.Task, Task.Delay(SignalTimeoutMs));
+            awaitedSignal = null;
+            return first == signal.Task;
+        }
+
+        /// <summary>
+        /// A '#' line from the board answers whatever is waiting for it.
+        /// </summary>
+        internal void SignalCallBack(string signal)
+        {
+            awaitedSignal?.TrySetResult(signal);
+        }
+
+        /// <summary>
+        /// A 'V' line reports where a single-stepped program stands: "V&lt;file&gt;,&lt;line&gt;".
+        /// </summary>
+        internal void SingleSteppingCallBack(string signal)
+        {
+            int comma = signal.LastIndexOf(',');
+            if (comma < 0) return;
+            int line = signal.Substring(comma + 1).ToInt();
+            NavigateToError(new ErrorInformation(line, line) { FileName = signal.Substring(1, comma - 1).Trim() });
         }
 
         private bool CheckForSyntaxErrors()
@@ -486,29 +621,6 @@ namespace VenomIDE2
             return list;
         }
 
-        /// <summary>
-        /// Sends the Venom source code as one program packet to the VM.
-        /// </summary>
-        internal async Task DownLoadProcedure(string text, string fileName, int LineNumber)
-        {
-            // ProcName is null when echoing is off, "keyboard" for an empty file name, and
-            // otherwise the bare file name without its folder.
-            string venomProgramPacket = VenomProgramPacket(new VenomProgramPacketInfo { DownloadText = text,
-                FilePath = fileName, StartLine = LineNumber,
-                ProcName = !terminalForm.EchoProcNames ? null : fileName == "" ? "keyboard" : Path.GetFileName(fileName),
-                DeleteOldFile = terminalForm.DeleteOldFileBeforeDownload(LineNumber),
-                EchoProcNames = terminalForm.EchoProcNames,
-                FirstFile = LineNumber == 0, LastFile = !ProjectInProgress });
-            await ExplicitSubmitCommand(venomProgramPacket);
-            // The error marker is checked in the packet text after it has been submitted, and the
-            // exception ends the whole calling download loop.
-            if (venomProgramPacket.Contains("IDE ERROR:"))
-            {
-                throw new Exception("Aborting download");
-            }
-        }
-
-        /// <summary>
         /// This procedure preforms various jobs whenever a download is initiated.
         /// It must be run by download procedures that download source code or that send files to the SD card.
         /// </summary>
@@ -524,13 +636,6 @@ namespace VenomIDE2
             // We must allow the program to disable serial input on download.  Otherwise logfile transmit messages are
             // interspersed within the .hex file
             await ExplicitSubmitCommand(VenomRxDisableString);
-        }
-
-        private async Task Ctrl_C_Break()
-        {
-            terminalForm.SubmitCommand(new string(terminalForm.breakChar, 1));
-            // The delay gives the device time to act on the break before the next command arrives.
-            await Task.Delay(100);
         }
 
         // Encodes a program for sending to the VM: a header line with the file path, start line, checksum and flags,
@@ -620,6 +725,28 @@ namespace VenomIDE2
             return null;
         }
 
+        /// <summary>
+        /// The open editor's source first, then the project's.
+        /// </summary>
+        internal SourceCode FindSourceCodeFor(string filePathName)
+        {
+            EditorForm ef = EditFormFromPath(filePathName);
+            if (ef != null) return ef.sourceCode;
+            if (!project.IsOpen) return null;
+            return project.SourceCodeList.FirstOrDefault(sc => sc.FilePathName.UncasedEquals(filePathName));
+        }
+
+        /// <summary>
+        /// A project may name its own target and Venom version. The keywords depend on the version,
+        /// so the parser (and with it every editor's word list) is built again for it.
+        /// </summary>
+        internal void ProjectOverrides(VenomProject newProject)
+        {
+            if (newProject.TargetType != TargetType.None) ChangeTargetType(newProject.TargetType);
+            venomParser = new VenomParser();
+            foreach (EditorForm edForm in EditorForms) edForm.InitStyleLexer();
+        }
+
         internal bool AlreadyOpen(string filePathName)
         {
             return EditFormFromPath(filePathName) != null;
@@ -650,8 +777,8 @@ namespace VenomIDE2
                     // 0x03 is Ctrl-C, the same break character sent by the Break button.
                     case Keys.F9: terminalForm.SendCommandThenFocus(new string((char)0x03, 1)); break;   // Break
                     // SuppressKeyPress stops F10 from also activating the main menu.
-                    case Keys.F10: e.SuppressKeyPress = true; BreakThenCommand(VenomRunCommand); break;    // Break&Run
-                    case Keys.F11: BreakThenCommand(VenomResetCommand); break;    // Break&Reset
+                    case Keys.F10: e.SuppressKeyPress = true; SendCommandAfterBreak(VenomRunCommand); break;    // Break&Run
+                    case Keys.F11: SendCommandAfterBreak(VenomResetCommand); break;    // Break&Reset
                 }
             }
         }
@@ -966,12 +1093,12 @@ namespace VenomIDE2
 
         private void RunButton_Click(object sender, EventArgs e)
         {
-            BreakThenCommand(VenomRunCommand);
+            SendCommandAfterBreak(VenomRunCommand);
         }
 
         private void ResetButton_Click(object sender, EventArgs e)
         {
-            BreakThenCommand(VenomResetCommand);
+            SendCommandAfterBreak(VenomResetCommand);
         }
 
         private void NewButton_Click(object sender, EventArgs e)
@@ -1015,16 +1142,6 @@ namespace VenomIDE2
             }
         }
         #endregion
-
-        private void dockTerminalToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            terminalForm.ToggleDockingState(DockStyle.Left);
-        }
-
-        private void dockNavigationToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            navPanel.ToggleDockingState(DockStyle.Right);
-        }
 
         private void terminalViewToolStripMenuItem_Click(object sender, EventArgs e)
         {

@@ -1946,7 +1946,7 @@ namespace VenomIDE2
                     if (sr == IncompleteSymbol) continue;
                     if (context.LateBoundMessage)
                     {
-                        if (sr.TokenType == TokType.MemberName && sr.AccessModifier >= VisibilityScope.Public && sr.Identifier.AutoCompleteMatch(IncompleteWord, WithinWords)) dic.AddIfNotPresent(sr);
+                        if (sr.TokenType == TokType.MemberName && sr.AccessModifier >= MemberAccessModifier.Public && sr.Identifier.AutoCompleteMatch(IncompleteWord, WithinWords)) dic.AddIfNotPresent(sr);
                     }
                     else
                     {
@@ -1961,7 +1961,7 @@ namespace VenomIDE2
                                 ScopeIsOK = true;
                             else if (sr.Scope == CurrentClass)
                                 ScopeIsOK = true;
-                            else if (CurrentClass != null && sr.AccessModifier > VisibilityScope.Protected && sr.Scope.UsedAs == SymbolUsedAs.Class && CurrentClass.Inherits(sr.Scope))
+                            else if (CurrentClass != null && sr.AccessModifier > MemberAccessModifier.Protected && sr.Scope.UsedAs == SymbolUsedAs.Class && CurrentClass.Inherits(sr.Scope))
                                 ScopeIsOK = true;
                         }
 

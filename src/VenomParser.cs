@@ -461,7 +461,7 @@ namespace VenomIDE2
             this.IndentLevel += 1; // Methods and Functions all 'Tools'
 
             this.Lex.NewProcedure();
-            this.Lex.Mode = (Method ? LexModes.DefineMethodName : LexModes.DefineFunctionName);
+            this.Lex.Mode = (Method ? LexModes.DefineMembers : LexModes.SeeAndDefineGlobals);
             Token nameTok = this.Lex.MustHaveToken(Method ? TokType.MemberName : TokType.GlobalName);
             SymbolReference fNameRef = nameTok.SymbolRef;
             // Set before the parameters are read, because parameters and locals take this
@@ -493,7 +493,7 @@ namespace VenomIDE2
                 this.Lex.SetGlobalDefinition(fNameRef, SymbolUsedAs.Procedure);
             }
 
-            this.Lex.Mode = (Method ? LexModes.DefineParametersMethod : LexModes.DefineParametersGlobal);
+            this.Lex.Mode = (Method ? LexModes.MethodBody : LexModes.ProcedureBody);
             fNameRef.ParameterCount = this.GetFormalParams();
 
             this.GetLocalDeclarations();
@@ -1225,7 +1225,7 @@ namespace VenomIDE2
                         // to anything else are late bound.
                         bool MessageToThis = (objectExpression.Type == TokType.This);
                         LexModes oldLexMode = this.Lex.Mode;
-                        LexModes MessageMode = (MessageToThis ? LexModes.SeeOwnMethodsAndMembers : LexModes.LateBoundMessages);
+                        LexModes MessageMode = (MessageToThis ? LexModes.SeeMembers : LexModes.LateBoundMessages);
                         this.Lex.Mode = MessageMode;
 
                         // obj.(args) is an element access and is recorded as the late-bound
@@ -1618,29 +1618,8 @@ namespace VenomIDE2
         private bool GetBinaryOp()
         {
             Token tok = this.Lex.GetToken();
-            switch (tok.Type)
-            {
-                case TokType.Plus:
-                case TokType.Minus:
-                case TokType.Star:
-                case TokType.Slash:
-                case TokType.Equals:
-                case TokType.LessThan:
-                case TokType.LessThanOrEq:
-                case TokType.GreaterThan:
-                case TokType.GreaterThanOrEq:
-                case TokType.NotEq:
-                case TokType.And:
-                case TokType.Or:
-                case TokType.Nand:
-                case TokType.Nor:
-                case TokType.Eor:
-                case TokType.Div:
-                case TokType.Left_Keyword:
-                case TokType.Right_Keyword:
-                case TokType.At:
-                    return true;
-            }
+            if (tok.Type > TokType.BinaryOperators && tok.Type < TokType.BinaryOperatorsEnd)
+                return true;
             this.Lex.ReplaceToken();
             return false;
         }
@@ -1665,49 +1644,12 @@ namespace VenomIDE2
 
         private static bool IsPrefixOperator(TokType tokenType)
         {
-            switch (tokenType)
-            {
-                case TokType.UnaryMinus:
-                case TokType.Abs:
-                case TokType.Sqrt:
-                case TokType.Cube:
-                case TokType.Cuberoot:
-                case TokType.Square:
-                case TokType.Inv:
-                case TokType.Sin:
-                case TokType.Cos:
-                case TokType.Tan:
-                case TokType.Sind:
-                case TokType.Cosd:
-                case TokType.Tand:
-                case TokType.INT:
-                case TokType.Sgn:
-                case TokType.Estr:
-                case TokType.LN:
-                case TokType.LOG:
-                case TokType.EXP:
-                case TokType.ASN:
-                case TokType.ACS:
-                case TokType.ATN:
-                case TokType.IsFalse:
-                    return true;
-            }
-            return false;
+            return tokenType > TokType.PrefixOperators && tokenType < TokType.PrefixOperatorsEnd;
         }
 
         private static bool IsPostfixOperator(TokType tokenType)
         {
-            switch (tokenType)
-            {
-                case TokType.IntK:
-                case TokType.IsA:
-                case TokType.ErrS:
-                case TokType.As:
-                case TokType.Is:
-                case TokType.Has:
-                    return true;
-            }
-            return false;
+            return tokenType > TokType.PostfixOperators && tokenType < TokType.PostfixOperatorsEnd;
         }
 
         internal ParseNode GetPostfixOp()

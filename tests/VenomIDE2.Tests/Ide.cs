@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace VenomIDE2.Tests
+{
+    /// <summary>
+    /// The IDE started as Program starts it, on a UI thread of its own, in a working folder and
+    /// settings store of its own. Tests run code on that thread and answer the dialogs it raises.
+    /// </summary>
+    public static class Ide
+    {
+        private static readonly object gate = new object();
+        private static VenomIdeMDI form;
+        private static Thread uiThread;
+        private static readonly Queue<Func<Form, bool>> answers = new Queue<Func<Form, bool>>();
+        /// <summary>
+        /// Texts of the message boxes shown, in order.
+        /// </summary>
+        public static readonly List<string> Messages = new List<string>();
+        public static readonly string Folder;
+
+        static Ide()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            Folder = Path.Combine(Path.GetTempPath(), "venomide-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            foreach (string data in new[] { "VenomNativeNames.txt", "Venom1Keywords.ini" })
+                File.Copy(Path.Combine(bin, data), Path.Combine(Folder, data));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "settings"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "settings"));
+            Directory.SetCurrentDirectory(Folder);
+        }
+
+        internal static VenomIdeMDI Form
+        {
+            get
+            {
+                lock (gate)
+                {
+                    if (form == null || form.IsDisposed) Start();
+                    return form;
+                }
+            }
+        }
+
+        private static void Start()
+        {
+            var started = new ManualResetEvent(false);
+            Exception failure = null;
+            uiThread = new Thread(() =>
+            {
+                try
+                {
+                    var invokationData = new VenomIdeInvokationData();
+                    // The test runner's own arguments are not files for the IDE.
+                    invokationData.FilePathNames.Clear();
+                    invokationData.GotCommandLine = false;
+                    form = new VenomIdeMDI(invokationData);
+                    var watcher = new System.Windows.Forms.Timer { Interval = 50 };
+                    watcher.Tick += (s, e) => AnswerDialogs();
+                    watcher.Start();
+                    form.Shown += (s, e) => started.Set();
+                    Application.Run(form);
+                    watcher.Dispose();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    started.Set();
+                }
+            });
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.IsBackground = true;
+            uiThread.Start();
+            Assert.True(started.WaitOne(30000), "the main window did not open");
+            if (failure != null) throw new Exception("start failed", failure);
+        }
+
+        /// <summary>
+        /// Closes the main window as the user would (settings are saved) and waits for it to go.
+        /// </summary>
+        internal static void Close()
+        {
+            lock (gate)
+            {
+                if (form == null || form.IsDisposed) return;
+                Run(() => form.Close());
+                Assert.True(uiThread.Join(30000), "the main window did not close");
+                form = null;
+            }
+        }
+
+        internal static void Run(Action action)
+        {
+            Exception failure = null;
+            Form.Invoke((Action)(() =>
+            {
+                try { action(); }
+                catch (Exception e) { failure = e; }
+            }));
+            if (failure != null) throw new TargetInvocationException(failure);
+        }
+
+        internal static T Run<T>(Func<T> function)
+        {
+            T result = default(T);
+            Run(() => { result = function(); });
+            return result;
+        }
+
+        /// <summary>
+        /// Runs on the UI thread without waiting: for actions that open a modal dialog.
+        /// </summary>
+        internal static IAsyncResult Start(Action action)
+        {
+            return Form.BeginInvoke(action);
+        }
+
+        /// <summary>
+        /// Waits while the UI thread goes on, until the condition (checked on the UI thread) holds.
+        /// </summary>
+        internal static void WaitFor(Func<bool> condition, int milliseconds = 10000, string what = "condition")
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!Run(condition))
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// The next message box is answered with this button (its text, as "Yes" or "OK").
+        /// </summary>
+        internal static void Answer(string button)
+        {
+            lock (answers)
+                answers.Enqueue(f => f.GetType().Name == "MessageBoxForm" && Click(f, button));
+        }
+
+        /// <summary>
+        /// The next modal dialog of this type is handed to the action (which closes it).
+        /// </summary>
+        internal static void Answer<T>(Action<T> handle) where T : Form
+        {
+            lock (answers)
+                answers.Enqueue(f =>
+                {
+                    if (!(f is T)) return false;
+                    handle((T)f);
+                    return true;
+                });
+        }
+
+        internal static int PendingAnswers
+        {
+            get { lock (answers) return answers.Count; }
+        }
+
+        private static void AnswerDialogs()
+        {
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!dialog.Modal || !dialog.Visible) continue;
+                bool isMessageBox = dialog.GetType().Name == "MessageBoxForm";
+                if (isMessageBox)
+                    Messages.Add((string)dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
+                Func<Form, bool> answer = null;
+                lock (answers)
+                    if (answers.Count > 0) answer = answers.Dequeue();
+                if (answer != null && answer(dialog)) continue;
+                // Not what the test expected: closed so that the test fails on its checks, not hangs.
+                if (isMessageBox && !new[] { "OK", "No", "Cancel" }.Any(b => Click(dialog, b))) dialog.Close();
+                if (!isMessageBox) dialog.Close();
+            }
+        }
+
+        private static bool Click(Form dialog, string button)
+        {
+            Button target = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button);
+            if (target == null) return false;
+            target.PerformClick();
+            return true;
+        }
+    }
+}
