@@ -47,17 +47,5 @@ namespace VenomIDE2
         internal void CommentBlock() { throw new NotImplementedException("Editor window: open, edit, save and highlight Venom files"); }
         internal void UnCommentBlock() { throw new NotImplementedException("Editor window: open, edit, save and highlight Venom files"); }
         internal void SetTabText() { throw new NotImplementedException("Editor window: open, edit, save and highlight Venom files"); }
-        internal void ApplyGlobalEditSettings() { throw new NotImplementedException("Settings: editor settings and code styles, target VM1 / VM2"); }
-        internal void StyleTidy() { throw new NotImplementedException("Editor assistance: autocomplete, auto-case, auto-indent, style tidy, go to definition and references"); }
-        internal void Selection_ReformatIndentation() { throw new NotImplementedException("Editor assistance: autocomplete, auto-case, auto-indent, style tidy, go to definition and references"); }
-        internal void Autocomplete() { throw new NotImplementedException("Editor assistance: autocomplete, auto-case, auto-indent, style tidy, go to definition and references"); }
-        internal void structuralIndentAfterParsing() { throw new NotImplementedException("Editor assistance: autocomplete, auto-case, auto-indent, style tidy, go to definition and references"); }
-    }
-
-    internal class EditorPrinting
-    {
-        internal void Print(bool showDialog) { throw new NotImplementedException("Printing: print, print preview, page setup"); }
-        internal void PrintPreview(Form owner) { throw new NotImplementedException("Printing: print, print preview, page setup"); }
-        internal void ShowPageSetupDialog(Form owner) { throw new NotImplementedException("Printing: print, print preview, page setup"); }
     }
 }

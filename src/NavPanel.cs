@@ -8,6 +8,7 @@ namespace VenomIDE2
         internal bool sourceMapNeedsUpdate;
         internal bool ErrorMapNeedsUpdate;
         internal bool LimitErrors;
+        internal readonly BreadCrumbTrail BreadCrumbs = new BreadCrumbTrail();
         private TabControl tabs;
         private TabPage mapTab, errorTab;
 
