@@ -262,7 +262,7 @@ namespace VenomIDE2
             }
         }
 
-        private void GetScope(out SymbolReference CurrentClass, out SymbolReference CurrentProcedure)
+        internal void GetScope(out SymbolReference CurrentClass, out SymbolReference CurrentProcedure)
         {
             CurrentProcedure = null;
             CurrentClass = null;

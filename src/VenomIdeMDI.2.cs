@@ -55,7 +55,7 @@ namespace VenomIDE2
             ActiveEditForm.UnCommentBlock();
         }
 
-        private void VenomIdeMDI_DragEnter(object sender, DragEventArgs e)
+        internal void VenomIdeMDI_DragEnter(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop)) e.Effect = DragDropEffects.All;
             else e.Effect = DragDropEffects.None;

@@ -157,5 +157,37 @@ namespace VenomIDE2.Properties
             get { return ((string)(this["RecentProjects"])); }
             set { this["RecentProjects"] = value; }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("Courier New")]
+        public string EditorFontName
+        {
+            get { return ((string)(this["EditorFontName"])); }
+            set { this["EditorFontName"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("10")]
+        public int EditorFontSize
+        {
+            get { return ((int)(this["EditorFontSize"])); }
+            set { this["EditorFontSize"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("4")]
+        public int EditorTabWidth
+        {
+            get { return ((int)(this["EditorTabWidth"])); }
+            set { this["EditorTabWidth"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool EditorUseTabs
+        {
+            get { return ((bool)(this["EditorUseTabs"])); }
+            set { this["EditorUseTabs"] = value; }
+        }
     }
 }
