@@ -140,23 +140,35 @@ namespace ScintillaNET
         /// <summary>
         /// The caret, at the end of the selection.
         /// </summary>
-        public int CurrentPosition { get { return SelectionStart + SelectionLength; } }
+        public int CurrentPosition { get { return SelectionEnd; } }
 
         public int CurrentLine { get { return LineFromPosition(CurrentPosition); } }
 
         public int SelectionEnd
         {
-            get { return SelectionStart + SelectionLength; }
+            get { return SelectionStart + SelectedText.Length; }
             set
             {
                 int start = Math.Min(SelectionStart, value);
-                Select(start, value - start);
+                SelectRange(start, value - start);
             }
+        }
+
+        /// <summary>
+        /// Mono's SelectionLength counts each line end it crosses as one too many, and its Select
+        /// goes wrong from some earlier selections; the selected text, and setting the start after
+        /// an empty length, are right.
+        /// </summary>
+        private void SelectRange(int start, int length)
+        {
+            SelectionLength = 0;
+            SelectionStart = start;
+            SelectionLength = length;
         }
 
         public void GotoPosition(int position)
         {
-            Select(Clamp(position), 0);
+            SelectRange(Clamp(position), 0);
             ScrollToCaret();
         }
 
@@ -223,12 +235,12 @@ namespace ScintillaNET
             Func<int, int> moved = p => p <= position ? p : p >= position + length ? p - length + newText.Length : position;
             int start = moved(SelectionStart), end = moved(SelectionEnd);
             ReplaceRange(position, length, newText);
-            Select(start, end - start);
+            SelectRange(start, end - start);
         }
 
         private void ReplaceSelection(string newText)
         {
-            ReplaceRange(SelectionStart, SelectionLength, newText);
+            ReplaceRange(SelectionStart, SelectedText.Length, newText);
         }
 
         /// <summary>
@@ -239,7 +251,7 @@ namespace ScintillaNET
         {
             if (ReadOnly) return;
             editAt = position;
-            Select(position, length);
+            SelectRange(position, length);
             SelectedText = newText;
             editAt = InvalidPosition;
         }
@@ -328,7 +340,7 @@ namespace ScintillaNET
 
         public new void Copy()
         {
-            if (SelectionLength > 0) Clipboard.SetText(SelectedText);
+            if (SelectedText.Length > 0) Clipboard.SetText(SelectedText);
         }
 
         public new void Cut()
@@ -626,7 +638,7 @@ namespace ScintillaNET
             int first = Lines[FirstVisibleLine].Position;
             int end = Lines[FirstVisibleLine + LinesOnScreen + 1].EndPosition;
             var looks = new Dictionary<long, Look>();
-            int selectionStart = SelectionStart, selectionLength = SelectionLength;
+            int selectionStart = SelectionStart, selectionLength = SelectedText.Length;
             int[] scroll = scrollBarFields.Select(field => (field?.GetValue(this) as ScrollBar)?.Value ?? 0).ToArray();
             bool formatted = false;
             showing = true;
@@ -642,7 +654,7 @@ namespace ScintillaNET
                     differs |= !shown[stop].SameFormattingAs(LookFor(key, looks));
                 if (!differs) continue;
                 Look look = LookFor(key, looks);
-                Select(start, stop - start);
+                SelectRange(start, stop - start);
                 SelectionColor = Color.FromArgb(look.Fore);
                 SelectionFont = look.Font;
                 for (int i = start; i < stop; i++) shown[i] = look;
@@ -650,7 +662,7 @@ namespace ScintillaNET
             }
             if (formatted)
             {
-                Select(selectionStart, selectionLength);
+                SelectRange(selectionStart, selectionLength);
                 for (int n = 0; n < scrollBarFields.Length; n++)
                 {
                     var bar = scrollBarFields[n]?.GetValue(this) as ScrollBar;
@@ -722,7 +734,7 @@ namespace ScintillaNET
         private long LookKeyAt(int position)
         {
             int style = position == braceA || position == braceB ? braceStyle : styles[position];
-            return style | (long)indicators[position] << 8;
+            return (long)indicators[position] << 8 | (uint)style;
         }
 
         private Look LookFor(long key, Dictionary<long, Look> looks)

@@ -1,0 +1,353 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace VenomIDE2.Tests
+{
+    /// <summary>
+    /// The editor window's jobs, driven through the main window's menu handlers.
+    /// </summary>
+    public class EditorTests
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// The main window, with its parser timer stopped: parsing is not what these tests are
+        /// about, and its reports would take the answers meant for the editor's own questions.
+        /// </summary>
+        private static VenomIdeMDI Main
+        {
+            get
+            {
+                VenomIdeMDI main = Ide.Form;
+                Ide.Run(() => ((System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(main)).Stop());
+                return main;
+            }
+        }
+
+        private static string WriteFile(string name, string text)
+        {
+            string path = Path.Combine(Ide.Folder, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        private static void Call(string handler, params object[] arguments)
+        {
+            if (arguments.Length == 0) arguments = new object[] { null, EventArgs.Empty };
+            MethodInfo method = typeof(VenomIdeMDI).GetMethod(handler, Private);
+            Ide.Run(() => method.Invoke(Ide.Form, arguments));
+        }
+
+        /// <summary>
+        /// As the Open dialog hands over the files the user picked.
+        /// </summary>
+        private static EditorForm Open(string path)
+        {
+            Call("OpenListOfFiles", (object)new[] { path });
+            return Ide.Run(() => Ide.Form.EditFormFromPath(path));
+        }
+
+        private static void PressKey(Control control, Keys keys)
+        {
+            typeof(Control).GetMethod("OnKeyDown", Private).Invoke(control, new object[] { new KeyEventArgs(keys) });
+        }
+
+        private static void CloseAll()
+        {
+            Ide.Run(() => Ide.Form.EditorForms.ForEach(ef => ef.SetSavePoint()));
+            Call("Menu_File_Close_all_Click");
+        }
+
+        [Fact]
+        public void OpenEditAndSaveKeepCrlfLineEnds()
+        {
+            VenomIdeMDI main = Main;
+            string path = WriteFile("roundtrip.vnm", "To Main\r\n  x := 1\r\nEnd\r\n");
+            EditorForm ef = Open(path);
+            Assert.Same(ef, Ide.Run(() => main.ActiveEditForm));
+            Assert.Equal("roundtrip.vnm", Ide.Run(() => ef.MyTabPage.Text));
+            Assert.StartsWith(path, Ide.Run(() => main.RecentFiles.ToString()));
+            // "\r\n" counts as two positions, as the parser counts them.
+            Assert.Equal(9, Ide.Run(() => ef.Editor.Lines[1].Position));
+            Assert.Equal(1, Ide.Run(() => ef.LineNumberFromPosition(17)));
+            Assert.Equal("  x := 1\r\n", Ide.Run(() => ef.Editor.Lines[1].Text));
+
+            // Enter at the end of line 2 starts a line with "\r\n".
+            Ide.Run(() =>
+            {
+                ef.Editor.GotoPosition(17);
+                PressKey(ef.Editor, Keys.Enter);
+                ef.Editor.InsertText(ef.Editor.CurrentPosition, "  y := 2");
+            });
+            Assert.Equal("roundtrip.vnm *", Ide.Run(() => ef.MyTabPage.Text));
+            Assert.Equal("Line 3, Col 1", Ide.Run(() => main.LineColToolStripStatusLabel.Text));
+            Assert.True(Ide.Run(() => main.ParsingNeeded && ef.sourceCode.NeedsDownloading));
+
+            Call("Menu_File_Save_Click");
+            Assert.Equal("To Main\r\n  x := 1\r\n  y := 2\r\nEnd\r\n", File.ReadAllText(path));
+            Assert.Equal("roundtrip.vnm", Ide.Run(() => ef.MyTabPage.Text));
+            // Saving is not taken for a change made outside.
+            Assert.False(Ide.Run(() => ef.sourceCode.IsExternallyModified()));
+            CloseAll();
+        }
+
+        [Fact]
+        public void DroppedFilesOpenAndADroppedProjectOpensTheProject()
+        {
+            VenomIdeMDI main = Main;
+            string first = WriteFile("dropA.vnm", "A\r\n"), second = WriteFile("dropB.vnm", "B\r\n");
+            var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { first, second }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            Ide.Run(() => main.VenomIdeMDI_DragDrop(main, drop));
+            Assert.Equal(new[] { "dropA.vnm", "dropB.vnm" }, Ide.Run(() => main.EditorForms.Select(ef => ef.MyTabPage.Text).OrderBy(t => t).ToArray()));
+            CloseAll();
+
+            string project = WriteFile("dropped.vpj", "<?xml version=\"1.0\"?>\r\n<VenomProject><ProjectFiles /></VenomProject>\r\n");
+            drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { project, first }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            Ide.Run(() => main.VenomIdeMDI_DragDrop(main, drop));
+            Assert.Equal("VenomIDE - Project: dropped", Ide.Run(() => main.Text));
+            Assert.Empty(Ide.Run(() => main.EditorForms));
+            Call("Menu_Project_Close_Click");
+        }
+
+        [Fact]
+        public void CloseAllAsksAboutEachModifiedFileAndCancelClosesNone()
+        {
+            VenomIdeMDI main = Main;
+            string a = WriteFile("closeA.vnm", "A\r\n"), b = WriteFile("closeB.vnm", "B\r\n");
+            EditorForm efA = Open(a), efB = Open(b);
+            Ide.Run(() => { efA.Editor.InsertText(0, "x"); efB.Editor.InsertText(0, "y"); });
+
+            Ide.Messages.Clear();
+            Ide.Answer("No");
+            Ide.Answer("Cancel");
+            Call("Menu_File_Close_all_Click");
+            Assert.Equal(new[] { "Save file 'closeA.vnm' before closing?", "Save file 'closeB.vnm' before closing?" }, Ide.Messages.OrderBy(m => m));
+            Assert.Equal(2, Ide.Run(() => main.EditorForms.Count));
+
+            // The file answered No is no longer asked about; the other is saved and both close.
+            Ide.Messages.Clear();
+            Ide.Answer("Yes");
+            Call("Menu_File_Close_all_Click");
+            Assert.Empty(Ide.Run(() => main.EditorForms));
+            bool savedA = Ide.Messages.Single().Contains("closeA");
+            Assert.Equal(savedA ? "xA\r\n" : "A\r\n", File.ReadAllText(a));
+            Assert.Equal(savedA ? "B\r\n" : "yB\r\n", File.ReadAllText(b));
+
+            // A recent file opens again from its menu item, and its tab's close box closes it.
+            Ide.Run(() => main.recentFilesToolStripMenuItem.DropDownItems.Cast<ToolStripItem>().First(item => item.Text == a).PerformClick());
+            Assert.Equal(a, Ide.Run(() => main.EditorForms.Single().FilePathName));
+            Ide.Run(() =>
+            {
+                var close = (System.Drawing.Rectangle)typeof(TabControlX).GetMethod("getCloseRectangle", Private).Invoke(main.MdiTabControl, new object[] { 0 });
+                typeof(Control).GetMethod("OnMouseClick", Private).Invoke(main.MdiTabControl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, close.X + 4, close.Y + 4, 0) });
+            });
+            Assert.Empty(Ide.Run(() => main.EditorForms));
+        }
+
+        [Fact]
+        public void CommentBlockAndUncommentBlockWorkOnWholeLines()
+        {
+            VenomIdeMDI main = Main;
+            const string code = "To Main\r\n  x := 1\r\n  y := 2\r\nEnd\r\n";
+            EditorForm ef = Open(WriteFile("comment.vnm", code));
+            // From inside line 2 to the start of line 4: lines 2 and 3.
+            Ide.Run(() =>
+            {
+                ef.Editor.SelectionStart = 12;
+                ef.Editor.SelectionEnd = 29;
+            });
+            Call("commentBlockToolStripMenuItem_Click");
+            Assert.Equal("To Main\r\n;  x := 1\r\n;  y := 2\r\nEnd\r\n", Ide.Run(() => ef.Editor.Text));
+            Assert.Equal(VenomStyleLexer.COMMENT_STYLE, Ide.Run(() => ef.Editor.GetStyleAt(20)));
+
+            // One undo takes the whole block back.
+            Call("undoToolStripMenuItem_Click");
+            Assert.Equal(code, Ide.Run(() => ef.Editor.Text));
+            Call("redoToolStripMenuItem_Click");
+            Ide.Run(() =>
+            {
+                ef.Editor.SelectionStart = 12;
+                ef.Editor.SelectionEnd = 25;
+            });
+            Call("UnCommentButton_Click");
+            Assert.Equal(code, Ide.Run(() => ef.Editor.Text));
+
+            // On the last line, without a line end.
+            Ide.Run(() =>
+            {
+                ef.Editor.Text = "a\r\nb";
+                ef.Editor.GotoPosition(4);
+            });
+            Call("CommentButton_Click");
+            Assert.Equal("a\r\n;b", Ide.Run(() => ef.Editor.Text));
+            CloseAll();
+        }
+
+        [Fact]
+        public void GoToLineMovesTheCaretToTheLineAsked()
+        {
+            VenomIdeMDI main = Main;
+            EditorForm ef = Open(WriteFile("goto.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n"));
+            Ide.Answer<GoToLineDialog>(dialog =>
+            {
+                dialog.LineNumberBox.Text = "3";
+                dialog.AcceptButton.PerformClick();
+            });
+            Call("gotoLineToolStripMenuItem_Click");
+            Assert.Equal(3, Ide.Run(() => ef.CurrentLine));
+            Assert.Equal(10, Ide.Run(() => ef.Editor.CurrentPosition));
+            Assert.Equal("Line 3, Col 1", Ide.Run(() => main.LineColToolStripStatusLabel.Text));
+
+            // A line past the end goes to the end.
+            Ide.Answer<GoToLineDialog>(dialog =>
+            {
+                dialog.LineNumberBox.Text = "99";
+                dialog.AcceptButton.PerformClick();
+            });
+            Call("gotoLineToolStripMenuItem_Click");
+            Assert.Equal(5, Ide.Run(() => ef.CurrentLine));
+            CloseAll();
+        }
+
+        [Fact]
+        public void HighlightingStylesKeywordsNumbersStringsCommentsAndEmbeddedText()
+        {
+            VenomIdeMDI main = Main;
+            const string code = "; note\r\nClass Box\r\nTo Main\r\n  Local t := New Timer\r\n  s := \"hi\" + 'x'\r\n" +
+                                "  x := $1F + 12 + %101\r\n  Print Length\r\n  e := <<<:\r\nraw text\r\n>>>\r\nEnd\r\n";
+            EditorForm ef = Open(WriteFile("styles.vnm", code));
+            Func<string, int> styleOf = word => Ide.Run(() => ef.Editor.GetStyleAt(code.IndexOf(word)));
+            Assert.Equal(VenomStyleLexer.COMMENT_STYLE, styleOf("note"));
+            Assert.Equal(VenomStyleLexer.VENOM_KEYWORD_STYLE, styleOf("Class"));
+            Assert.Equal(VenomStyleLexer.STYLE_DEFAULT, styleOf("Box"));
+            Assert.Equal(VenomStyleLexer.VENOM_KEYWORD_STYLE, styleOf("Local"));
+            Assert.Equal(VenomStyleLexer.VENOM_CLASS_STYLE, styleOf("Timer"));
+            Assert.Equal(VenomStyleLexer.SYMBOL_STYLE, styleOf(":="));
+            Assert.Equal(VenomStyleLexer.QUOTE_STYLE, styleOf("hi"));
+            Assert.Equal(VenomStyleLexer.QUOTE_STYLE, styleOf("'x'"));
+            Assert.Equal(VenomStyleLexer.NUMBER_STYLE, styleOf("1F"));
+            Assert.Equal(VenomStyleLexer.NUMBER_STYLE, styleOf("12"));
+            Assert.Equal(VenomStyleLexer.NUMBER_STYLE, styleOf("101"));
+            Assert.Equal(VenomStyleLexer.VENOM_MESSAGE_STYLE, styleOf("Length"));
+            Assert.Equal(VenomStyleLexer.EMBEDDED_TEXT_STYLE, styleOf("raw"));
+
+            // An edit restyles from its line on: a ';' makes the rest of the line a comment.
+            Ide.Run(() => ef.Editor.InsertText(code.IndexOf("x :="), ";"));
+            Assert.Equal(VenomStyleLexer.COMMENT_STYLE, Ide.Run(() => ef.Editor.GetStyleAt(code.IndexOf("12") + 1)));
+            Assert.Equal(VenomStyleLexer.VENOM_KEYWORD_STYLE, Ide.Run(() => ef.Editor.GetStyleAt(code.IndexOf("Print") + 1)));
+            CloseAll();
+        }
+
+        [Fact]
+        public void AFileChangedOutsideIsReloadedOrIgnored()
+        {
+            VenomIdeMDI main = Main;
+            string path = WriteFile("outside.vnm", "One\r\n");
+            EditorForm ef = Open(path);
+            Action<string, int> changeOutside = (text, seconds) =>
+            {
+                File.WriteAllText(path, text);
+                File.SetLastWriteTime(path, DateTime.Now.AddSeconds(seconds));
+            };
+
+            Ide.Messages.Clear();
+            Ide.Answer("Yes");
+            changeOutside("Two\r\n", 5);
+            Ide.WaitFor(() => ef.Editor.Text == "Two\r\n", what: "the reload");
+            Assert.StartsWith("The file " + path + " has been modified outside VenomIDE.", Ide.Messages.Single());
+            Assert.False(Ide.Run(() => ef.ModifiedSinceSave));
+
+            // Declined, the text stays and the same change is not reported again.
+            Ide.Answer("No");
+            changeOutside("Three\r\n", 10);
+            Ide.WaitFor(() => Ide.Messages.Count == 2, what: "the question");
+            Thread.Sleep(2500);
+            Assert.Equal(2, Ide.Messages.Count);
+            Assert.Equal("Two\r\n", Ide.Run(() => ef.Editor.Text));
+
+            // A file set to load outside changes does so without asking.
+            Ide.Run(() => ef.sourceCode.AutoLoadExternalMods = true);
+            changeOutside("Four\r\n", 15);
+            Ide.WaitFor(() => ef.Editor.Text == "Four\r\n", what: "the silent reload");
+            Assert.Equal(2, Ide.Messages.Count);
+            CloseAll();
+        }
+
+        [Fact]
+        public void UndoGroupsEditsAndAsksBeforeUndoingSavedText()
+        {
+            VenomIdeMDI main = Main;
+            EditorForm ef = Open(WriteFile("undo.vnm", "abc\r\n"));
+            // A range's new text (a delete and an insert) is undone in one step, back to the save point.
+            Ide.Run(() => ef.Editor.GetRange(0, 3).Text = "xyz");
+            Call("undoToolStripMenuItem_Click");
+            Assert.Equal("abc\r\n", Ide.Run(() => ef.Editor.Text));
+            Assert.False(Ide.Run(() => ef.ModifiedSinceSave));
+            Assert.Equal("undo.vnm", Ide.Run(() => ef.MyTabPage.Text));
+            Call("redoToolStripMenuItem_Click");
+            Assert.Equal("xyz\r\n", Ide.Run(() => ef.Editor.Text));
+            Call("Menu_File_Save_Click");
+
+            Ide.Messages.Clear();
+            Ide.Answer("Cancel");
+            Call("undoToolStripMenuItem_Click");
+            Assert.Contains("undo changes that have been saved", Ide.Messages.Single());
+            Assert.Equal("xyz\r\n", Ide.Run(() => ef.Editor.Text));
+            Ide.Answer("OK");
+            Call("undoToolStripMenuItem_Click");
+            Assert.Equal("abc\r\n", Ide.Run(() => ef.Editor.Text));
+            Assert.True(Ide.Run(() => ef.ModifiedSinceSave));
+
+            // A new edit drops what could be redone, and with it the way back to the saved text.
+            Ide.Run(() => ef.Editor.InsertText(0, "q"));
+            Assert.False(Ide.Run(() => ef.Editor.CanRedo));
+            Call("undoToolStripMenuItem_Click");
+            Assert.True(Ide.Run(() => ef.ModifiedSinceSave));
+
+            // Nothing is undone in a read-only file.
+            Ide.Run(() => ef.ReadOnly = true);
+            Call("undoToolStripMenuItem_Click");
+            Assert.Equal("abc\r\n", Ide.Run(() => ef.Editor.Text));
+            CloseAll();
+        }
+
+        [Fact]
+        public void ErrorNavigationLandsOnTheLinesAndMarksThem()
+        {
+            VenomIdeMDI main = Main;
+            EditorForm ef = Open(WriteFile("nav.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n"));
+            Func<int, bool> marked = position => Ide.Run(() => (ef.Editor.IndicatorAllOnFor(position) & 1u << (int)IndicatorTypes.NavigationTarget) != 0);
+            Ide.Run(() => ef.GoToLineAndHighlight(new ErrorInformation(2, 3) { FileName = "nav.vnm" }));
+            Assert.Equal(5, Ide.Run(() => ef.Editor.CurrentPosition));
+            Assert.False(marked(4));
+            Assert.True(marked(5) && marked(15));
+            Assert.False(marked(17));
+
+            // The next target takes the place of the last.
+            Ide.Run(() => ef.GoToLineAndHighlight(new ErrorInformation(4, 4) { FileName = "nav.vnm" }));
+            Assert.False(marked(5));
+            Assert.True(marked(17));
+            Assert.Equal(4, Ide.Run(() => ef.CurrentLine));
+            CloseAll();
+        }
+
+        [Fact]
+        public void ARestoredEditorOpensAtItsSavedLine()
+        {
+            VenomIdeMDI main = Main;
+            string path = WriteFile("restore.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n");
+            EditorForm ef = Open(path);
+            Ide.Run(() => ef.GotoLine(3));
+            Ide.Close();
+            main = Main;
+            EditorForm restored = Ide.Run(() => main.EditFormFromPath(path));
+            Assert.Equal(3, Ide.Run(() => restored.CurrentLine));
+            CloseAll();
+        }
+    }
+}
