@@ -620,10 +620,13 @@ namespace ScintillaNET
         /// </summary>
         private void ShowPlainLook()
         {
+            int selectionStart = SelectionStart, selectionLength = SelectedText.Length;
             plain = LookFor(Style.Default, new Dictionary<long, Look>());
             base.Font = plain.Font;
             base.ForeColor = Color.FromArgb(plain.Fore);
             base.BackColor = Color.FromArgb(plain.Back);
+            // Mono moves the caret to the start of its line on a change of font.
+            SelectRange(selectionStart, selectionLength);
             for (int i = 0; i < shown.Count; i++) shown[i] = plain;
             ShowStylesLater();
         }

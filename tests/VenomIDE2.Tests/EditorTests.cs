@@ -317,6 +317,33 @@ namespace VenomIDE2.Tests
         }
 
         [Fact]
+        public void PasteOffersToTurnTabsIntoSpacesAndEndsLinesWithCrlf()
+        {
+            VenomIdeMDI main = Main;
+            EditorForm ef = Open(WriteFile("paste.vnm", ""));
+            Ide.Run(() =>
+            {
+                ef.Editor.UseTabs = false;
+                ef.Editor.TabWidth = 4;
+                Clipboard.SetText("a\tb\nc");
+            });
+            Ide.Answer("Yes");
+            Call("pasteToolStripMenuItem_Click");
+            Assert.Equal("a    b\r\nc", Ide.Run(() => ef.Editor.Text));
+            Assert.Equal(0, Ide.PendingAnswers);
+
+            // Cancel pastes nothing; with tabs on, nothing is asked.
+            Ide.Run(() => Clipboard.SetText("\t"));
+            Ide.Answer("Cancel");
+            Call("pasteToolStripMenuItem_Click");
+            Assert.Equal("a    b\r\nc", Ide.Run(() => ef.Editor.Text));
+            Ide.Run(() => ef.Editor.UseTabs = true);
+            Call("pasteToolStripMenuItem_Click");
+            Assert.Equal("a    b\r\nc\t", Ide.Run(() => ef.Editor.Text));
+            CloseAll();
+        }
+
+        [Fact]
         public void ErrorNavigationLandsOnTheLinesAndMarksThem()
         {
             VenomIdeMDI main = Main;

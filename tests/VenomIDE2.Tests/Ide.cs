@@ -37,6 +37,9 @@ namespace VenomIDE2.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "settings"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "settings"));
             Directory.SetCurrentDirectory(Folder);
+            // Closed on its own thread before the test domain goes: left to the finalizers, the
+            // window's disposal lays out its controls on the finalizer thread, which Mono fails.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => Close();
         }
 
         internal static VenomIdeMDI Form
