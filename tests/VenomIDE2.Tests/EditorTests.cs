@@ -16,17 +16,21 @@ namespace VenomIDE2.Tests
         private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
         /// <summary>
-        /// The main window, with its parser timer stopped: parsing is not what these tests are
-        /// about, and its reports would take the answers meant for the editor's own questions.
+        /// The main window, with its parser timer stopped until CloseAll: parsing is not what these
+        /// tests are about, and its reports would take the answers meant for the editor's questions.
         /// </summary>
         private static VenomIdeMDI Main
         {
             get
             {
-                VenomIdeMDI main = Ide.Form;
-                Ide.Run(() => ((System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(main)).Stop());
-                return main;
+                Ide.Run(() => ParserTimer.Stop());
+                return Ide.Form;
             }
+        }
+
+        private static System.Windows.Forms.Timer ParserTimer
+        {
+            get { return (System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(Ide.Form); }
         }
 
         private static string WriteFile(string name, string text)
@@ -57,10 +61,18 @@ namespace VenomIDE2.Tests
             typeof(Control).GetMethod("OnKeyDown", Private).Invoke(control, new object[] { new KeyEventArgs(keys) });
         }
 
+        /// <summary>
+        /// Closes the test's files; nothing of them is left to parse, and the parser timer runs again.
+        /// </summary>
         private static void CloseAll()
         {
             Ide.Run(() => Ide.Form.EditorForms.ForEach(ef => ef.SetSavePoint()));
             Call("Menu_File_Close_all_Click");
+            Ide.Run(() =>
+            {
+                Ide.Form.ParsingNeeded = false;
+                ParserTimer.Start();
+            });
         }
 
         [Fact]
@@ -112,6 +124,7 @@ namespace VenomIDE2.Tests
             Assert.Equal("VenomIDE - Project: dropped", Ide.Run(() => main.Text));
             Assert.Empty(Ide.Run(() => main.EditorForms));
             Call("Menu_Project_Close_Click");
+            CloseAll();
         }
 
         [Fact]
@@ -147,6 +160,7 @@ namespace VenomIDE2.Tests
                 typeof(Control).GetMethod("OnMouseClick", Private).Invoke(main.MdiTabControl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, close.X + 4, close.Y + 4, 0) });
             });
             Assert.Empty(Ide.Run(() => main.EditorForms));
+            CloseAll();
         }
 
         [Fact]
