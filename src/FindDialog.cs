@@ -18,13 +18,13 @@ namespace VenomIDE2
         internal enum Modes { Find, Replace, FindInFiles }
 
         /// <summary>
-        /// Where the text last put in by Replace starts, -1 for none: a match there is that text,
-        /// and is not replaced again. A match selected by a find clears it.
+        /// Where the text last put in by Replace ends, -1 for none: Replace looks on from there, so
+        /// it does not match that text again. The find buttons, another editor and showing the
+        /// dialog again clear it.
         /// </summary>
         internal int lastReplacePosition = -1;
 
         private readonly VenomIdeMDI venomIdeMDI;
-        private Modes mode;
         private Panel findRow, replaceRow, flagsRow;
         private GroupBox replaceScopeGroup, filesScopeGroup;
         internal TextBox findTextBox, replaceTextBox, firstLineTextBox, lastLineTextBox;
@@ -48,7 +48,6 @@ namespace VenomIDE2
             ShowInTaskbar = false;
             MinimizeBox = false;
             MaximizeBox = false;
-            KeyPreview = true;
 
             var findLabel = new Label { Text = "Find what:", Location = new Point(0, 3), AutoSize = true };
             findTextBox = new TextBox { Location = new Point(90, 0), Width = 290 };
@@ -60,20 +59,20 @@ namespace VenomIDE2
             replaceRow = new Panel { Size = new Size(380, 26) };
             replaceRow.Controls.AddRange(new Control[] { replaceLabel, replaceTextBox });
 
-            matchCaseCheckBox = new CheckBox { Text = "Match case", Location = new Point(0, 0), AutoSize = true };
-            wholeWordCheckBox = new CheckBox { Text = "Whole word", Location = new Point(125, 0), AutoSize = true };
-            wordStartCheckBox = new CheckBox { Text = "Word start", Location = new Point(250, 0), AutoSize = true };
-            regExpCheckBox = new CheckBox { Text = "Regular expression", Location = new Point(0, 24), AutoSize = true };
-            escapedCharsCheckBox = new CheckBox { Text = @"Escapes (\t \n ...)", Location = new Point(125, 24), AutoSize = true };
-            highlightAllCheckBox = new CheckBox { Text = "Highlight all", Location = new Point(250, 24), AutoSize = true };
+            matchCaseCheckBox = new CheckBox { Text = "Match case", Location = new Point(0, 0), Width = 150 };
+            wholeWordCheckBox = new CheckBox { Text = "Whole word", Location = new Point(150, 0), Width = 125 };
+            wordStartCheckBox = new CheckBox { Text = "Word start", Location = new Point(275, 0), Width = 105 };
+            regExpCheckBox = new CheckBox { Text = "Regular expression", Location = new Point(0, 24), Width = 150 };
+            escapedCharsCheckBox = new CheckBox { Text = @"Escapes \t \n", Location = new Point(150, 24), Width = 125 };
+            highlightAllCheckBox = new CheckBox { Text = "Highlight all", Location = new Point(275, 24), Width = 105 };
             highlightAllCheckBox.CheckedChanged += highlightAllCheckBox_CheckedChanged;
             flagsRow = new Panel { Size = new Size(380, 46) };
             flagsRow.Controls.AddRange(new Control[] { matchCaseCheckBox, wholeWordCheckBox, wordStartCheckBox,
                                                        regExpCheckBox, escapedCharsCheckBox, highlightAllCheckBox });
 
-            wholeFileRadioButton = new RadioButton { Text = "Whole file", Location = new Point(8, 18), AutoSize = true, Checked = true };
-            selectionRadioButton = new RadioButton { Text = "Selection", Location = new Point(98, 18), AutoSize = true };
-            linesRadioButton = new RadioButton { Text = "Lines", Location = new Point(185, 18), AutoSize = true };
+            wholeFileRadioButton = new RadioButton { Text = "Whole file", Location = new Point(8, 18), Width = 85, Checked = true };
+            selectionRadioButton = new RadioButton { Text = "Selection", Location = new Point(95, 18), Width = 82 };
+            linesRadioButton = new RadioButton { Text = "Lines", Location = new Point(180, 18), Width = 60 };
             firstLineTextBox = new TextBox { Location = new Point(245, 16), Width = 50 };
             var toLabel = new Label { Text = "to", Location = new Point(300, 19), AutoSize = true };
             lastLineTextBox = new TextBox { Location = new Point(322, 16), Width = 50 };
@@ -81,8 +80,8 @@ namespace VenomIDE2
             replaceScopeGroup.Controls.AddRange(new Control[] { wholeFileRadioButton, selectionRadioButton, linesRadioButton,
                                                                 firstLineTextBox, toLabel, lastLineTextBox });
 
-            openFilesRadioButton = new RadioButton { Text = "Open files", Location = new Point(8, 18), AutoSize = true, Checked = true };
-            projectFilesRadioButton = new RadioButton { Text = "Project files", Location = new Point(125, 18), AutoSize = true };
+            openFilesRadioButton = new RadioButton { Text = "Open files", Location = new Point(8, 18), Width = 110, Checked = true };
+            projectFilesRadioButton = new RadioButton { Text = "Project files", Location = new Point(125, 18), Width = 120 };
             filesScopeGroup = new GroupBox { Text = "Look in", Size = new Size(380, 48) };
             filesScopeGroup.Controls.AddRange(new Control[] { openFilesRadioButton, projectFilesRadioButton });
 
@@ -126,7 +125,6 @@ namespace VenomIDE2
         /// </summary>
         internal void SetMode(Modes mode)
         {
-            this.mode = mode;
             bool replacing = mode == Modes.Replace, inFiles = mode == Modes.FindInFiles;
             Text = replacing ? "Replace" : inFiles ? "Find in files" : "Find";
             highlightAllCheckBox.Visible = !inFiles;
@@ -214,13 +212,17 @@ namespace VenomIDE2
         private void findNextButton_Click(object sender, EventArgs e)
         {
             EditorForm ef = venomIdeMDI.ActiveEditForm;
-            if (ef != null) FindFrom(ef, ef.Editor.SelectionEnd, false);
+            if (ef == null) return;
+            lastReplacePosition = -1;
+            FindFrom(ef, ef.Editor.SelectionEnd, false);
         }
 
         private void findPreviousButton_Click(object sender, EventArgs e)
         {
             EditorForm ef = venomIdeMDI.ActiveEditForm;
-            if (ef != null) FindFrom(ef, ef.Editor.SelectionStart, true);
+            if (ef == null) return;
+            lastReplacePosition = -1;
+            FindFrom(ef, ef.Editor.SelectionStart, true);
         }
 
         /// <summary>
@@ -242,7 +244,6 @@ namespace VenomIDE2
             Range found = ef.Editor.GetRange(match.Index, match.Index + match.Length);
             found.GotoEnd(false);
             found.Select();
-            lastReplacePosition = -1;
             statusLabel.Text = "";
         }
 
@@ -280,8 +281,8 @@ namespace VenomIDE2
         #region Replace
 
         /// <summary>
-        /// The selection, when it is a match (and not the text this button just put in), is
-        /// replaced; then the next match is found.
+        /// The selection, when it is a match not before the end of the last replacement, is
+        /// replaced; then the next match is found, from the end of the replacement on.
         /// </summary>
         private void replaceButton_Click(object sender, EventArgs e)
         {
@@ -291,12 +292,13 @@ namespace VenomIDE2
             Match match = ef.Editor.Text.FindAt(SearchTerm, selection.Start, SearchFlags);
             if (match == null) return;
             if (match.Success && match.Index == selection.Start && match.Length == selection.Length
-                && selection.Start != lastReplacePosition)
+                && selection.Start >= lastReplacePosition)
             {
                 selection.Text = ReplacementFor(match);
-                lastReplacePosition = selection.Start;
+                lastReplacePosition = selection.End;
             }
-            FindFrom(ef, selection.End, false);
+            // The text may have been cut short since the last replacement.
+            FindFrom(ef, Math.Min(Math.Max(selection.End, lastReplacePosition), ef.Editor.TextLength), false);
         }
 
         /// <summary>
