@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace ScintillaNET
 {
-    public class Scintilla : RichTextBox
+    public partial class Scintilla : RichTextBox
     {
         public const int InvalidPosition = -1;
 

@@ -8,11 +8,6 @@ namespace ScintillaNET
     /// </summary>
     public enum Lexer { Null, Container }
 
-    public struct PrintRectangle
-    {
-        public int Left, Top, Right, Bottom;
-    }
-
     /// <summary>
     /// One entry of the style table; a position shows the look of the style it holds.
     /// </summary>
