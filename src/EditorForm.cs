@@ -40,6 +40,7 @@ namespace VenomIDE2
             this.encoding = encoding;
             FilePathName = filePathName;
             sourceCode = new SourceCode(this);
+            Printing = new EditorPrinting(this);
             InitIndicators();
             Editor.UseTabs = venomIdeMDI.settings.EditorUseTabs;
             Editor.TabWidth = venomIdeMDI.settings.EditorTabWidth;
