@@ -301,8 +301,10 @@ namespace VenomIDE2
             project = new VenomProject(this);
             if (!project.CreateProjectFromFile(ActiveEditForm.FilePathName)) return;
             project.Add(ActiveEditForm.FilePathName);
+            project.Save();
             DialogResult dr = MessageBox.Show("Open project manager?", "New project", MessageBoxButtons.YesNo);
             if (dr == DialogResult.Yes) project.Manage();
+            ReconfigureSourceCode();
             setMdiFormTitle();
         }
 

@@ -74,7 +74,8 @@ namespace VenomIDE2 {
         public void Open(string filePathName) {
             try {
                 LoadProjectFromPathName(filePathName);
-                venomIdeMDI.ReconfigureSourceCode(); // will call open project files
+                OpenProjectsFiles();
+                venomIdeMDI.ReconfigureSourceCode();
                 venomIdeMDI.RecentFiles.Add(filePathName);
                 venomIdeMDI.RecentProjects.Add(filePathName);
             }
@@ -100,7 +101,8 @@ namespace VenomIDE2 {
                 // Invalidated after saving so the source list is rebuilt from the new file list
                 // before the editors are reconfigured.
                 InvalidateSourceCodeList();
-                venomIdeMDI.ReconfigureSourceCode(); // will call open project files
+                OpenProjectsFiles();
+                venomIdeMDI.ReconfigureSourceCode();
             }
         }
         void OpenProjectsFiles() {
@@ -280,6 +282,7 @@ namespace VenomIDE2 {
             // overwrite warning is needed, and the new write time is not treated as an outside
             // change.
             warnBeforeSavingInNewFormat = false;
+            FileInfo = new FileInfo(ProjectFilePathName);
             SetLocalDateStamp();
         }
         internal List<string> FilePathNames() {
