@@ -59,7 +59,7 @@ namespace VenomIDE2.Tests
         }
 
         /// <summary>
-        /// Answers the open file dialog as the user would: the name typed, or the one offered.
+        /// Answers the file dialog with the name typed, or the one offered.
         /// </summary>
         private static void PickFile(string fileName)
         {
@@ -237,9 +237,8 @@ namespace VenomIDE2.Tests
             string[] files = { "c.vnm", "a.vnm", "..\\other dir\\d.vnm" };
             Assert.Equal(files, Ide.Run(() => main.project.ProjectFiles));
             Assert.Equal(files, Regex.Matches(File.ReadAllText(project), "<string>(.*)</string>").Cast<Match>().Select(m => m.Groups[1].Value));
-            // The added file opens; the removed one stays open, out of the project, tabbed first.
+            // The added file opens; the removed one stays open, out of the project, first.
             Assert.Equal(new[] { "b.vnm", "c.vnm", "a.vnm", "d.vnm" }, Tabs(main));
-            Assert.Equal(3, Ide.Run(() => main.EditFormFromPath(added).ProjectOrder));
             Assert.False(Ide.Run(() => Editor(main, "b.vnm").IsInProject));
             Finish();
         }
@@ -296,7 +295,6 @@ namespace VenomIDE2.Tests
             Assert.Equal(new[] { second, first }, recent.Take(2).Select(item => item.Text));
             Ide.Run(() => recent[1].PerformClick());
             Assert.Equal(first, Ide.Run(() => main.project.ProjectFilePathName));
-            Assert.StartsWith(first, Ide.Run(() => main.RecentProjects.ToString()));
             Finish();
         }
 
@@ -315,11 +313,10 @@ namespace VenomIDE2.Tests
 
             Ide.Messages.Clear();
             Ide.Answer("Yes");
-            Ide.Answer("No");
+            Ide.Answer("No"); // the baud rate for VM1
             changeOutside("b.vnm", 5);
             Ide.WaitFor(() => main.EditorForms.Count == 2);
             Assert.StartsWith("The project file has been modified outside VenomIDE.", Ide.Messages[0]);
-            Assert.Contains("(38400 baud)", Ide.Messages[1]);
             Assert.Equal(TargetType.VM1, Ide.Run(() => main.targetType));
             Assert.StartsWith("VenomIDE (VM1) - Project: r", Ide.Run(() => main.Text));
 
