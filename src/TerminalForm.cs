@@ -446,6 +446,15 @@ namespace VenomIDE2
             TerminalKeyBoardInput(e);
         }
 
+        /// <summary>
+        /// A character typed in the terminal has gone to the board already (PreviewKeyDown); it is
+        /// no menu mnemonic, which Mono's menu strip would otherwise take without Alt.
+        /// </summary>
+        protected override bool ProcessDialogChar(char charCode)
+        {
+            return pictureBox1.Focused || base.ProcessDialogChar(charCode);
+        }
+
         private void pictureBox1_Click(object sender, EventArgs e)
         {
             ActiveControl = pictureBox1;
