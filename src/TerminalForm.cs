@@ -653,21 +653,21 @@ namespace VenomIDE2
             // (c:\temp2\test.spp, line 3)
             if (parenthesesString == null) return null;
             int index = parenthesesString.LastIndexOf("line");
-            // "line" must appear with at least two characters before it. The character just before
+            // "line" must appear with at least two characters before it. The ", " just before
             // "line" is dropped from the file name.
             if (index <= 1) return null;
             ErrorInformation error = new ErrorInformation();
-            error.FileName = parenthesesString.Substring(0, index-1);
+            error.FileName = parenthesesString.Substring(0, index-1).TrimEnd(',');
             // Skipping "lines".Length characters passes over "line" and the one separator
             // character that follows it, before the number is parsed.
             string locationString = parenthesesString.Substring(index+"lines".Length);
             error.LineNumber = locationString.ParseLeadingInt();
             error.EndLineNumber = error.LineNumber;
-            // A "-" inside the parentheses gives an end line for a range. Otherwise the end line
+            // A "-" after the line number gives an end line for a range. Otherwise the end line
             // equals the start line.
-            if ((index = parenthesesString.LastIndexOf("-")) > 0)
+            if ((index = locationString.LastIndexOf("-")) > 0)
             {
-                string endLoc = parenthesesString.Substring(index + "-".Length);
+                string endLoc = locationString.Substring(index + "-".Length);
                 error.EndLineNumber = endLoc.ParseLeadingInt();
             }
             return error;

@@ -36,6 +36,11 @@ namespace VenomIDE2
 
         }
 
+        private async void enableOutputSyncToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            await enableOutputSyncClick();
+        }
+
         /// <summary>
         /// This is async void, so callers cannot await it, and an exception thrown here does not
         /// reach the caller.

@@ -93,6 +93,7 @@ namespace VenomIDE2
             this.TerminalSettingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.alternativePortToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.clearToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.enableOutputSyncToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator7 = new System.Windows.Forms.ToolStripSeparator();
             this.downloadChangedFilesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.downloadWholeProjectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -496,6 +497,7 @@ namespace VenomIDE2
             this.TerminalSettingsToolStripMenuItem,
             this.alternativePortToolStripMenuItem,
             this.clearToolStripMenuItem,
+            this.enableOutputSyncToolStripMenuItem,
             this.toolStripSeparator7,
             this.downloadChangedFilesToolStripMenuItem,
             this.downloadWholeProjectToolStripMenuItem,
@@ -531,6 +533,12 @@ namespace VenomIDE2
             this.clearToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.C));
             this.clearToolStripMenuItem.Text = "&Clear terminal screen";
             this.clearToolStripMenuItem.Click += new System.EventHandler(this.clearToolStripMenuItem_Click);
+            // 
+            // enableOutputSyncToolStripMenuItem
+            // 
+            this.enableOutputSyncToolStripMenuItem.Name = "enableOutputSyncToolStripMenuItem";
+            this.enableOutputSyncToolStripMenuItem.Text = "Enable output s&ync";
+            this.enableOutputSyncToolStripMenuItem.Click += new System.EventHandler(this.enableOutputSyncToolStripMenuItem_Click);
             // 
             // downloadChangedFilesToolStripMenuItem
             // 
@@ -1004,6 +1012,7 @@ namespace VenomIDE2
         private System.Windows.Forms.ToolStripMenuItem TerminalSettingsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem alternativePortToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem clearToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem enableOutputSyncToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator7;
         private System.Windows.Forms.ToolStripMenuItem downloadChangedFilesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem downloadWholeProjectToolStripMenuItem;

@@ -94,6 +94,9 @@ namespace VenomIDE2
                 return;
             }
             ActiveFormAtClose = ActiveMdiChild;
+            // Docked, the terminal is no MDI child and gets no FormClosing of its own to close the
+            // port and its log.
+            if (terminalForm.Dock != DockStyle.None) terminalForm.CloseSerialPort();
             if (SecondaryInstance) return;
             SaveChildWindowState();
             terminalForm.SaveInSettings(settings);

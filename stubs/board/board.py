@@ -17,8 +17,9 @@ COMMAND LINE
     --record FILE  append every byte received, untouched, to FILE.
 
     The stand-in keeps the slave open itself, so the IDE may close and reopen the port at will.
-    Bytes that arrive while the port is set to another baud rate than the board's are noise to
-    the board and are dropped.
+    Bytes are taken in at the board's line speed (10 bits a byte), as a serial line delivers
+    them, so a long send from the IDE takes its time. Bytes that arrive while the port is set to
+    another baud rate than the board's are noise to the board and are dropped.
 
 PROTOCOL (bytes from the IDE -> what the board sends back)
     printable byte   inserted at the cursor of the command line and echoed; in the middle of the
@@ -43,8 +44,8 @@ PROTOCOL (bytes from the IDE -> what the board sends back)
                      "<board> ready (<n>)", the signal line ESC "<#Reset <n>" LF (ResetVM2 waits
                      for a '#' signal) and the prompt
     RxDisable        stops passing serial input to programs until the next Run or Reset
-    Print item;...   prints string literals "text" and Chr(n) codes joined by ';', then CR LF
-                     (none after a trailing ';'). Programs on the board print this way, which
+    Print item;...   prints string literals "text", whole numbers and Chr(n) codes joined by ';',
+                     then CR LF (none after a trailing ';'). Programs on the board print this way, which
                      is how board signals reach the IDE: ESC '<' then text up to LF, the first
                      character naming it - '#' a general answer, 'V' "V<file>,<line>" where a
                      single-stepped program stands, 'S' a size for the visual designer - e.g.
@@ -65,6 +66,7 @@ import signal
 import stat
 import sys
 import termios
+import time
 import tty
 
 ESC = "\x1b"
@@ -222,6 +224,8 @@ class Board:
                 item = item.strip()
                 if item.startswith('"') and item.endswith('"') and len(item) > 1:
                     out.append(item[1:-1])
+                elif item.lstrip("-").isdigit():
+                    out.append(str(int(item)))
                 elif item.lower().startswith("chr(") and item.endswith(")") and item[4:-1].strip().isdigit():
                     out.append(chr(int(item[4:-1]) & 0xFF))
                 elif item:
@@ -266,7 +270,9 @@ def main():
     while True:
         ready, _, _ = select.select(watched, [], [])
         if master in ready:
-            board.received(os.read(master, 4096))
+            data = os.read(master, 256)
+            board.received(data)
+            time.sleep(len(data) * 10 / (38400 if args.vm1 else 115200))
         if len(watched) > 1 and watched[1] in ready and not os.read(watched[1], 4096):
             stop()
 

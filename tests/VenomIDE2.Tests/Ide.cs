@@ -37,6 +37,9 @@ namespace VenomIDE2.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "settings"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "settings"));
             Directory.SetCurrentDirectory(Folder);
+            // Each IDE started here leaves its terminal's receive worker polling on a pool thread
+            // for good (the program starts one per run); the pool must not wait to grow past them.
+            ThreadPool.SetMinThreads(64, 64);
         }
 
         internal static VenomIdeMDI Form
@@ -59,6 +62,13 @@ namespace VenomIDE2.Tests
             {
                 try
                 {
+                    // Mono's WindowsFormsSynchronizationContext posts (await continuations, worker
+                    // completions) through one static control made on the first UI thread; each IDE
+                    // here has a UI thread of its own, so the control is made anew on it.
+                    var invoker = new Control();
+                    invoker.CreateControl();
+                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
+                    typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, invoker);
                     var invokationData = new VenomIdeInvokationData();
                     // The test runner's own arguments are not files for the IDE.
                     invokationData.FilePathNames.Clear();
