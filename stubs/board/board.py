@@ -74,12 +74,14 @@ PROMPT = "> "
 
 
 class Board:
-    def __init__(self, master, slave, name, speed, record):
+    def __init__(self, master, slave, name, speed, record, lifeline, stop):
         self.master = master
         self.slave = slave
         self.name = name
         self.speed = speed
         self.record = record
+        self.lifeline = lifeline
+        self.stop = stop
         self.line = []
         self.pos = 0
         self.escape = None
@@ -91,7 +93,20 @@ class Board:
                          "print": self.print_items}
 
     def send(self, text):
-        os.write(self.master, text.encode("latin-1"))
+        data = text.encode("latin-1")
+        while data:
+            # Waits for room in the pty; the IDE may read slowly, or have gone for good.
+            readable, writable, _ = select.select(self.lifeline, [self.master], [])
+            self.check_lifeline(readable)
+            if writable:
+                try:
+                    data = data[os.write(self.master, data):]
+                except BlockingIOError:
+                    pass
+
+    def check_lifeline(self, readable):
+        if readable and not os.read(self.lifeline[0], 4096):
+            self.stop()
 
     def received(self, data):
         if self.record:
@@ -262,19 +277,17 @@ def main():
     signal.signal(signal.SIGTERM, stop)
     signal.signal(signal.SIGINT, stop)
     record = open(args.record, "ab") if args.record else None
-    board = Board(master, slave, "VM1" if args.vm1 else "VM2", speed, record)
-    watched = [master]
-    if stat.S_ISFIFO(os.fstat(0).st_mode):
-        watched.append(0)
+    lifeline = [0] if stat.S_ISFIFO(os.fstat(0).st_mode) else []
+    board = Board(master, slave, "VM1" if args.vm1 else "VM2", speed, record, lifeline, stop)
+    os.set_blocking(master, False)
     print("board: " + args.link + " -> " + os.ttyname(slave), flush=True)
     while True:
-        ready, _, _ = select.select(watched, [], [])
+        ready, _, _ = select.select([master] + lifeline, [], [])
+        board.check_lifeline([fd for fd in ready if fd != master])
         if master in ready:
             data = os.read(master, 256)
             board.received(data)
             time.sleep(len(data) * 10 / (38400 if args.vm1 else 115200))
-        if len(watched) > 1 and watched[1] in ready and not os.read(watched[1], 4096):
-            stop()
 
 
 if __name__ == "__main__":
