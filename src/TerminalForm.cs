@@ -448,11 +448,12 @@ namespace VenomIDE2
 
         /// <summary>
         /// A character typed in the terminal has gone to the board already (PreviewKeyDown); it is
-        /// no menu mnemonic, which Mono's menu strip would otherwise take without Alt.
+        /// no menu mnemonic, which Mono's menu strip would otherwise take without Alt. Alt keys
+        /// still reach the menus.
         /// </summary>
         protected override bool ProcessDialogChar(char charCode)
         {
-            return pictureBox1.Focused || base.ProcessDialogChar(charCode);
+            return (pictureBox1.Focused && (ModifierKeys & Keys.Alt) == 0) || base.ProcessDialogChar(charCode);
         }
 
         private void pictureBox1_Click(object sender, EventArgs e)
