@@ -1,9 +1,17 @@
-using System;
-
 namespace VenomIDE2
 {
     public partial class EditorForm
     {
-        internal void ApplyGlobalEditSettings() { throw new NotImplementedException("Settings: editor settings and code styles, target VM1 / VM2"); }
+        /// <summary>
+        /// Takes the editor settings again: tabs or spaces and the tab width, and the font, which
+        /// a new style lexer puts in the default style and from there in every style before the
+        /// code styles go on.
+        /// </summary>
+        internal void ApplyGlobalEditSettings()
+        {
+            Editor.UseTabs = venomIdeMDI.settings.EditorUseTabs;
+            Editor.TabWidth = venomIdeMDI.settings.EditorTabWidth;
+            InitStyleLexer();
+        }
     }
 }

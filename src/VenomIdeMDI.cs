@@ -100,6 +100,7 @@ namespace VenomIDE2
             settings.TargetType = targetType;
             settings.ResetBeforeDownload = ResetBeforeDownload;
             settings.StripCommentsBeforeDownload = StripCommentsBeforeDownload;
+            WriteStylesToEmbeddedXML(VenomCodeStyleList);
             settings.RecentFiles = RecentFiles.ToString();
             settings.RecentProjects = RecentProjects.ToString();
             settings.Save();
