@@ -615,8 +615,9 @@ namespace ScintillaNET
         }
 
         /// <summary>
-        /// The default style's look becomes the control's own, and the control shows all its text
-        /// in it again.
+        /// The default style's look becomes the control's own. The control keeps the formatting
+        /// of text already formatted (all of it when the font stays the same), so every run counts
+        /// as not yet shown and is formatted again as it comes into view.
         /// </summary>
         private void ShowPlainLook()
         {
@@ -627,7 +628,7 @@ namespace ScintillaNET
             base.BackColor = Color.FromArgb(plain.Back);
             // Mono moves the caret to the start of its line on a change of font.
             SelectRange(selectionStart, selectionLength);
-            for (int i = 0; i < shown.Count; i++) shown[i] = plain;
+            for (int i = 0; i < shown.Count; i++) shown[i] = default(Look);
             ShowStylesLater();
         }
 
