@@ -159,7 +159,17 @@ namespace VenomIDE2
 
         private void openInstallationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start(Directory.GetCurrentDirectory());
+            OpenFolder(Directory.GetCurrentDirectory());
+        }
+
+        /// <summary>
+        /// Shows the folder in the desktop's file manager. Off Windows that is xdg-open, started by
+        /// name: Mono's shell execute of a folder looks xdg-open up but does not start it.
+        /// </summary>
+        static void OpenFolder(string dir)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "\"" + dir + "\"");
+            else Process.Start(dir);
         }
 
         #endregion
@@ -575,7 +585,7 @@ namespace VenomIDE2
             var config = GetOurConfiguration();
             var dir = Path.GetDirectoryName(config.FilePath);
             Directory.CreateDirectory(dir);
-            Process.Start(dir);
+            OpenFolder(dir);
         }
 
         // See http://msdn.microsoft.com/en-us/library/system.configuration.configurationmanager.openexeconfiguration.aspx
@@ -687,6 +697,9 @@ namespace VenomIDE2
                 BaudRateQuestion(newTargetType);
 
                 setMdiFormTitle();
+                // The status bar and the symbols the styles use follow the new target: VM2 is
+                // parsed again, VM1 is not and its status is left empty.
+                ParsingNeeded = true;
 
                 foreach (EditorForm edForm in EditorForms)
                 {
