@@ -331,7 +331,7 @@ namespace VenomIDE2
             proc.Visited = true;
             int iIndex = UserSymbolList.IndexOf(proc);
             int iStartLine = proc.LineNumber;
-            int iEndLine = iStartLine + proc.LinesLong;
+            int iEndLine = iStartLine + proc.LinesLong - 1;
             SourceCode sourceCode = proc.SourceCode;
             for (int i = iIndex + 1; i < UserSymbolList.Count; i++)
             {
