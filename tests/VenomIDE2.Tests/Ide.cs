@@ -59,6 +59,12 @@ namespace VenomIDE2.Tests
             {
                 try
                 {
+                    // Mono posts every WindowsFormsSynchronizationContext callback (such as a
+                    // BackgroundWorker's completion) to one control made on the first UI thread;
+                    // an IDE started again after Close needs one on its own thread.
+                    var invoker = new Control();
+                    invoker.CreateControl();
+                    typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, invoker);
                     var invokationData = new VenomIdeInvokationData();
                     // The test runner's own arguments are not files for the IDE.
                     invokationData.FilePathNames.Clear();
