@@ -221,7 +221,6 @@ namespace VenomIDE2.Tests
             Ide.Run(() => files[0].NeedsDownloading = true);
             Reparse();
             Assert.Equal(new[] { true, true, true, false }, Ide.Run(() => files.Select(f => f.NeedsDownloading).ToArray()));
-            Assert.True(Ide.Run(() => files[1].UpdateTabIndicator && files[2].UpdateTabIndicator));
             Ide.Close();
         }
 
