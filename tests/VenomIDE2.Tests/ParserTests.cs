@@ -90,7 +90,7 @@ namespace VenomIDE2.Tests
         [Fact]
         public void SyntaxCheckReportsErrorsOnTheirLinesAndCountsThemInTheStatusBar()
         {
-            Parse("a.vnm", "Class Shape\n  sides Int\n  To Grow\n    area := 3\n  End\nEnd\n" +
+            List<SourceCode> files = Parse("a.vnm", "Class Shape\n  sides Int\n  To Grow\n    area := 3\n  End\nEnd\n" +
                            "To check(n)\n  Break\n  Select Case n\n    Case 1 Print \"one\"\n    Case 2, 1 Print \"two\"\n  Print \"open\nEnd\n",
                   "b.vnm", "Print \"hi\"\nTo main\n  #If 1\n  check(1)\nEnd\n");
             Assert.Equal(new[]
@@ -104,6 +104,16 @@ namespace VenomIDE2.Tests
             }, Errors());
             Assert.Equal("5 errors and 1 warnings", Status);
             Assert.Equal("Syntax error, line 11: Duplicate Case value.", Ide.Run(() => Main.venomParser.Lex.SyntaxErrorList[2].ToString()));
+            // Each error's span carries its indicator in the file's open editor; a warning its own.
+            Ide.Run(() =>
+            {
+                ScintillaNET.Scintilla a = files[0].EditorForm.Editor, b = files[1].EditorForm.Editor;
+                int breakAt = a.Lines[7].Position + 2;
+                Assert.Equal(1u << (int)IndicatorTypes.SyntaxError, a.IndicatorAllOnFor(breakAt));
+                Assert.Equal(1u << (int)IndicatorTypes.SyntaxError, a.IndicatorAllOnFor(breakAt + 4));
+                Assert.Equal(0u, a.IndicatorAllOnFor(breakAt + 5));
+                Assert.Equal(1u << (int)IndicatorTypes.Warning, b.IndicatorAllOnFor(0));
+            });
 
             Parse("c.vnm", "To main\nEnd\n");
             Assert.Equal("No errors detected", Status);
@@ -185,12 +195,16 @@ namespace VenomIDE2.Tests
         [Fact]
         public void HashIfElIfAndElseKeepOnlyTheFirstTrueBranch()
         {
-            Parse("h.vnm", "#Define VERSION 3\n#If VERSION > 5\nTo high\nEnd\n#ElIf VERSION = 3\nTo three\n" +
+            EditorForm h = Parse("h.vnm", "#Define VERSION 3\n#If VERSION > 5\nTo high\nEnd\n#ElIf VERSION = 3\nTo three\n" +
                            "  #If 0\n  Break\n  #ElIf 1\n  Nop\n  #Else\n  Break\n  #EndIf\nEnd\n" +
-                           "#ElIf 1\nTo later\nEnd\n#Else\nTo other\nEnd\n#EndIf\n#Else\n#EndIf\n");
+                           "#ElIf 1\nTo later\nEnd\n#Else\nTo other\nEnd\n#EndIf\n#Else\n#EndIf\n")[0].EditorForm;
             Assert.True(Defined("three"));
             Assert.False(Defined("high") || Defined("later") || Defined("other"));
             Assert.Equal(new[] { "h.vnm:22 #Else without #If", "h.vnm:23 Unexpected #EndIf" }, Errors());
+            // The switched-off lines (counted from 0, the end exclusive) form the editor's regions.
+            Assert.Equal(new[] { "2-4", "7-8", "11-12", "15-20" },
+                         Ide.Run(() => h.HashIfRegions.Select(r => r.StartLine + "-" + r.EndLine).ToArray()));
+            Assert.Equal(VenomStyleLexer.HASHIFOFF_STYLE, Ide.Run(() => h.Editor.GetStyleAt(h.Editor.Lines[16].Position)));
             Ide.Close();
         }
 
