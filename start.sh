@@ -2,10 +2,12 @@
 # Builds the IDE if needed and starts it from its output folder (the installation folder).
 # Needs an X display (DISPLAY). The board stand-in (stubs/board) answers there on port COM1,
 # the terminal's default, and the modem-line shim (stubs/ptymodem) is preloaded so that Mono's
-# SerialPort opens its pty; the stand-in ends with the IDE.
+# SerialPort opens its pty; the stand-in ends with the IDE. The flasher's stand-in
+# (stubs/flasher: cmd.exe and vflash.cmd) is put on PATH, where File > Download OS finds it.
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+export PATH="$PWD/stubs/flasher:$PATH"
 dotnet build VenomIDE2.csproj -nologo -v quiet
 gcc -shared -fPIC -O2 -o bin/ptymodem.so stubs/ptymodem/ptymodem.c -ldl
 cd bin/Debug/net48

@@ -31,14 +31,15 @@ PROTOCOL (bytes from the IDE -> what the board sends back)
     ESC [ E, Ctrl-E  cursor to the end of the line; ESC [ ; 1 H, Ctrl-A to its start
     CR  0x0D         CR LF, then the line is run as a command (below), then the prompt "> "
     LF  0x0A         ignored (a CR LF pair ends one line)
-    Ctrl-C 0x03      break: a running program stops with "Break"; at the prompt the line is
-                     dropped with "^C"; then CR LF and the prompt
+    Ctrl-C 0x03      break: a running program stops with "Break" and a stack dump (below); at
+                     the prompt the line is dropped with "^C"; then CR LF and the prompt
     anything else    BEL 0x07 (refused)
 
     Commands (the first word, any case; the IDE's VenomRunCommand, VenomResetCommand and
     VenomRxDisableString):
     Run              runs the loaded program ("Running"; Ctrl-C breaks it), or answers
-                     "No program loaded"
+                     "No program loaded". It starts at the procedure main, or at the last one
+                     loaded when there is no main
     Reset [n]        resets the board: n = VM2ResetType, 0 clears program memory, 1 keeps it,
                      2 keeps it and stays at the prompt (no n: 1). Sends CR LF, the banner
                      "<board> ready (<n>)", the signal line ESC "<#Reset <n>" LF (ResetVM2 waits
@@ -50,17 +51,54 @@ PROTOCOL (bytes from the IDE -> what the board sends back)
                      character naming it - '#' a general answer, 'V' "V<file>,<line>" where a
                      single-stepped program stands, 'S' a size for the visual designer - e.g.
                      Print Chr(27);"<Vmain.vnm,12";Chr(10)
+    PROGRAM "path" start $sum  $flags
+                     a program packet (the IDE's VenomProgramPacket): after this header line comes
+                     the text without echo, up to and including CR "PROGRAM END" CR. path is the
+                     file's name in the project, backslashes doubled; start the line (from 0) of
+                     the text's first line in its file; sum the plain byte sum, in hex, of what
+                     follows the header's CR, "PROGRAM END" CR included; flags the IDE's DLflags in
+                     hex, after two spaces: 0x01 DontReport, 0x02 DeleteOld, 0x04 NoEcho, 0x08
+                     AnalyseCode, 0x10 ShowWarnings, 0x20 HandshakeHW, 0x40 HandshakeSW, 0x80
+                     LastFile, 0x100 FirstFile. A wrong sum gets "Checksum error in <path>: $<sum
+                     received> expected $<sum>" and nothing is loaded. Otherwise, in text order:
+                     unless NoEcho, "  To <name>" for each procedure; each line outside procedures
+                     and classes ("unenclosed code", run during download) whose first word is one of
+                     these commands is run (so a helper program answers with Print); then
+                     "Loaded <path> lines <first>-<last> ($<sum>, flags $<flags>)", lines counted
+                     from 1, and with LastFile the prompt. The report is made whatever DontReport
+                     says, so that what was loaded can be seen. With DeleteOld the file's earlier
+                     text goes; without it the lines replace the same lines of the earlier text.
+    Flash [auto]     flashing, as the flasher (stubs/flasher/vflash.cmd, which checks the records
+                     first) sends it: takes Motorola S-records, one a line ending in CR, without
+                     echo, up to an S7, S8 or S9 record, and keeps them in self.flash. Without
+                     "auto" the flash is erased first, with it only what the records overwrite.
+                     Answers "Flashed <n> records" (erased first: ", flash erased") and the prompt.
+    ; text           a comment line: ignored
     anything else    "Unknown command: <word>"
+
+    STACK DUMP, after "Break" of a running program, innermost call first:
+        Stack dump:
+          at <procedure> (<file>, line <n>)
+          ...
+        End of stack dump
+    file is the path as the packet named it, line counted from 1 as the IDE's editor counts, in
+    the same "(file, line N)" form as the board's error lines. The calls are found in the loaded
+    text: from the entry procedure (Run, above) the first line of its body naming another loaded
+    procedure not yet in the chain is the call, and so on; the innermost procedure stands at its
+    first body line (its "To" line when it has none). A procedure runs from "To <name>" to the
+    "End" line indented as far as it; a class likewise from "Class".
 
 EXTENDING
     Commands live in Board.commands (first word -> method taking the rest of the line). Bytes go
     to self.receiver, the line editor by default; a command that takes data in another form
     (program packets: PROGRAM "path" startLine $checksum  $flags CR text CR PROGRAM END CR;
-    flashing records; stack dumps) sets self.receiver to its own collector and sets it back to
-    self.edit when done. A loaded program goes into self.program (file name -> text).
+    flashing records) sets self.receiver to its own collector and sets it back to self.edit when
+    done. A loaded program goes into self.program (path -> {line number from 1: text}), in load
+    order; unenclosed code of a packet runs through self.run_command as the command line would.
 """
 import argparse
 import os
+import re
 import select
 import signal
 import stat
@@ -71,6 +109,9 @@ import tty
 
 ESC = "\x1b"
 PROMPT = "> "
+PROGRAM_END = "\rPROGRAM END\r"
+DELETE_OLD, NO_ECHO, LAST_FILE = 0x02, 0x04, 0x80
+BLOCK = re.compile(r"(\s*)(To|Class)\s+(\w+)", re.I)
 
 
 class Board:
@@ -86,11 +127,12 @@ class Board:
         self.pos = 0
         self.escape = None
         self.program = {}
+        self.flash = []
         self.running = False
         self.rx_enabled = True
         self.receiver = self.edit
         self.commands = {"run": self.run, "reset": self.reset, "rxdisable": self.rx_disable,
-                         "print": self.print_items}
+                         "print": self.print_items, "program": self.program_packet, "flash": self.flash_records}
 
     def send(self, text):
         data = text.encode("latin-1")
@@ -191,7 +233,7 @@ class Board:
         self.send(rest + ESC + "[K" + (ESC + "[D") * len(rest))
 
     def brk(self):
-        self.send("\r\nBreak\r\n" if self.running else "^C\r\n")
+        self.send("\r\nBreak\r\n" + self.stack_dump() if self.running else "^C\r\n")
         self.running = False
         self.line, self.pos = [], 0
         self.send(PROMPT)
@@ -199,14 +241,19 @@ class Board:
     # ----- commands
 
     def execute(self, text):
+        if self.run_command(text) is not False:
+            self.send(PROMPT)
+
+    def run_command(self, text):
+        """Runs a command line; False when the command sends its prompt itself, later."""
         word, _, rest = text.strip().partition(" ")
-        if word:
-            command = self.commands.get(word.lower())
-            if command is None:
-                self.send("Unknown command: " + word + "\r\n")
-            elif command(rest.strip()) is False:
-                return
-        self.send(PROMPT)
+        if not word or word.startswith(";"):
+            return True
+        command = self.commands.get(word.lower())
+        if command is None:
+            self.send("Unknown command: " + word + "\r\n")
+            return True
+        return command(rest.strip())
 
     def run(self, rest):
         if not self.program:
@@ -250,6 +297,116 @@ class Board:
             else:
                 item += ch
         self.send("".join(out) + ("" if rest.rstrip().endswith(";") else "\r\n"))
+
+    # ----- program packets
+
+    def program_packet(self, rest):
+        match = re.fullmatch(r'"((?:[^"\\]|\\.)*)"\s+(\d+)\s+\$([0-9A-Fa-f]+)\s+\$([0-9A-Fa-f]+)', rest)
+        if match is None:
+            self.send("Bad program header: " + rest + "\r\n")
+            return True
+        header = (re.sub(r"\\(.)", r"\1", match.group(1)), int(match.group(2)), int(match.group(3), 16), int(match.group(4), 16))
+        received = []
+
+        def collect(ch):
+            received.append(ch)
+            if ch == "\r" and "".join(received[-len(PROGRAM_END):]) == PROGRAM_END:
+                self.receiver = self.edit
+                self.load("".join(received), *header)
+
+        self.receiver = collect
+        return False
+
+    def load(self, received, path, start, checksum, flags):
+        total = sum(received.encode("latin-1"))
+        if total != checksum:
+            self.send("Checksum error in %s: $%X expected $%X\r\n" % (path, total, checksum))
+        else:
+            text = received[:-len(PROGRAM_END)]
+            lines = re.split(r"\r\n?|\n", text) if text else []
+            if lines and lines[-1] == "":
+                lines.pop()     # the end of the last line
+            numbered = [(start + 1 + i, line) for i, line in enumerate(lines)]
+            if flags & DELETE_OLD or path not in self.program:
+                self.program.pop(path, None)
+                self.program[path] = {}
+            self.program[path].update(numbered)
+            procedures, outside = self.blocks(numbered)
+            echoes = [] if flags & NO_ECHO else [(to, "  To " + name + "\r\n", None) for name, to, _ in procedures]
+            for _, echo, line in sorted(echoes + [(number, None, line) for number, line in outside], key=lambda step: step[0]):
+                if echo:
+                    self.send(echo)
+                elif line.split()[0].lower() in self.commands.keys() - {"program", "flash"}:
+                    self.run_command(line)
+            last = numbered[-1][0] if numbered else start
+            self.send("Loaded %s lines %d-%d ($%X, flags $%X)\r\n" % (path, start + 1, last, checksum, flags))
+        if flags & LAST_FILE:
+            self.send(PROMPT)
+
+    @staticmethod
+    def blocks(numbered):
+        """The procedures among the numbered lines, as (name, "To" line, body lines), and the
+        non-blank lines outside procedures and classes."""
+        procedures, outside, open_blocks = [], [], []
+        for number, line in numbered:
+            words = line.split()
+            indent = len(line) - len(line.lstrip())
+            match = BLOCK.match(line)
+            if open_blocks and words and words[0].lower() == "end" and indent == open_blocks[-1][0]:
+                open_blocks.pop()
+            elif match:
+                body = []
+                open_blocks.append((indent, body if match.group(2).lower() == "to" else None))
+                if match.group(2).lower() == "to":
+                    procedures.append((match.group(3), number, body))
+            elif not open_blocks:
+                if words:
+                    outside.append((number, line))
+            elif open_blocks[-1][1] is not None:
+                open_blocks[-1][1].append((number, line))
+        return procedures, outside
+
+    def stack_dump(self):
+        procedures = {}
+        for path, lines in self.program.items():
+            for name, to, body in self.blocks(sorted(lines.items()))[0]:
+                procedures[name.lower()] = (name, path, to, body)
+        frames, chain = [], []
+        name = "main" if "main" in procedures else next(reversed(list(procedures)), None)
+        while name is not None:
+            chain.append(name)
+            shown, path, to, body = procedures[name]
+            called = [(number, word) for number, line in body
+                      for word in re.findall(r"\w+", re.sub(r'"[^"]*"|;.*', "", line).lower())
+                      if word in procedures and word not in chain]
+            line, name = called[0] if called else (body[0][0] if body else to, None)
+            frames.insert(0, "  at %s (%s, line %d)\r\n" % (shown, path, line))
+        return "Stack dump:\r\n" + "".join(frames) + "End of stack dump\r\n"
+
+    # ----- flashing
+
+    def flash_records(self, rest):
+        erase = rest.lower() != "auto"
+        if erase:
+            self.flash = []
+        record, count = [], [0]
+
+        def collect(ch):
+            if ch != "\r":
+                if ch != "\n":
+                    record.append(ch)
+                return
+            line = "".join(record).strip()
+            record.clear()
+            if line:
+                self.flash.append(line)
+                count[0] += 1
+            if line[:2] in ("S7", "S8", "S9"):
+                self.receiver = self.edit
+                self.send("Flashed %d records%s\r\n" % (count[0], ", flash erased" if erase else "") + PROMPT)
+
+        self.receiver = collect
+        return False
 
 
 def main():
