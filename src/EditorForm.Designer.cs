@@ -28,12 +28,17 @@ namespace VenomIDE2
         /// </summary>
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             this.Editor = new ScintillaNET.Scintilla();
+            this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.downloadSelectedTextToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.contextMenuStrip1.SuspendLayout();
             this.SuspendLayout();
             // 
             // Editor
             // 
             this.Editor.AllowDrop = true;
+            this.Editor.ContextMenuStrip = this.contextMenuStrip1;
             this.Editor.Dock = System.Windows.Forms.DockStyle.Fill;
             this.Editor.Location = new System.Drawing.Point(0, 0);
             this.Editor.Name = "Editor";
@@ -44,15 +49,33 @@ namespace VenomIDE2
             this.Editor.SavePointLeft += new System.EventHandler<System.EventArgs>(this.Editor_SavePointChanged);
             this.Editor.SavePointReached += new System.EventHandler<System.EventArgs>(this.Editor_SavePointChanged);
             // 
+            // contextMenuStrip1
+            // 
+            this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.downloadSelectedTextToolStripMenuItem});
+            this.contextMenuStrip1.Name = "contextMenuStrip1";
+            this.contextMenuStrip1.Size = new System.Drawing.Size(199, 26);
+            // 
+            // downloadSelectedTextToolStripMenuItem
+            // 
+            this.downloadSelectedTextToolStripMenuItem.Name = "downloadSelectedTextToolStripMenuItem";
+            this.downloadSelectedTextToolStripMenuItem.Size = new System.Drawing.Size(198, 22);
+            this.downloadSelectedTextToolStripMenuItem.Text = "Download selected text";
+            this.downloadSelectedTextToolStripMenuItem.Click += new System.EventHandler(this.downloadSelectedTextToolStripMenuItem_Click);
+            // 
             // EditorForm
             // 
             this.ClientSize = new System.Drawing.Size(784, 561);
             this.Controls.Add(this.Editor);
             this.Name = "EditorForm";
+            this.contextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }
 
         #endregion
+
+        private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
+        private System.Windows.Forms.ToolStripMenuItem downloadSelectedTextToolStripMenuItem;
     }
 }

@@ -261,6 +261,17 @@ namespace VenomIDE2
             range.Select();
         }
 
+        /// <summary>
+        /// The selection goes to the board as a program packet of this file, from the selection's
+        /// first line on.
+        /// </summary>
+        private async void downloadSelectedTextToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (Editor.SelectedText.Length == 0) return;
+            await venomIdeMDI.DownloadSelectedText(Editor.SelectedText, sourceCode.FilePathNameInProject(venomIdeMDI.project),
+                                                   Editor.LineFromPosition(Editor.SelectionStart));
+        }
+
         #endregion
 
         #region Navigation

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 
 namespace VenomIDE2
 {
@@ -8,8 +9,30 @@ namespace VenomIDE2
         internal bool ShowCommandPrompt;
         internal bool Editing;
 
-        internal Task DownloadChangedFilesQuestion() { throw new NotImplementedException("Downloads to the board: current file, changed files, whole project, selection, flashing, stack dump"); }
-        internal Task DownloadProjectQuestion() { throw new NotImplementedException("Downloads to the board: current file, changed files, whole project, selection, flashing, stack dump"); }
-        internal Task DownloadCurrentFileQuestion() { throw new NotImplementedException("Downloads to the board: current file, changed files, whole project, selection, flashing, stack dump"); }
+        /// <summary>
+        /// The Terminal menu's download items ask first; No leaves the board alone.
+        /// </summary>
+        internal async Task DownloadChangedFilesQuestion()
+        {
+            if (DownloadQuestion("Download the project's changed files to the board?"))
+                await venomIdeMDI.DownloadProject(true);
+        }
+
+        internal async Task DownloadProjectQuestion()
+        {
+            if (DownloadQuestion("Download the whole project to the board?"))
+                await venomIdeMDI.DownloadProject(false);
+        }
+
+        internal async Task DownloadCurrentFileQuestion()
+        {
+            if (DownloadQuestion("Download the current file to the board?"))
+                await venomIdeMDI.downloadCurrentEditWindow();
+        }
+
+        private static bool DownloadQuestion(string question)
+        {
+            return MessageBox.Show(question, "Download", MessageBoxButtons.YesNo) == DialogResult.Yes;
+        }
     }
 }

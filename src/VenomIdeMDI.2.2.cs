@@ -9,7 +9,7 @@ namespace VenomIDE2
 {
     public partial class VenomIdeMDI : Form
     {
-        private async Task downloadCurrentEditWindow()
+        internal async Task downloadCurrentEditWindow()
         {
             EditorForm edit = this.ActiveEditForm;
             if (edit != null)
@@ -46,7 +46,7 @@ namespace VenomIDE2
             }
         }
 
-        private async Task DownloadProject(bool ChangedFilesOnly)
+        internal async Task DownloadProject(bool ChangedFilesOnly)
         {
             if (this.project.IsOpen)
             {

@@ -204,6 +204,14 @@ namespace VenomIDE2
             terminalForm.ClearTerminalScreen();
         }
 
+        /// <summary>
+        /// Lists the board's stack dump in the terminal's selection, or in its whole history.
+        /// </summary>
+        private void analyseStackDumpToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            terminalForm.processStackDump();
+        }
+
         #endregion
 
         private void findInFilesToolStripMenuItem_Click(object sender, EventArgs e)

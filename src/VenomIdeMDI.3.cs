@@ -28,7 +28,7 @@ namespace VenomIDE2
             }
         }
 
-        private async Task DownloadSelectedText(String text, String fileName, int LineNumber)
+        internal async Task DownloadSelectedText(String text, String fileName, int LineNumber)
         {
             await PrepareForDownload();
 

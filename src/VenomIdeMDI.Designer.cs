@@ -94,6 +94,7 @@ namespace VenomIDE2
             this.alternativePortToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.clearToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.enableOutputSyncToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.analyseStackDumpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator7 = new System.Windows.Forms.ToolStripSeparator();
             this.downloadChangedFilesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.downloadWholeProjectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -498,6 +499,7 @@ namespace VenomIDE2
             this.alternativePortToolStripMenuItem,
             this.clearToolStripMenuItem,
             this.enableOutputSyncToolStripMenuItem,
+            this.analyseStackDumpToolStripMenuItem,
             this.toolStripSeparator7,
             this.downloadChangedFilesToolStripMenuItem,
             this.downloadWholeProjectToolStripMenuItem,
@@ -539,6 +541,12 @@ namespace VenomIDE2
             this.enableOutputSyncToolStripMenuItem.Name = "enableOutputSyncToolStripMenuItem";
             this.enableOutputSyncToolStripMenuItem.Text = "Enable output s&ync";
             this.enableOutputSyncToolStripMenuItem.Click += new System.EventHandler(this.enableOutputSyncToolStripMenuItem_Click);
+            // 
+            // analyseStackDumpToolStripMenuItem
+            // 
+            this.analyseStackDumpToolStripMenuItem.Name = "analyseStackDumpToolStripMenuItem";
+            this.analyseStackDumpToolStripMenuItem.Text = "Analyse stac&k dump";
+            this.analyseStackDumpToolStripMenuItem.Click += new System.EventHandler(this.analyseStackDumpToolStripMenuItem_Click);
             // 
             // downloadChangedFilesToolStripMenuItem
             // 
@@ -1013,6 +1021,7 @@ namespace VenomIDE2
         private System.Windows.Forms.ToolStripMenuItem alternativePortToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem clearToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem enableOutputSyncToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem analyseStackDumpToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator7;
         private System.Windows.Forms.ToolStripMenuItem downloadChangedFilesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem downloadWholeProjectToolStripMenuItem;

@@ -636,6 +636,8 @@ namespace VenomIDE2
 
             if (CheckForSyntaxErrors()) return;
 
+            terminalForm.CheckClearScreen();
+
             // If we are in RTF mode, then hide the breakpoint column and save the marker state
             terminalForm.Editing = false;
 
