@@ -319,7 +319,10 @@ namespace VenomIDE2
 						{
 							// Together with the loop's own increment, this skips LinesLong lines.
 							// An area at line 4 that is 3 lines long skips lines 4, 5 and 6
-							// untouched, without trimming or "\r".
+							// untouched, without trimming or "\r"; their lengths still count in the
+							// offsets of the comments after them.
+							for (int skipped = line; skipped < line + av.LinesLong; skipped++)
+								offsetBeginningOfLine += textLines[skipped].Length + 1;
 							line += av.LinesLong - 1;
 							textAreaAt++;
 							continue;		// skip strings
