@@ -63,7 +63,8 @@ PROTOCOL (bytes from the IDE -> what the board sends back)
                      received> expected $<sum>" and nothing is loaded. Otherwise, in text order:
                      unless NoEcho, "  To <name>" for each procedure; each line outside procedures
                      and classes ("unenclosed code", run during download) whose first word is one of
-                     these commands is run (so a helper program answers with Print); then
+                     these commands (PROGRAM and Flash aside) is run - so a helper program answers
+                     with Print; then
                      "Loaded <path> lines <first>-<last> ($<sum>, flags $<flags>)", lines counted
                      from 1, and with LastFile the prompt. The report is made whatever DontReport
                      says, so that what was loaded can be seen. With DeleteOld the file's earlier

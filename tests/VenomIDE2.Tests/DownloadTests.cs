@@ -21,7 +21,7 @@ namespace VenomIDE2.Tests
 
         /// <summary>
         /// A board with the download settings at their defaults and then as the test sets them;
-        /// the defaults are put back afterwards, and the IDE left with no files or project open.
+        /// the defaults are put back afterwards. The IDE has no files or project open before and after.
         /// </summary>
         private static void WithBoard(Action<Properties.Settings> settings, Action<Board> test)
         {
@@ -34,14 +34,16 @@ namespace VenomIDE2.Tests
             {
                 using (var board = new Board(s => { defaults(s); settings?.Invoke(s); }))
                 {
-                    Ide.Run(() => T.Get<Timer>(board.Main, "OneSecTimer").Stop());
-                    test(board);
-                    Ide.Run(() =>
+                    Action closeAll = () => Ide.Run(() =>
                     {
                         board.Main.EditorForms.ForEach(ef => ef.SetSavePoint());
                         T.Click(board.Main, "Menu_Project_Close_Click");
                         T.Click(board.Main, "Menu_File_Close_all_Click");
                     });
+                    Ide.Run(() => T.Get<Timer>(board.Main, "OneSecTimer").Stop());
+                    closeAll();
+                    test(board);
+                    closeAll();
                 }
             }
             finally
