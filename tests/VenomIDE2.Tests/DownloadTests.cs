@@ -27,8 +27,10 @@ namespace VenomIDE2.Tests
         {
             Action<Properties.Settings> defaults = s =>
             {
-                s.TerminalShowCodeAnalysis = s.TerminalShowProcedures = s.ResetBeforeDownload = s.StripCommentsBeforeDownload = false;
+                s.TerminalShowCodeAnalysis = s.TerminalShowProcedures = s.ResetBeforeDownload = s.StripCommentsBeforeDownload = s.ClearOnDownload = false;
                 s.TerminalShowWarnings = s.DontDownloadIfSyntaxErrors = true;
+                s.Handshake = Handshake.None;
+                s.TerminalColumns = 160;
             };
             try
             {
