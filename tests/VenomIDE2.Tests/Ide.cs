@@ -6,11 +6,27 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: VenomIDE2.Tests.FreshIde]
 
 namespace VenomIDE2.Tests
 {
+    /// <summary>
+    /// Each test starts with no IDE running and nothing saved by an earlier test (settings, window
+    /// layout, recent files, target), as on a new machine.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
+    public class FreshIdeAttribute : BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            Ide.Close();
+            Properties.Settings.Default.Reset();
+        }
+    }
+
     /// <summary>
     /// The IDE started as Program starts it, on a UI thread of its own, in a working folder and
     /// settings store of its own. Tests run code on that thread and answer the dialogs it raises.
