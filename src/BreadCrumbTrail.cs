@@ -200,6 +200,11 @@ namespace VenomIDE2
             }
         }
 
+        /// <summary>
+        /// What a list shows for the crumb (its DisplayMember is displayMemberName).
+        /// </summary>
+        public string DisplayText { get { return CodeContextString(); } }
+
         public override string ToString()
         {
             return "BC: " + Path.GetFileName(FilePathName) + ", " + LineNumber + " ► " + SourceLine();
