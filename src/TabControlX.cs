@@ -239,8 +239,9 @@ namespace VenomIDE2
 
 		private void CloseTab(int i)
 		{
-			// A tab whose Tag is not a Form is left open.
-			var form = TabPages[i].Tag as Form;
+			// Only an editor's tab closes its form: the terminal and the navigation panel stay,
+			// as the main window relies on them (CloseBoxIndex lights no close box on their tabs).
+			var form = TabPages[i].Tag as EditorForm;
 			if (form != null)
 				form.Close();
 
