@@ -97,10 +97,12 @@ namespace VenomIDE2
                 MakeDocked(persisted == null ? defaultDock : persisted.Dock);
                 return;
             }
-            UnDock();
+            // The bounds come before the form is shown: shown beside a maximised child, it comes
+            // up maximised too, and keeps the bounds it had then for when it is restored.
             StartPosition = FormStartPosition.Manual;
             Location = persisted.Location;
             Size = persisted.Size;
+            UnDock();
             if (persisted.Maximised) WindowState = FormWindowState.Maximized;
         }
 

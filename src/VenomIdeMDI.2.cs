@@ -17,6 +17,9 @@ namespace VenomIDE2
             {
                 terminalForm.UnDock();
                 navPanel.UnDock();
+                // Brought to the front first: Mono maximises an MDI child that is not the active
+                // one in name only, leaving its size as it was.
+                ActiveEditForm.Activate();
                 ActiveEditForm.WindowState = FormWindowState.Maximized;
             }
         }

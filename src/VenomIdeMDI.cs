@@ -521,6 +521,17 @@ namespace VenomIDE2
                 t.Select();
             }
         }
+
+        /// <summary>
+        /// The tab strip follows the active child. Mono raises this for every change of the active
+        /// child, but not always the child's own Activated (TabbedMDIChild.OnActivated).
+        /// </summary>
+        protected override void OnMdiChildActivate(EventArgs e)
+        {
+            base.OnMdiChildActivate(e);
+            var child = ActiveMdiChild as TabbedMDIChild;
+            if (child != null && child.MyTabPage != null) MdiTabControl.SelectedTab = child.MyTabPage;
+        }
         #endregion
 
         #region Downloads and comms
@@ -951,7 +962,9 @@ namespace VenomIDE2
             if (!SecondaryInstance)
                 terminalForm.InitialiseSerialPort();
 
-            RetrieveActiveForm();
+            // Once the main window is up: Mono activates the last child shown when it first
+            // appears.
+            BeginInvoke((Action)RetrieveActiveForm);
         }
 
         private bool RestoreStateAtStartup
@@ -1154,7 +1167,9 @@ namespace VenomIDE2
             terminalForm.UnDock();
             navPanel.UnDock();
             // Both panels are undocked first so the maximised terminal can fill the whole client
-            // area.
+            // area. Undocking may have brought the navigation panel to the front, and Mono
+            // maximises an MDI child that is not the active one in name only.
+            terminalForm.Activate();
             terminalForm.WindowState = System.Windows.Forms.FormWindowState.Maximized;
         }
     }
