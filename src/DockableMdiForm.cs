@@ -56,6 +56,10 @@ namespace VenomIDE2
         {
             if (MdiParent != null) return;
             if (Parent == venomIdeMDI) dockedWidth = Width;
+            // Taking a panel that holds the focus out of the main window moves the focus on, and
+            // Mono activates the first MDI child with it; the editor last active stays the one the
+            // edit commands work on.
+            EditorForm lastEditForm = venomIdeMDI.ActiveEditForm;
             venomIdeMDI.Controls.Remove(splitter);
             venomIdeMDI.Controls.Remove(this);
             Dock = DockStyle.None;
@@ -65,6 +69,7 @@ namespace VenomIDE2
             FormBorderStyle = FormBorderStyle.SizableToolWindow;
             AddTabForMeTo(venomIdeMDI.MdiTabControl);
             Show();
+            venomIdeMDI.ActiveEditForm = lastEditForm;
             venomIdeMDI.UpdateTabOrder();
         }
 
