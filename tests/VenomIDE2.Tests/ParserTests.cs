@@ -20,8 +20,7 @@ namespace VenomIDE2.Tests
 
         /// <summary>
         /// Writes the files (name, text pairs; lines end in CR LF) and a project listing them, opens
-        /// the project and waits for the parser timer to parse it. The one-second timer is stopped:
-        /// it refreshes the navigation panel, which is not part of this work.
+        /// the project and waits for the parser timer to parse it.
         /// </summary>
         private static List<SourceCode> Parse(params string[] files)
         {
@@ -38,7 +37,6 @@ namespace VenomIDE2.Tests
             VenomIdeMDI main = Main;
             Ide.Run(() =>
             {
-                ((Timer)Private("OneSecTimer")).Stop();
                 main.SyntaxErrorToolStripLabel.Text = "";
                 main.project = new VenomProject(main);
                 main.project.Open(vpj);
