@@ -34,10 +34,11 @@ namespace VenomIDE2.Tests
 
         /// <summary>
         /// Writes the files (name, text pairs; lines end in CR LF) and a project of them, opens it
-        /// as the Project menu does, waits for the parse and gives the files' editors.
+        /// alone as the Project menu does, waits for the parse and gives the files' editors.
         /// </summary>
         private static EditorForm[] Open(params string[] files)
         {
+            CloseAll();
             string folder = Path.Combine(Ide.Folder, "nav" + ++projects);
             Directory.CreateDirectory(folder);
             string list = "";
@@ -50,7 +51,7 @@ namespace VenomIDE2.Tests
             File.WriteAllText(vpj, "<VenomProject><ProjectFiles>" + list + "</ProjectFiles></VenomProject>");
             Call(Main, "OpenProject", vpj);
             Reparse();
-            return Ide.Run(() => files.Where((f, i) => i % 2 == 0).Select(f => Main.EditorForms.First(e => e.FileName == f)).ToArray());
+            return Ide.Run(() => files.Where((f, i) => i % 2 == 0).Select(f => Main.EditFormFromPath(Path.Combine(folder, f))).ToArray());
         }
 
         private static void Reparse()
@@ -60,10 +61,9 @@ namespace VenomIDE2.Tests
         }
 
         /// <summary>
-        /// The project's files and any other editors are closed unsaved, so that the next start
-        /// opens none of them.
+        /// The project's files and any other editors are closed unsaved.
         /// </summary>
-        private static void Finish()
+        private static void CloseAll()
         {
             Ide.Run(() =>
             {
@@ -71,6 +71,11 @@ namespace VenomIDE2.Tests
                 Main.project.CloseProjectAndFiles();
                 foreach (EditorForm ef in Main.EditorForms) ef.Close();
             });
+        }
+
+        private static void Finish()
+        {
+            CloseAll();
             Ide.Close();
         }
 
@@ -136,7 +141,7 @@ namespace VenomIDE2.Tests
             Ide.Run(() => map.Nodes[0].Nodes[1].Expand());
             Ide.Run(() => ed[0].Editor.InsertText(ed[0].Editor.TextLength, "To beta\r\nEnd\r\n"));
             Reparse();
-            Ide.WaitFor(() => map.Nodes[0].Nodes.Count == 5, what: "the new procedure");
+            Ide.WaitFor(() => map.Nodes[0].Nodes.Count == 5, what: "beta");
             Assert.Equal("To beta", Ide.Run(() => map.Nodes[0].Nodes[3].Text));
             Assert.True(Ide.Run(() => map.Nodes[0].Nodes[1].IsExpanded));
 
@@ -199,7 +204,7 @@ namespace VenomIDE2.Tests
             var trail = Get<ListBox>(Nav, "trailListBox");
             Ide.Run(() => ed[0].NavigateTo(0));
             jump("a.vnm", 15);
-            jump("b.vnm", 2);   // from a.vnm:15, the current crumb: nothing more to leave
+            jump("b.vnm", 2);
             Assert.Equal(new[] { "a.vnm:1", "a.vnm:15", "*b.vnm:2" }, Trail());
             Ide.Run(() => Nav.Periodic1SecUpdate());
             Assert.Equal(new[] { "To first", "To second, Line 3", "To other, Line 2" }, Ide.Run(() => trail.Items.Cast<object>().Select(trail.GetItemText)));
@@ -212,7 +217,7 @@ namespace VenomIDE2.Tests
             Assert.Equal(1, Ide.Run(() => trail.SelectedIndex));
             Assert.True(Ide.Run(() => Get<Button>(Nav, "ForwardButton").Enabled));
 
-            // A new jump drops the way forward; a place left near the current crumb is that crumb.
+            // A new jump drops the way forward; a place left near the current crumb adds none.
             Ide.Run(() => ed[0].GotoLine(22));
             jump("b.vnm", 3);
             Ide.Run(() => ed[1].GotoLine(1));
@@ -273,7 +278,7 @@ namespace VenomIDE2.Tests
             // A close box closes an editor's tab, not a panel's.
             ClickCloseBox(1);
             ClickCloseBox(2);
-            Ide.WaitFor(() => Main.MdiTabControl.TabCount == 3, what: "the editor to close");
+            Ide.WaitFor(() => Main.MdiTabControl.TabCount == 3, what: "the close");
             Assert.Equal("Terminal,Navigation,b.vnm", Tabs());
             Assert.False(Ide.Run(() => Nav.IsDisposed));
 
