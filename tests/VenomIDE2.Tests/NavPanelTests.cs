@@ -33,12 +33,14 @@ namespace VenomIDE2.Tests
         }
 
         /// <summary>
-        /// Writes the files (name, text pairs; lines end in CR LF) and a project of them, opens it
-        /// alone as the Project menu does, waits for the parse and gives the files' editors.
+        /// Writes the files (name, text pairs) and a project of them, opens it alone in a fresh
+        /// main window on VM2 as the Project menu does, waits for the parse; gives the editors.
         /// </summary>
         private static EditorForm[] Open(params string[] files)
         {
+            Ide.Close();
             CloseAll();
+            Ide.Run(() => Main.ChangeTargetType(TargetType.VM2));
             string folder = Path.Combine(Ide.Folder, "nav" + ++projects);
             Directory.CreateDirectory(folder);
             string list = "";
@@ -145,7 +147,7 @@ namespace VenomIDE2.Tests
             Assert.Equal("To beta", Ide.Run(() => map.Nodes[0].Nodes[3].Text));
             Assert.True(Ide.Run(() => map.Nodes[0].Nodes[1].IsExpanded));
 
-            // Out of sight the map waits; the status bar's context label brings it up to date.
+            // Out of sight the map waits; the status bar's context label brings it up.
             Ide.Run(() => Nav.SelectErrorTab());
             Ide.Run(() => ed[0].Editor.InsertText(ed[0].Editor.TextLength, "To gamma\r\nEnd\r\n"));
             Reparse();
@@ -155,7 +157,7 @@ namespace VenomIDE2.Tests
             Assert.Equal("Map", Tab());
             Assert.Equal(6, Ide.Run(() => map.Nodes[0].Nodes.Count));
 
-            // A click on a symbol goes there from the active editor, leaving crumbs for both.
+            // A click on a symbol goes there, leaving crumbs for both places.
             Ide.Run(() => ed[1].NavigateTo(0));
             TreeNode alpha = Ide.Run(() => map.Nodes[0].Nodes[2]);
             var click = Ide.Run(() => new TreeNodeMouseClickEventArgs(alpha, MouseButtons.Left, 1, alpha.Bounds.X + 2, alpha.Bounds.Y + 2));
