@@ -56,6 +56,10 @@ namespace VenomIDE2
         {
             if (MdiParent != null) return;
             if (Parent == venomIdeMDI) dockedWidth = Width;
+            // Taking a panel that holds the focus out of the main window moves the focus on, and
+            // Mono activates the first MDI child with it; the editor last active stays the one the
+            // edit commands work on.
+            EditorForm lastEditForm = venomIdeMDI.ActiveEditForm;
             venomIdeMDI.Controls.Remove(splitter);
             venomIdeMDI.Controls.Remove(this);
             Dock = DockStyle.None;
@@ -65,6 +69,7 @@ namespace VenomIDE2
             FormBorderStyle = FormBorderStyle.SizableToolWindow;
             AddTabForMeTo(venomIdeMDI.MdiTabControl);
             Show();
+            venomIdeMDI.ActiveEditForm = lastEditForm;
             venomIdeMDI.UpdateTabOrder();
         }
 
@@ -97,10 +102,12 @@ namespace VenomIDE2
                 MakeDocked(persisted == null ? defaultDock : persisted.Dock);
                 return;
             }
-            UnDock();
+            // The bounds come before the form is shown: shown beside a maximised child, it comes
+            // up maximised too, and keeps the bounds it had then for when it is restored.
             StartPosition = FormStartPosition.Manual;
             Location = persisted.Location;
             Size = persisted.Size;
+            UnDock();
             if (persisted.Maximised) WindowState = FormWindowState.Maximized;
         }
 
