@@ -84,6 +84,9 @@ namespace VenomIDE2
             RestoreChildWindows();
             ToolTips();
             UnhandledExceptionHandlers();
+            // Files on the command line open in place of the last session's; -L is a line of the first.
+            if (videArgumentList.FilePathNames.Count > 0) OpenListOfFiles(videArgumentList.FilePathNames.ToArray());
+            if (videArgumentList.GotoLineNumber > 0) EditFormFromPath(videArgumentList.FirstFileName())?.GotoLine(videArgumentList.GotoLineNumber);
         }
 
         private void VenomIdeMDI_FormClosing(object sender, FormClosingEventArgs e)

@@ -26,6 +26,10 @@ namespace VenomIDE2.Tests
         /// </summary>
         public static readonly List<string> Messages = new List<string>();
         public static readonly string Folder;
+        /// <summary>
+        /// What the next start is given on its command line, as VenomIdeInvokationData reads it.
+        /// </summary>
+        internal static Action<VenomIdeInvokationData> Invocation;
 
         static Ide()
         {
@@ -72,10 +76,12 @@ namespace VenomIDE2.Tests
                     invoker.CreateControl();
                     System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
                     typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, invoker);
-                    var invokationData = new VenomIdeInvokationData();
-                    // The test runner's own arguments are not files for the IDE.
-                    invokationData.FilePathNames.Clear();
-                    invokationData.GotCommandLine = false;
+                    // Made without its constructor: the test runner's own arguments are not files
+                    // for the IDE, and copies of the IDE running on the machine do not make it secondary.
+                    var invokationData = (VenomIdeInvokationData)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(VenomIdeInvokationData));
+                    invokationData.FilePathNames = new List<string>();
+                    Invocation?.Invoke(invokationData);
+                    Invocation = null;
                     form = new VenomIdeMDI(invokationData);
                     var watcher = new System.Windows.Forms.Timer { Interval = 50 };
                     watcher.Tick += (s, e) => AnswerDialogs();
