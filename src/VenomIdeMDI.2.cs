@@ -159,17 +159,17 @@ namespace VenomIDE2
 
         private void openInstallationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            OpenFolder(Directory.GetCurrentDirectory());
+            OpenWithDesktop(Directory.GetCurrentDirectory());
         }
 
         /// <summary>
-        /// Shows the folder in the desktop's file manager. Off Windows that is xdg-open, started by
-        /// name: Mono's shell execute of a folder looks xdg-open up but does not start it.
+        /// Shows a folder in the desktop's file manager, or a document in its viewer. Off Windows that
+        /// is xdg-open, started by name: Mono's shell execute looks xdg-open up but does not start it.
         /// </summary>
-        static void OpenFolder(string dir)
+        static void OpenWithDesktop(string path)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "\"" + dir + "\"");
-            else Process.Start(dir);
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "\"" + path + "\"");
+            else Process.Start(path);
         }
 
         #endregion
@@ -593,7 +593,7 @@ namespace VenomIDE2
             var config = GetOurConfiguration();
             var dir = Path.GetDirectoryName(config.FilePath);
             Directory.CreateDirectory(dir);
-            OpenFolder(dir);
+            OpenWithDesktop(dir);
         }
 
         // See http://msdn.microsoft.com/en-us/library/system.configuration.configurationmanager.openexeconfiguration.aspx
@@ -756,6 +756,16 @@ namespace VenomIDE2
                     break;
             }
             return keyFilename;
+        }
+
+        /// <summary>
+        /// Opens the current target's help file from the installation folder.
+        /// </summary>
+        private void venomHelpToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string filePathName = Path.Combine(Directory.GetCurrentDirectory(), HelpFileForTarget());
+            if (File.Exists(filePathName)) OpenWithDesktop(filePathName);
+            else MessageBox.Show("Can't find the help file " + filePathName, "Help");
         }
 
         internal String HelpFileForTarget()

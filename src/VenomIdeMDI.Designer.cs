@@ -118,6 +118,7 @@ namespace VenomIDE2
             this.singleFileViewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.terminalViewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.venomHelpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.newInstanceOfVenomIDeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toggleSecondaryToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.exitWithoutSavingSettintgsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -678,12 +679,19 @@ namespace VenomIDE2
             // helpToolStripMenuItem
             // 
             this.helpToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.venomHelpToolStripMenuItem,
             this.newInstanceOfVenomIDeToolStripMenuItem,
             this.toggleSecondaryToolStripMenuItem,
             this.exitWithoutSavingSettintgsToolStripMenuItem,
             this.testExceptionToolStripMenuItem});
             this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
             this.helpToolStripMenuItem.Text = "&Help";
+            // 
+            // venomHelpToolStripMenuItem
+            // 
+            this.venomHelpToolStripMenuItem.Name = "venomHelpToolStripMenuItem";
+            this.venomHelpToolStripMenuItem.Text = "Venom &help";
+            this.venomHelpToolStripMenuItem.Click += new System.EventHandler(this.venomHelpToolStripMenuItem_Click);
             // 
             // newInstanceOfVenomIDeToolStripMenuItem
             // 
@@ -1045,6 +1053,7 @@ namespace VenomIDE2
         private System.Windows.Forms.ToolStripMenuItem singleFileViewToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem terminalViewToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem venomHelpToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem newInstanceOfVenomIDeToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toggleSecondaryToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem exitWithoutSavingSettintgsToolStripMenuItem;
