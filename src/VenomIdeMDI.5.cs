@@ -11,7 +11,7 @@ namespace VenomIDE2
         /// Logging in means installing the designer helper on the device; the result is whatever
         /// the install reports.
         /// </summary>
-        async Task<bool> Login()
+        internal async Task<bool> Login()
         {
             return await InstallHelperInTarget("DesignerHelper.vnm");
         }

@@ -45,12 +45,14 @@ PROTOCOL (bytes from the IDE -> what the board sends back)
                      "<board> ready (<n>)", the signal line ESC "<#Reset <n>" LF (ResetVM2 waits
                      for a '#' signal) and the prompt
     RxDisable        stops passing serial input to programs until the next Run or Reset
-    Print item;...   prints string literals "text", whole numbers and Chr(n) codes joined by ';',
+    Print item;...   prints string literals "text", whole numbers, Chr(n) codes and the size of the
+                     board's display, Display.Width and Display.Height (320 x 240 pixels), joined by ';',
                      then CR LF (none after a trailing ';'). Programs on the board print this way, which
                      is how board signals reach the IDE: ESC '<' then text up to LF, the first
                      character naming it - '#' a general answer, 'V' "V<file>,<line>" where a
                      single-stepped program stands, 'S' a size for the visual designer - e.g.
-                     Print Chr(27);"<Vmain.vnm,12";Chr(10)
+                     Print Chr(27);"<Vmain.vnm,12";Chr(10). The designer's helper program
+                     (data/DesignerHelper.vnm) sends Print Chr(27);"<S";Display.Width;",";Display.Height;Chr(10);
     PROGRAM "path" start $sum  $flags
                      a program packet (the IDE's VenomProgramPacket): after this header line comes
                      the text without echo, up to and including CR "PROGRAM END" CR. path is the
@@ -109,6 +111,7 @@ import time
 import tty
 
 ESC = "\x1b"
+DISPLAY = {"display.width": 320, "display.height": 240}
 PROMPT = "> "
 PROGRAM_END = "\rPROGRAM END\r"
 DELETE_OLD, NO_ECHO, LAST_FILE = 0x02, 0x04, 0x80
@@ -291,6 +294,8 @@ class Board:
                     out.append(str(int(item)))
                 elif item.lower().startswith("chr(") and item.endswith(")") and item[4:-1].strip().isdigit():
                     out.append(chr(int(item[4:-1]) & 0xFF))
+                elif item.lower() in DISPLAY:
+                    out.append(str(DISPLAY[item.lower()]))
                 elif item:
                     self.send("Syntax error: " + item + "\r\n")
                     return
