@@ -11,8 +11,8 @@ namespace VenomIDE2.Tests
 {
     /// <summary>
     /// Downloads, flashing and stack dumps from the main window's menus, toolbar and keys, against
-    /// the board stand-in. The parser runs; the one-second timer is stopped (it refreshes the
-    /// navigation panel), and changes on disk are looked for as its tick does.
+    /// the board stand-in. The parser runs; changes on disk are looked for as the one-second
+    /// timer's tick does.
     /// </summary>
     public class DownloadTests
     {
@@ -42,7 +42,6 @@ namespace VenomIDE2.Tests
                         T.Click(board.Main, "Menu_Project_Close_Click");
                         T.Click(board.Main, "Menu_File_Close_all_Click");
                     });
-                    Ide.Run(() => T.Get<Timer>(board.Main, "OneSecTimer").Stop());
                     closeAll();
                     test(board);
                     closeAll();

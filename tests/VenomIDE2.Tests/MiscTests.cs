@@ -13,15 +13,13 @@ namespace VenomIDE2.Tests
 {
     /// <summary>
     /// The visual designer, help, dropped help files, instances and the command line, and the
-    /// unhandled-exception report. The one-second timer is stopped (it refreshes the navigation panel).
+    /// unhandled-exception report.
     /// </summary>
     public class MiscTests
     {
         private static VenomIdeMDI Main()
         {
-            VenomIdeMDI main = Ide.Form;
-            Ide.Run(() => T.Get<System.Windows.Forms.Timer>(main, "OneSecTimer").Stop());
-            return main;
+            return Ide.Form;
         }
 
         private static string Write(string name, string text)
