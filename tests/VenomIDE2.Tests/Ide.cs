@@ -61,8 +61,9 @@ namespace VenomIDE2.Tests
             // window's disposal lays out its controls on the finalizer thread, which Mono fails.
             AppDomain.CurrentDomain.DomainUnload += (sender, e) => Close();
             // Each IDE started here leaves its terminal's receive worker polling on a pool thread
-            // for good (the program starts one per run); the pool must not wait to grow past them.
-            ThreadPool.SetMinThreads(64, 64);
+            // for good (the program starts one per run), and every test starts an IDE of its own;
+            // the pool must not wait to grow past them, or the parser's worker waits with them.
+            ThreadPool.SetMinThreads(400, 400);
         }
 
         internal static VenomIdeMDI Form
