@@ -51,6 +51,11 @@ namespace ScintillaNET
         /// </summary>
         public string Text { get { return scintilla.GetTextRange(Position, EndPosition - Position); } }
 
+        /// <summary>
+        /// Every line is as high as the control's plain look.
+        /// </summary>
+        public int Height { get { return scintilla.Font.Height; } }
+
         private int StartOf(int index)
         {
             List<int> starts = scintilla.LineStarts;

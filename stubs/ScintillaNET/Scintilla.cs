@@ -180,6 +180,19 @@ namespace ScintillaNET
         public int LinesOnScreen { get { return ClientSize.Height / Font.Height; } }
 
         /// <summary>
+        /// Where the character at the position is drawn, in the control's client coordinates.
+        /// </summary>
+        public int PointXFromPosition(int position)
+        {
+            return GetPositionFromCharIndex(Clamp(position)).X;
+        }
+
+        public int PointYFromPosition(int position)
+        {
+            return GetPositionFromCharIndex(Clamp(position)).Y;
+        }
+
+        /// <summary>
         /// With onlyWordCharacters, only letters, digits and '_' are passed over; otherwise any run
         /// of characters of the same kind (word, white space, other).
         /// </summary>
@@ -238,7 +251,7 @@ namespace ScintillaNET
             SelectRange(start, end - start);
         }
 
-        private void ReplaceSelection(string newText)
+        public void ReplaceSelection(string newText)
         {
             ReplaceRange(SelectionStart, SelectedText.Length, newText);
         }
@@ -706,7 +719,9 @@ namespace ScintillaNET
         private void PaintBackColors(Graphics graphics)
         {
             int first = Lines[FirstVisibleLine].Position;
-            int end = Lines[FirstVisibleLine + LinesOnScreen + 1].EndPosition;
+            // A paint can come in the middle of an edit (a scroll bar shown or hidden), when the
+            // control's text is new and this class's not yet: only the text known here is painted.
+            int end = Math.Min(Lines[FirstVisibleLine + LinesOnScreen + 1].EndPosition, text.Length);
             var looks = new Dictionary<long, Look>();
             for (int start = first, stop; start < end; start = stop)
             {
