@@ -999,7 +999,7 @@ namespace VenomIDE2
             if (targetType == TargetType.VM2) ParseSourceCode();
         }
 
-        void ForegroundParsing()
+        internal void ForegroundParsing()
         {
             if (targetType == TargetType.VM2)
             {
