@@ -103,7 +103,7 @@ namespace VenomIDE2
             autocompletionMenuStrip.Items.Clear();
             foreach (SymbolReference match in matches)
                 autocompletionMenuStrip.Items.Add(new ToolStripMenuItem(match.Identifier, null, autocompletionItem_Click) { ToolTipText = match.UsedAs.ToText() });
-            if (matches.Count == 0) autocompletionMenuStrip.Close();
+            if (matches.Count == 0) CloseAutocompletion();
             else
             {
                 ShowUnder(autocompletionMenuStrip, wordStart);
@@ -148,8 +148,19 @@ namespace VenomIDE2
                     Editor.ReplaceSelection(typed.ToString());
                 }
                 if (typed.IsVenomId() || key == Keys.Back) Autocomplete();
-                else autocompletionMenuStrip.Close();
+                else CloseAutocompletion();
             }));
+        }
+
+        /// <summary>
+        /// Closed as Escape closes it, which gives the keyboard back to the editor: Mono keeps it with
+        /// a menu closed any other way.
+        /// </summary>
+        private void CloseAutocompletion()
+        {
+            const int WM_KEYDOWN = 0x0100;
+            Message escape = Message.Create(autocompletionMenuStrip.Handle, WM_KEYDOWN, (IntPtr)Keys.Escape, IntPtr.Zero);
+            autocompletionMenuStrip.PreProcessMessage(ref escape);
         }
 
         /// <summary>

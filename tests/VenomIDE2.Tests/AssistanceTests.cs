@@ -49,12 +49,18 @@ namespace VenomIDE2.Tests
         }
 
         /// <summary>
-        /// The files are closed first: the IDE would open them again at its next start.
+        /// The files are closed first: the IDE would open them again at its next start. A menu left
+        /// open would keep the keyboard (Mono's, for the IDEs after too): Escape closes it.
         /// </summary>
         private static void Done()
         {
             Ide.Run(() => Main.EditorForms.ForEach(f =>
             {
+                foreach (ContextMenuStrip menu in new[] { Menu(f, "autocompletionMenuStrip"), Menu(f, "symbolsMenuStrip") })
+                {
+                    Message escape = Message.Create(menu.Handle, 0x0100, (IntPtr)Keys.Escape, IntPtr.Zero);
+                    menu.PreProcessMessage(ref escape);
+                }
                 f.SetSavePoint();
                 f.Close();
             }));
@@ -137,6 +143,9 @@ namespace VenomIDE2.Tests
             Ide.WaitFor(() => !menu.Visible && Lines(ef)[9] == "  total");
             Ide.Run(() => Key(ef.Editor, Keys.Control | Keys.Space));
             Ide.WaitFor(() => Items(menu).SequenceEqual(new[] { "total" }), 10000, "Ctrl+Space");
+            // Any other character ends the word and closes the menu.
+            Ide.Run(() => typeof(Control).GetMethod("OnPreviewKeyDown", Private).Invoke(menu, new object[] { new PreviewKeyDownEventArgs(Keys.Space) }));
+            Ide.WaitFor(() => !menu.Visible && Lines(ef)[9] == "  total ");
             Done();
         }
 
