@@ -1020,7 +1020,7 @@ namespace VenomIDE2
             if (targetType == TargetType.VM2) ParseSourceCode();
         }
 
-        void ForegroundParsing()
+        internal void ForegroundParsing()
         {
             if (targetType == TargetType.VM2)
             {
