@@ -38,6 +38,20 @@ namespace VenomIDE2.Tests
         private static Thread uiThread;
         private static readonly Queue<Func<Form, bool>> answers = new Queue<Func<Form, bool>>();
         /// <summary>
+        /// Pool threads running work that the IDE's UI thread started: its context flows to them.
+        /// The terminal's receive worker never ends (one per run of the program), and every test
+        /// starts an IDE of its own; Mono's pool adds threads slowly once its own are taken, so
+        /// workers left by a closed IDE are ended, or the parser's and the terminal's wait.
+        /// </summary>
+        private static readonly HashSet<Thread> ideWork = new HashSet<Thread>();
+        private static readonly AsyncLocal<object> ideContext = new AsyncLocal<object>(change =>
+        {
+            if (!change.ThreadContextChanged) return;
+            lock (ideWork)
+                if (change.CurrentValue != null) ideWork.Add(Thread.CurrentThread);
+                else ideWork.Remove(Thread.CurrentThread);
+        });
+        /// <summary>
         /// Texts of the message boxes shown, in order.
         /// </summary>
         public static readonly List<string> Messages = new List<string>();
@@ -60,10 +74,6 @@ namespace VenomIDE2.Tests
             // Closed on its own thread before the test domain goes: left to the finalizers, the
             // window's disposal lays out its controls on the finalizer thread, which Mono fails.
             AppDomain.CurrentDomain.DomainUnload += (sender, e) => Close();
-            // Each IDE started here leaves its terminal's receive worker polling on a pool thread
-            // for good (the program starts one per run), and every test starts an IDE of its own;
-            // the pool must not wait to grow past them, or the parser's worker waits with them.
-            ThreadPool.SetMinThreads(400, 400);
         }
 
         internal static VenomIdeMDI Form
@@ -89,6 +99,7 @@ namespace VenomIDE2.Tests
                     // Mono's WindowsFormsSynchronizationContext posts (await continuations, worker
                     // completions) through one static control made on the first UI thread; each IDE
                     // here has a UI thread of its own, so the control is made anew on it.
+                    ideContext.Value = new object();
                     var invoker = new Control();
                     invoker.CreateControl();
                     System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
@@ -131,6 +142,11 @@ namespace VenomIDE2.Tests
                 Run(() => form.Close());
                 Assert.True(uiThread.Join(30000), "the main window did not close");
                 form = null;
+                lock (ideWork)
+                {
+                    foreach (Thread worker in ideWork) worker.Abort();
+                    ideWork.Clear();
+                }
             }
         }
 

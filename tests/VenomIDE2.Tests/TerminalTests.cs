@@ -356,6 +356,10 @@ namespace VenomIDE2.Tests
                 toggle();
                 Assert.Equal(new[] { "[Open log", "Print \"first\"", "first", "[Mark log", "[Close lo" },
                              File.ReadAllLines(log).Select(l => l.StartsWith("[") ? l.Substring(0, 9) : l));
+                // Open log: a read-only editor at the log's end.
+                Ide.Run(() => T.Click(board.Main, "openLogFileToolStripMenuItem_Click"));
+                Assert.Equal((true, log, 6, 6), Ide.Run(() => { EditorForm ef = board.Main.ActiveEditForm;
+                                                                 return (ef.ReadOnly, Path.GetFullPath(ef.FilePathName), ef.CurrentLine, ef.Editor.Lines.Count); }));
 
                 toggle();
                 Ide.Answer("OK");
@@ -384,6 +388,12 @@ namespace VenomIDE2.Tests
                 int h = Ide.Run(() => T.Get<int>(t, "fontHeight"));
                 Ide.Run(() => T.Call(t, "pictureBox1_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 10, 2 * h + h / 2, 0)));
                 Assert.Equal("Could not find source file: main.vnm", Ide.Messages.Single());
+                // Once the file is open, the double-click takes it to the line.
+                string main = Path.Combine(Ide.Folder, "main.vnm");
+                File.WriteAllText(main, string.Concat(Enumerable.Range(1, 20).Select(n => "' line " + n + "\r\n")));
+                EditorForm ef = Ide.Run(() => board.Main.OpenForEditing(main));
+                Ide.Run(() => T.Call(t, "pictureBox1_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 10, 2 * h + h / 2, 0)));
+                Assert.Equal(12, Ide.Run(() => ef.CurrentLine));
 
                 Func<int, string> error = line => Ide.Run(() => T.Call(t, "ReadErrorFrom", line)?.ToString());
                 board.Command("Print \"W (my-lib.vnm, line 3-5)\"");
