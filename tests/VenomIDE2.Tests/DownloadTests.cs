@@ -53,14 +53,6 @@ namespace VenomIDE2.Tests
             }
         }
 
-        private static string Write(string name, string text)
-        {
-            string path = Path.Combine(Ide.Folder, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            return path;
-        }
-
         private static EditorForm Open(Board board, string path)
         {
             Ide.Run(() => T.Call(board.Main, "OpenListOfFiles", (object)new[] { path }));
@@ -97,7 +89,7 @@ namespace VenomIDE2.Tests
             WithBoard(s => { s.TerminalShowCodeAnalysis = s.ClearOnDownload = true; s.Handshake = Handshake.RequestToSend; }, board =>
             {
                 const string text = "; first\r\nTo main\r\n  Print \"a;b\" ; say\r\nEnd\r\n";
-                Open(board, Write("a.vnm", text));
+                Open(board, Ide.Write("a.vnm", text));
                 board.Command("Print \"before\"");
                 board.ClearReceived();
                 Ide.Run(() => T.Call(board.Main, "ProcessCmdKey", Message.Create(board.Main.Handle, 0x100, (IntPtr)Keys.F7, IntPtr.Zero), Keys.F7));
@@ -113,19 +105,19 @@ namespace VenomIDE2.Tests
         {
             WithBoard(null, board =>
             {
-                Open(board, Write("notes.txt", "Print 1\r\n"));
+                Open(board, Ide.Write("notes.txt", "Print 1\r\n"));
                 Ide.Answer("No");
                 Ide.Run(() => T.Click(board.Main, "DLFileButton_Click"));
                 Assert.StartsWith("'notes.txt' is not a Venom code file", Ide.Messages.Single());
 
-                EditorForm bad = Open(board, Write("bad.vnm", "To main\r\n  Break\r\nEnd\r\n"));
+                EditorForm bad = Open(board, Ide.Write("bad.vnm", "To main\r\n  Break\r\nEnd\r\n"));
                 Ide.Run(() => T.Click(board.Main, "mnuPerformDownload_Click"));
                 Assert.StartsWith("There are syntax errors in the Venom code.", Ide.Messages.Last());
                 Ide.Run(() => bad.Close());
 
                 // Comments go, and so do blanks at the line ends; a text block is left as it is.
                 Ide.Run(() => board.Main.StripCommentsBeforeDownload = true);
-                Open(board, Write("c.vnm", "; head\r\nTextBlock T:\r\n ; kept \r\nTextBlock End\r\nTo main ; m\r\n  Print \"a;b\" ; say\r\nEnd\r\n"));
+                Open(board, Ide.Write("c.vnm", "; head\r\nTextBlock T:\r\n ; kept \r\nTextBlock End\r\nTo main ; m\r\n  Print \"a;b\" ; say\r\nEnd\r\n"));
                 Ide.Run(() => T.Click(board.Main, "downloadButton_Click"));
                 Received(board, "RxDisable\r" + Packet("c.vnm", 0, "\rTextBlock T:\r ; kept \rTextBlock End\rTo main\rPrint \"a;b\"\rEnd\r\r",
                                                         DontReport | DeleteOld | NoEcho | ShowWarnings | LastFile | FirstFile), "the stripped packet");
@@ -141,8 +133,8 @@ namespace VenomIDE2.Tests
                 VenomIdeMDI main = board.Main;
                 string[] texts = { "To a1\r\nEnd\r\n", "#Define SIZE 4\r\nTo b1\r\nEnd\r\n", "To c1\r\n  Local s\r\n  s := SIZE\r\nEnd\r\n",
                                    "To d1\r\nEnd\r\n" };
-                for (int i = 0; i < 4; i++) Write("p/" + "abcd"[i] + ".vnm", texts[i]);
-                string vpj = Write("p/p.vpj", "<VenomProject><ProjectFiles><string>a.vnm</string><string>b.vnm</string><string>c.vnm</string><string>d.vnm</string></ProjectFiles></VenomProject>");
+                for (int i = 0; i < 4; i++) Ide.Write("p/" + "abcd"[i] + ".vnm", texts[i]);
+                string vpj = Ide.Write("p/p.vpj", "<VenomProject><ProjectFiles><string>a.vnm</string><string>b.vnm</string><string>c.vnm</string><string>d.vnm</string></ProjectFiles></VenomProject>");
                 Ide.Run(() => main.project.Open(vpj));
                 Parse(board);
                 Func<string, string[]> headers = received => Regex.Matches(received, "PROGRAM \"(.)\\.vnm\" 0 \\$[0-9A-F]+  \\$([0-9A-F]+)\r")
@@ -151,7 +143,7 @@ namespace VenomIDE2.Tests
                 // b is edited, c uses b's macro, d is changed on disk and reloaded.
                 Ide.Run(() => main.EditorForms.Single(ef => ef.FileName == "b.vnm").Editor.AppendText("; edited\r\n"));
                 Parse(board);
-                File.SetLastWriteTime(Write("p/d.vnm", texts[3] + "; changed\r\n"), DateTime.Now.AddMinutes(1));
+                File.SetLastWriteTime(Ide.Write("p/d.vnm", texts[3] + "; changed\r\n"), DateTime.Now.AddMinutes(1));
                 Ide.Answer("Yes");
                 Ide.Run(() => T.Call(main, "CheckForExternalFileModification"));
                 board.ClearReceived();
@@ -194,7 +186,7 @@ namespace VenomIDE2.Tests
             WithBoard(null, board =>
             {
                 const string text = "To main\r\nEnd\r\n";
-                Open(board, Write("q.vnm", text));
+                Open(board, Ide.Write("q.vnm", text));
                 board.ClearReceived();
                 foreach (string button in new[] { "No", "Yes", "OK", "No" })
                     Ide.Answer(button);
@@ -215,7 +207,7 @@ namespace VenomIDE2.Tests
         {
             WithBoard(null, board =>
             {
-                EditorForm editor = Open(board, Write("s.vnm", "To main\r\n  helper\r\nEnd\r\nTo helper\r\n  Print 1\r\nEnd\r\n"));
+                EditorForm editor = Open(board, Ide.Write("s.vnm", "To main\r\n  helper\r\nEnd\r\nTo helper\r\n  Print 1\r\nEnd\r\n"));
                 Ide.Run(() => editor.Editor.SelectLines(3, 4));
                 board.ClearReceived();
                 Ide.Run(() => editor.Editor.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Download selected text").PerformClick());
@@ -233,8 +225,8 @@ namespace VenomIDE2.Tests
                 return $"S{type}{b.Length + 1:X2}{bytes}{~(b.Length + 1 + b.Sum(x => x)) & 0xFF:X2}";
             };
             string[] records = { record(0, "0000414243"), record(1, "10000102030405"), record(9, "0000") };
-            string good = Write("os.s19", string.Join("\n", records) + "\n");
-            string bad = Write("bad.s19", records[0] + "\n" + records[1].Substring(0, 10) + "00\n" + records[2] + "\n");
+            string good = Ide.Write("os.s19", string.Join("\n", records) + "\n");
+            string bad = Ide.Write("bad.s19", records[0] + "\n" + records[1].Substring(0, 10) + "00\n" + records[2] + "\n");
             WithBoard(null, board =>
             {
                 foreach (var (handler, file, sent) in new[] { ("Menu_File_Download_OS_Click", good, "Flash\r"), ("programAuxFlashToolStripMenuItem_Click", good, "Flash auto\r"),
@@ -264,7 +256,7 @@ namespace VenomIDE2.Tests
         {
             WithBoard(s => s.TerminalColumns = 24, board =>
             {
-                EditorForm editor = Open(board, Write("t.vnm", "To helper(n)\r\n  Local x\r\n  x := n\r\nEnd\r\nTo main\r\n  helper(3)\r\nEnd\r\n"));
+                EditorForm editor = Open(board, Ide.Write("t.vnm", "To helper(n)\r\n  Local x\r\n  x := n\r\nEnd\r\nTo main\r\n  helper(3)\r\nEnd\r\n"));
                 Ide.Run(() => T.Click(board.Main, "DLFileButton_Click"));
                 Ide.WaitFor(() => board.Screen.Contains("Loaded t.vnm"), what: "the download");
                 Ide.Run(() => editor.Close());

@@ -19,42 +19,7 @@ namespace VenomIDE2.Tests
         /// The main window, with its parser timer stopped until CloseAll: parsing is not what these
         /// tests are about, and its reports would take the answers meant for the editor's questions.
         /// </summary>
-        private static VenomIdeMDI Main
-        {
-            get
-            {
-                Ide.Run(() => ParserTimer.Stop());
-                return Ide.Form;
-            }
-        }
-
-        private static System.Windows.Forms.Timer ParserTimer
-        {
-            get { return (System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(Ide.Form); }
-        }
-
-        private static string WriteFile(string name, string text)
-        {
-            string path = Path.Combine(Ide.Folder, name);
-            File.WriteAllText(path, text);
-            return path;
-        }
-
-        private static void Call(string handler, params object[] arguments)
-        {
-            if (arguments.Length == 0) arguments = new object[] { null, EventArgs.Empty };
-            MethodInfo method = typeof(VenomIdeMDI).GetMethod(handler, Private);
-            Ide.Run(() => method.Invoke(Ide.Form, arguments));
-        }
-
-        /// <summary>
-        /// As the Open dialog hands over the files the user picked.
-        /// </summary>
-        private static EditorForm Open(string path)
-        {
-            Call("OpenListOfFiles", (object)new[] { path });
-            return Ide.Run(() => Ide.Form.EditFormFromPath(path));
-        }
+        private static VenomIdeMDI Main => Ide.Quiet;
 
         private static void PressKey(Control control, Keys keys)
         {
@@ -62,25 +27,21 @@ namespace VenomIDE2.Tests
         }
 
         /// <summary>
-        /// Closes the test's files; nothing of them is left to parse, and the parser timer runs again.
+        /// Closes the test's files, and the parser runs again.
         /// </summary>
         private static void CloseAll()
         {
             Ide.Run(() => Ide.Form.EditorForms.ForEach(ef => ef.SetSavePoint()));
-            Call("Menu_File_Close_all_Click");
-            Ide.Run(() =>
-            {
-                Ide.Form.ParsingNeeded = false;
-                ParserTimer.Start();
-            });
+            Ide.Menu("Menu_File_Close_all_Click");
+            Ide.Resume();
         }
 
         [Fact]
         public void OpenEditAndSaveKeepCrlfLineEnds()
         {
             VenomIdeMDI main = Main;
-            string path = WriteFile("roundtrip.vnm", "To Main\r\n  x := 1\r\nEnd\r\n");
-            EditorForm ef = Open(path);
+            string path = Ide.Write("roundtrip.vnm", "To Main\r\n  x := 1\r\nEnd\r\n");
+            EditorForm ef = Ide.Open(path);
             Assert.Same(ef, Ide.Run(() => main.ActiveEditForm));
             Assert.Equal("roundtrip.vnm", Ide.Run(() => ef.MyTabPage.Text));
             Assert.StartsWith(path, Ide.Run(() => main.RecentFiles.ToString()));
@@ -100,7 +61,7 @@ namespace VenomIDE2.Tests
             Assert.Equal("Line 3, Col 1", Ide.Run(() => main.LineColToolStripStatusLabel.Text));
             Assert.True(Ide.Run(() => main.ParsingNeeded && ef.sourceCode.NeedsDownloading));
 
-            Call("Menu_File_Save_Click");
+            Ide.Menu("Menu_File_Save_Click");
             Assert.Equal("To Main\r\n  x := 1\r\n  y := 2\r\nEnd\r\n", File.ReadAllText(path));
             Assert.Equal("roundtrip.vnm", Ide.Run(() => ef.MyTabPage.Text));
             // Saving is not taken for a change made outside.
@@ -112,18 +73,18 @@ namespace VenomIDE2.Tests
         public void DroppedFilesOpenAndADroppedProjectOpensTheProject()
         {
             VenomIdeMDI main = Main;
-            string first = WriteFile("dropA.vnm", "A\r\n"), second = WriteFile("dropB.vnm", "B\r\n");
+            string first = Ide.Write("dropA.vnm", "A\r\n"), second = Ide.Write("dropB.vnm", "B\r\n");
             var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { first, second }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
             Ide.Run(() => main.VenomIdeMDI_DragDrop(main, drop));
             Assert.Equal(new[] { "dropA.vnm", "dropB.vnm" }, Ide.Run(() => main.EditorForms.Select(ef => ef.MyTabPage.Text).OrderBy(t => t).ToArray()));
             CloseAll();
 
-            string project = WriteFile("dropped.vpj", "<?xml version=\"1.0\"?>\r\n<VenomProject><ProjectFiles /></VenomProject>\r\n");
+            string project = Ide.Write("dropped.vpj", "<?xml version=\"1.0\"?>\r\n<VenomProject><ProjectFiles /></VenomProject>\r\n");
             drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { project, first }), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
             Ide.Run(() => main.VenomIdeMDI_DragDrop(main, drop));
             Assert.Equal("VenomIDE - Project: dropped", Ide.Run(() => main.Text));
             Assert.Empty(Ide.Run(() => main.EditorForms));
-            Call("Menu_Project_Close_Click");
+            Ide.Menu("Menu_Project_Close_Click");
             CloseAll();
         }
 
@@ -131,21 +92,21 @@ namespace VenomIDE2.Tests
         public void CloseAllAsksAboutEachModifiedFileAndCancelClosesNone()
         {
             VenomIdeMDI main = Main;
-            string a = WriteFile("closeA.vnm", "A\r\n"), b = WriteFile("closeB.vnm", "B\r\n");
-            EditorForm efA = Open(a), efB = Open(b);
+            string a = Ide.Write("closeA.vnm", "A\r\n"), b = Ide.Write("closeB.vnm", "B\r\n");
+            EditorForm efA = Ide.Open(a), efB = Ide.Open(b);
             Ide.Run(() => { efA.Editor.InsertText(0, "x"); efB.Editor.InsertText(0, "y"); });
 
             Ide.Messages.Clear();
             Ide.Answer("No");
             Ide.Answer("Cancel");
-            Call("Menu_File_Close_all_Click");
+            Ide.Menu("Menu_File_Close_all_Click");
             Assert.Equal(new[] { "Save file 'closeA.vnm' before closing?", "Save file 'closeB.vnm' before closing?" }, Ide.Messages.OrderBy(m => m));
             Assert.Equal(2, Ide.Run(() => main.EditorForms.Count));
 
             // The file answered No is no longer asked about; the other is saved and both close.
             Ide.Messages.Clear();
             Ide.Answer("Yes");
-            Call("Menu_File_Close_all_Click");
+            Ide.Menu("Menu_File_Close_all_Click");
             Assert.Empty(Ide.Run(() => main.EditorForms));
             bool savedA = Ide.Messages.Single().Contains("closeA");
             Assert.Equal(savedA ? "xA\r\n" : "A\r\n", File.ReadAllText(a));
@@ -168,27 +129,27 @@ namespace VenomIDE2.Tests
         {
             VenomIdeMDI main = Main;
             const string code = "To Main\r\n  x := 1\r\n  y := 2\r\nEnd\r\n";
-            EditorForm ef = Open(WriteFile("comment.vnm", code));
+            EditorForm ef = Ide.Open(Ide.Write("comment.vnm", code));
             // From inside line 2 to the start of line 4: lines 2 and 3.
             Ide.Run(() =>
             {
                 ef.Editor.SelectionStart = 12;
                 ef.Editor.SelectionEnd = 29;
             });
-            Call("commentBlockToolStripMenuItem_Click");
+            Ide.Menu("commentBlockToolStripMenuItem_Click");
             Assert.Equal("To Main\r\n;  x := 1\r\n;  y := 2\r\nEnd\r\n", Ide.Run(() => ef.Editor.Text));
             Assert.Equal(VenomStyleLexer.COMMENT_STYLE, Ide.Run(() => ef.Editor.GetStyleAt(20)));
 
             // One undo takes the whole block back.
-            Call("undoToolStripMenuItem_Click");
+            Ide.Menu("undoToolStripMenuItem_Click");
             Assert.Equal(code, Ide.Run(() => ef.Editor.Text));
-            Call("redoToolStripMenuItem_Click");
+            Ide.Menu("redoToolStripMenuItem_Click");
             Ide.Run(() =>
             {
                 ef.Editor.SelectionStart = 12;
                 ef.Editor.SelectionEnd = 25;
             });
-            Call("UnCommentButton_Click");
+            Ide.Menu("UnCommentButton_Click");
             Assert.Equal(code, Ide.Run(() => ef.Editor.Text));
 
             // On the last line, without a line end.
@@ -197,7 +158,7 @@ namespace VenomIDE2.Tests
                 ef.Editor.Text = "a\r\nb";
                 ef.Editor.GotoPosition(4);
             });
-            Call("CommentButton_Click");
+            Ide.Menu("CommentButton_Click");
             Assert.Equal("a\r\n;b", Ide.Run(() => ef.Editor.Text));
             CloseAll();
         }
@@ -206,13 +167,13 @@ namespace VenomIDE2.Tests
         public void GoToLineMovesTheCaretToTheLineAsked()
         {
             VenomIdeMDI main = Main;
-            EditorForm ef = Open(WriteFile("goto.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n"));
+            EditorForm ef = Ide.Open(Ide.Write("goto.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n"));
             Ide.Answer<GoToLineDialog>(dialog =>
             {
                 dialog.LineNumberBox.Text = "3";
                 dialog.AcceptButton.PerformClick();
             });
-            Call("gotoLineToolStripMenuItem_Click");
+            Ide.Menu("gotoLineToolStripMenuItem_Click");
             Assert.Equal(3, Ide.Run(() => ef.CurrentLine));
             Assert.Equal(10, Ide.Run(() => ef.Editor.CurrentPosition));
             Assert.Equal("Line 3, Col 1", Ide.Run(() => main.LineColToolStripStatusLabel.Text));
@@ -223,7 +184,7 @@ namespace VenomIDE2.Tests
                 dialog.LineNumberBox.Text = "99";
                 dialog.AcceptButton.PerformClick();
             });
-            Call("gotoLineToolStripMenuItem_Click");
+            Ide.Menu("gotoLineToolStripMenuItem_Click");
             Assert.Equal(5, Ide.Run(() => ef.CurrentLine));
             CloseAll();
         }
@@ -234,7 +195,7 @@ namespace VenomIDE2.Tests
             VenomIdeMDI main = Main;
             const string code = "; note\r\nClass Box\r\nTo Main\r\n  Local t := New Timer\r\n  s := \"hi\" + 'x'\r\n" +
                                 "  x := $1F + 12 + %101\r\n  Print Length\r\n  e := <<<:\r\nraw text\r\n>>>\r\nEnd\r\n";
-            EditorForm ef = Open(WriteFile("styles.vnm", code));
+            EditorForm ef = Ide.Open(Ide.Write("styles.vnm", code));
             Func<string, int> styleOf = word => Ide.Run(() => ef.Editor.GetStyleAt(code.IndexOf(word)));
             Assert.Equal(VenomStyleLexer.COMMENT_STYLE, styleOf("note"));
             Assert.Equal(VenomStyleLexer.VENOM_KEYWORD_STYLE, styleOf("Class"));
@@ -261,8 +222,8 @@ namespace VenomIDE2.Tests
         public void AFileChangedOutsideIsReloadedOrIgnored()
         {
             VenomIdeMDI main = Main;
-            string path = WriteFile("outside.vnm", "One\r\n");
-            EditorForm ef = Open(path);
+            string path = Ide.Write("outside.vnm", "One\r\n");
+            EditorForm ef = Ide.Open(path);
             Action<string, int> changeOutside = (text, seconds) =>
             {
                 File.WriteAllText(path, text);
@@ -296,36 +257,36 @@ namespace VenomIDE2.Tests
         public void UndoGroupsEditsAndAsksBeforeUndoingSavedText()
         {
             VenomIdeMDI main = Main;
-            EditorForm ef = Open(WriteFile("undo.vnm", "abc\r\n"));
+            EditorForm ef = Ide.Open(Ide.Write("undo.vnm", "abc\r\n"));
             // A range's new text (a delete and an insert) is undone in one step, back to the save point.
             Ide.Run(() => ef.Editor.GetRange(0, 3).Text = "xyz");
-            Call("undoToolStripMenuItem_Click");
+            Ide.Menu("undoToolStripMenuItem_Click");
             Assert.Equal("abc\r\n", Ide.Run(() => ef.Editor.Text));
             Assert.False(Ide.Run(() => ef.ModifiedSinceSave));
             Assert.Equal("undo.vnm", Ide.Run(() => ef.MyTabPage.Text));
-            Call("redoToolStripMenuItem_Click");
+            Ide.Menu("redoToolStripMenuItem_Click");
             Assert.Equal("xyz\r\n", Ide.Run(() => ef.Editor.Text));
-            Call("Menu_File_Save_Click");
+            Ide.Menu("Menu_File_Save_Click");
 
             Ide.Messages.Clear();
             Ide.Answer("Cancel");
-            Call("undoToolStripMenuItem_Click");
+            Ide.Menu("undoToolStripMenuItem_Click");
             Assert.Contains("undo changes that have been saved", Ide.Messages.Single());
             Assert.Equal("xyz\r\n", Ide.Run(() => ef.Editor.Text));
             Ide.Answer("OK");
-            Call("undoToolStripMenuItem_Click");
+            Ide.Menu("undoToolStripMenuItem_Click");
             Assert.Equal("abc\r\n", Ide.Run(() => ef.Editor.Text));
             Assert.True(Ide.Run(() => ef.ModifiedSinceSave));
 
             // A new edit drops what could be redone, and with it the way back to the saved text.
             Ide.Run(() => ef.Editor.InsertText(0, "q"));
             Assert.False(Ide.Run(() => ef.Editor.CanRedo));
-            Call("undoToolStripMenuItem_Click");
+            Ide.Menu("undoToolStripMenuItem_Click");
             Assert.True(Ide.Run(() => ef.ModifiedSinceSave));
 
             // Nothing is undone in a read-only file.
             Ide.Run(() => ef.ReadOnly = true);
-            Call("undoToolStripMenuItem_Click");
+            Ide.Menu("undoToolStripMenuItem_Click");
             Assert.Equal("abc\r\n", Ide.Run(() => ef.Editor.Text));
             CloseAll();
         }
@@ -334,7 +295,7 @@ namespace VenomIDE2.Tests
         public void PasteOffersToTurnTabsIntoSpacesAndEndsLinesWithCrlf()
         {
             VenomIdeMDI main = Main;
-            EditorForm ef = Open(WriteFile("paste.vnm", ""));
+            EditorForm ef = Ide.Open(Ide.Write("paste.vnm", ""));
             Ide.Run(() =>
             {
                 ef.Editor.UseTabs = false;
@@ -342,17 +303,17 @@ namespace VenomIDE2.Tests
                 Clipboard.SetText("a\tb\nc");
             });
             Ide.Answer("Yes");
-            Call("pasteToolStripMenuItem_Click");
+            Ide.Menu("pasteToolStripMenuItem_Click");
             Assert.Equal("a    b\r\nc", Ide.Run(() => ef.Editor.Text));
             Assert.Equal(0, Ide.PendingAnswers);
 
             // Cancel pastes nothing; with tabs on, nothing is asked.
             Ide.Run(() => Clipboard.SetText("\t"));
             Ide.Answer("Cancel");
-            Call("pasteToolStripMenuItem_Click");
+            Ide.Menu("pasteToolStripMenuItem_Click");
             Assert.Equal("a    b\r\nc", Ide.Run(() => ef.Editor.Text));
             Ide.Run(() => ef.Editor.UseTabs = true);
-            Call("pasteToolStripMenuItem_Click");
+            Ide.Menu("pasteToolStripMenuItem_Click");
             Assert.Equal("a    b\r\nc\t", Ide.Run(() => ef.Editor.Text));
             CloseAll();
         }
@@ -361,7 +322,7 @@ namespace VenomIDE2.Tests
         public void ErrorNavigationLandsOnTheLinesAndMarksThem()
         {
             VenomIdeMDI main = Main;
-            EditorForm ef = Open(WriteFile("nav.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n"));
+            EditorForm ef = Ide.Open(Ide.Write("nav.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n"));
             Func<int, bool> marked = position => Ide.Run(() => (ef.Editor.IndicatorAllOnFor(position) & 1u << (int)IndicatorTypes.NavigationTarget) != 0);
             Ide.Run(() => ef.GoToLineAndHighlight(new ErrorInformation(2, 3) { FileName = "nav.vnm" }));
             Assert.Equal(5, Ide.Run(() => ef.Editor.CurrentPosition));
@@ -381,8 +342,8 @@ namespace VenomIDE2.Tests
         public void ARestoredEditorOpensAtItsSavedLine()
         {
             VenomIdeMDI main = Main;
-            string path = WriteFile("restore.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n");
-            EditorForm ef = Open(path);
+            string path = Ide.Write("restore.vnm", "one\r\ntwo\r\nthree\r\nfour\r\n");
+            EditorForm ef = Ide.Open(path);
             Ide.Run(() => ef.GotoLine(3));
             Ide.Close();
             main = Main;

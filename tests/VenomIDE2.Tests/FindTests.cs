@@ -13,43 +13,19 @@ namespace VenomIDE2.Tests
     /// </summary>
     public class FindTests
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
         /// <summary>
         /// The main window with its parser timer stopped (until CloseAll): parsing is not tested here.
         /// </summary>
-        private static VenomIdeMDI Main
-        {
-            get
-            {
-                Ide.Run(() => ParserTimer.Stop());
-                return Ide.Form;
-            }
-        }
-
-        private static Timer ParserTimer
-        {
-            get { return (Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(Ide.Form); }
-        }
+        private static VenomIdeMDI Main => Ide.Quiet;
 
         private static FindDialog Dialog
         {
             get { return Ide.Run(() => Ide.Form.FindDialogue); }
         }
 
-        private static void Call(string handler, params object[] arguments)
-        {
-            if (arguments.Length == 0) arguments = new object[] { null, EventArgs.Empty };
-            MethodInfo method = typeof(VenomIdeMDI).GetMethod(handler, Private);
-            Ide.Run(() => method.Invoke(Ide.Form, arguments));
-        }
-
         private static EditorForm Open(string name, string text)
         {
-            string path = Path.Combine(Ide.Folder, name);
-            File.WriteAllText(path, text);
-            Call("OpenListOfFiles", (object)new[] { path });
-            EditorForm ef = Ide.Run(() => Ide.Form.EditFormFromPath(path));
+            EditorForm ef = Ide.Open(Ide.Write(name, text));
             Activate(ef);
             return ef;
         }
@@ -91,12 +67,8 @@ namespace VenomIDE2.Tests
                 Ide.Form.FindDialogue.Close();
                 Ide.Form.EditorForms.ForEach(ef => ef.SetSavePoint());
             });
-            Call("Menu_File_Close_all_Click");
-            Ide.Run(() =>
-            {
-                Ide.Form.ParsingNeeded = false;
-                ParserTimer.Start();
-            });
+            Ide.Menu("Menu_File_Close_all_Click");
+            Ide.Resume();
         }
 
         [Fact]
@@ -106,7 +78,7 @@ namespace VenomIDE2.Tests
             // Lines start at 0, 9, 21, 38 and 49.
             EditorForm ef = Open("find.vnm", "To Main\r\n  cat := 1\r\n  Cat := concat\r\n\tx := cat\r\nEnd\r\n");
             Ide.Run(() => ef.Editor.GetRange(11, 14).Select());
-            Call("findToolStripMenuItem_Click");
+            Ide.Menu("findToolStripMenuItem_Click");
             FindDialog fd = Dialog;
             Assert.Equal("cat", Ide.Run(() => fd.findTextBox.Text));
             Assert.True(Ide.Run(() => fd.Visible && !fd.Modal && fd.Owner == main && !fd.replaceButton.Visible));
@@ -141,7 +113,7 @@ namespace VenomIDE2.Tests
             Assert.Equal("16-21", Selected(ef));
 
             // A selection over a line end comes in escaped.
-            Call("findToolStripMenuItem_Click");
+            Ide.Menu("findToolStripMenuItem_Click");
             Assert.Equal(@"= 1\r\n", Ide.Run(() => fd.findTextBox.Text));
             Assert.True(Ide.Run(() => fd.escapedCharsCheckBox.Checked));
 
@@ -162,7 +134,7 @@ namespace VenomIDE2.Tests
         {
             VenomIdeMDI main = Main;
             EditorForm ef = Open("replace.vnm", "x 1 2\r\n");
-            Call("replaceToolStripMenuItem_Click");
+            Ide.Menu("replaceToolStripMenuItem_Click");
             FindDialog fd = Dialog;
             Assert.True(Ide.Run(() => fd.Text == "Replace" && fd.replaceButton.Visible));
             Term(@"\d+", f => f.regExpCheckBox);
@@ -219,13 +191,13 @@ namespace VenomIDE2.Tests
             File.WriteAllText(Path.Combine(Ide.Folder, "p2.vnm"), "To B\r\n\r\n\tx := Cat + cat\r\nEnd\r\n");
             string project = Path.Combine(Ide.Folder, "find.vpj");
             File.WriteAllText(project, "<?xml version=\"1.0\"?>\r\n<VenomProject><ProjectFiles><string>p1.vnm</string><string>p2.vnm</string></ProjectFiles></VenomProject>\r\n");
-            Call("OpenListOfFiles", (object)new[] { project });
+            Ide.Menu("OpenListOfFiles", (object)new[] { project });
             // The open file's text is searched, not what is on disk.
             EditorForm p1 = Open("p1.vnm", File.ReadAllText(Path.Combine(Ide.Folder, "p1.vnm")));
             Ide.Run(() => p1.Editor.InsertText(0, "; Cat\r\n"));
             Open("loose.vnm", "cat\r\n");
 
-            Call("findInFilesToolStripMenuItem_Click");
+            Ide.Menu("findInFilesToolStripMenuItem_Click");
             FindDialog fd = Dialog;
             Assert.True(Ide.Run(() => fd.projectFilesRadioButton.Checked && fd.resultsListView.Visible && !fd.findNextButton.Visible));
             Term("cat");
@@ -244,7 +216,7 @@ namespace VenomIDE2.Tests
             Click(fd.findAllButton);
             Assert.Equal(new[] { "loose.vnm|1|cat", "p1.vnm|3|cat := 1" }, results().OrderBy(r => r));
             CloseAll();
-            Call("Menu_Project_Close_Click");
+            Ide.Menu("Menu_Project_Close_Click");
         }
 
         [Fact]
@@ -253,7 +225,7 @@ namespace VenomIDE2.Tests
             VenomIdeMDI main = Main;
             EditorForm first = Open("first.vnm", "cat\r\n"), second = Open("second.vnm", "x cat\r\n");
             Activate(first);
-            Call("findToolStripMenuItem_Click");
+            Ide.Menu("findToolStripMenuItem_Click");
             FindDialog fd = Dialog;
             Term("cat");
             Ide.Run(() => fd.highlightAllCheckBox.Checked = true);
@@ -265,7 +237,7 @@ namespace VenomIDE2.Tests
 
             Click(fd.closeButton);
             Assert.False(Ide.Run(() => fd.Visible || fd.IsDisposed));
-            Call("replaceToolStripMenuItem_Click");
+            Ide.Menu("replaceToolStripMenuItem_Click");
             Assert.Same(fd, Dialog);
             Assert.True(Ide.Run(() => fd.Visible));
             CloseAll();

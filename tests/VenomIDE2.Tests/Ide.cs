@@ -168,6 +168,64 @@ namespace VenomIDE2.Tests
             return result;
         }
 
+        internal static System.Windows.Forms.Timer ParserTimer => (System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+
+        /// <summary>
+        /// The main window with its parser timer stopped until Resume: the parser's reports would
+        /// take the answers meant for the questions a test is about.
+        /// </summary>
+        internal static VenomIdeMDI Quiet
+        {
+            get
+            {
+                Run(() => ParserTimer.Stop());
+                return Form;
+            }
+        }
+
+        /// <summary>
+        /// Nothing of the test's files is left to parse, and the parser timer runs again.
+        /// </summary>
+        internal static void Resume()
+        {
+            Run(() =>
+            {
+                Form.ParsingNeeded = false;
+                ParserTimer.Start();
+            });
+        }
+
+        /// <summary>
+        /// Runs a handler (or other private method) of the main window on the UI thread; a handler
+        /// is given no sender and empty event arguments.
+        /// </summary>
+        internal static void Menu(string handler, params object[] arguments)
+        {
+            if (arguments.Length == 0) arguments = new object[] { null, EventArgs.Empty };
+            MethodInfo method = typeof(VenomIdeMDI).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
+            Run(() => method.Invoke(Form, arguments));
+        }
+
+        /// <summary>
+        /// Writes a file below the test folder, making its folders; gives its full path.
+        /// </summary>
+        internal static string Write(string relativePath, string text)
+        {
+            string path = Path.Combine(Folder, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        /// <summary>
+        /// Opens the file as the Open dialog hands over the files the user picked; gives its editor.
+        /// </summary>
+        internal static EditorForm Open(string path)
+        {
+            Menu("OpenListOfFiles", (object)new[] { path });
+            return Run(() => Form.EditFormFromPath(path));
+        }
+
         /// <summary>
         /// Runs on the UI thread without waiting: for actions that open a modal dialog.
         /// </summary>

@@ -22,14 +22,6 @@ namespace VenomIDE2.Tests
             return Ide.Form;
         }
 
-        private static string Write(string name, string text)
-        {
-            string path = Path.Combine(Ide.Folder, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            return path;
-        }
-
         /// <summary>
         /// Runs an action that opens modal dialogs and waits until it has returned.
         /// </summary>
@@ -53,7 +45,7 @@ namespace VenomIDE2.Tests
             using (var board = new Board())
             {
                 VenomIdeMDI main = Main();
-                string path = Write("screen.vnm", "; screen\r\nClass Screen\r\n  title String\r\n  count Int\r\n  To Show\r\n    Print title\r\n  End\r\nEnd\r\nTo Main\r\nEnd\r\n");
+                string path = Ide.Write("screen.vnm", "; screen\r\nClass Screen\r\n  title String\r\n  count Int\r\n  To Show\r\n    Print title\r\n  End\r\nEnd\r\nTo Main\r\nEnd\r\n");
                 EditorForm ef = Ide.Run(() => main.OpenForEditing(path));
                 Ide.Run(() => { main.SyntaxErrorToolStripLabel.Text = ""; main.ParsingNeeded = true; });
                 Ide.WaitFor(() => !main.ParsingNeeded && main.SyntaxErrorToolStripLabel.Text.StartsWith("No errors"), 20000, "the parse");
@@ -91,7 +83,7 @@ namespace VenomIDE2.Tests
             VenomIdeMDI main = Main();
             // An opener of our own, first on the path, notes what it is asked to open.
             string bin = Path.Combine(Ide.Folder, "help-opener"), opened = Path.Combine(bin, "opened.txt");
-            Write("help-opener/xdg-open", "#!/bin/sh\necho \"$1\" >> \"$(dirname \"$0\")/opened.txt\"\n");
+            Ide.Write("help-opener/xdg-open", "#!/bin/sh\necho \"$1\" >> \"$(dirname \"$0\")/opened.txt\"\n");
             Process.Start(new ProcessStartInfo("chmod", "+x " + bin + "/xdg-open") { UseShellExecute = false }).WaitForExit();
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
@@ -120,8 +112,8 @@ namespace VenomIDE2.Tests
             VenomIdeMDI main = Main();
             Action<string[]> drop = files => Modal(() => main.VenomIdeMDI_DragDrop(main,
                 new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.All, DragDropEffects.None)));
-            string chm = Write("dropped/D042_Venom2_Help.chm", "new help"), pdf = Write("dropped/manual.pdf", "pdf"), vnm = Write("dropped/a.vnm", "To a\r\nEnd\r\n");
-            string installed = Write("D042_Venom2_Help.chm", "old help");
+            string chm = Ide.Write("dropped/D042_Venom2_Help.chm", "new help"), pdf = Ide.Write("dropped/manual.pdf", "pdf"), vnm = Ide.Write("dropped/a.vnm", "To a\r\nEnd\r\n");
+            string installed = Ide.Write("D042_Venom2_Help.chm", "old help");
             File.Delete(Path.Combine(Ide.Folder, "manual.pdf"));
             Ide.Messages.Clear();
 
@@ -139,7 +131,7 @@ namespace VenomIDE2.Tests
         [Fact]
         public void SecondaryCopyOpensItsCommandLineTakesFilesFromOthersAndExitsWithoutSavingSettings()
         {
-            string first = Write("cmd/first.vnm", "To a\r\n  Print 1\r\n  Print 2\r\nEnd\r\n"), sent = Write("cmd/sent.vnm", "To b\r\nEnd\r\n");
+            string first = Ide.Write("cmd/first.vnm", "To a\r\n  Print 1\r\n  Print 2\r\nEnd\r\n"), sent = Ide.Write("cmd/sent.vnm", "To b\r\nEnd\r\n");
             Ide.Close();
             Ide.Messages.Clear();
             string recent = Properties.Settings.Default.RecentFiles;

@@ -34,21 +34,15 @@ namespace VenomIDE2.Tests
         /// </summary>
         private static EditorForm Open(string name)
         {
-            string path = Path.Combine(Ide.Folder, name);
-            File.WriteAllText(path, Code);
-            Ide.Run(() => ((System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(Ide.Form)).Stop());
-            Ide.Run(() => typeof(VenomIdeMDI).GetMethod("OpenListOfFiles", Private).Invoke(Ide.Form, new object[] { new[] { path } }));
-            return Ide.Run(() => Ide.Form.EditFormFromPath(path));
+            string path = Ide.Write(name, Code);
+            Ide.Run(() => Ide.ParserTimer.Stop());
+            return Ide.Open(path);
         }
 
         private static void CloseAll()
         {
-            Ide.Run(() =>
-            {
-                typeof(VenomIdeMDI).GetMethod("Menu_File_Close_all_Click", Private).Invoke(Ide.Form, new object[] { null, EventArgs.Empty });
-                Ide.Form.ParsingNeeded = false;
-                ((System.Windows.Forms.Timer)typeof(VenomIdeMDI).GetField("ParserTimer", Private).GetValue(Ide.Form)).Start();
-            });
+            Ide.Menu("Menu_File_Close_all_Click");
+            Ide.Resume();
         }
 
         /// <summary>

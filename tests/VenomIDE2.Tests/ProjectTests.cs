@@ -13,49 +13,15 @@ namespace VenomIDE2.Tests
     /// </summary>
     public class ProjectTests
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
         /// <summary>
         /// The main window, its parser timer stopped until Finish: parser reports would take answers.
         /// </summary>
-        private static VenomIdeMDI Main
-        {
-            get
-            {
-                Ide.Run(() => ParserTimer.Stop());
-                return Ide.Form;
-            }
-        }
-
-        private static Timer ParserTimer
-        {
-            get { return (Timer)Field("ParserTimer"); }
-        }
-
-        private static object Field(string name)
-        {
-            return typeof(VenomIdeMDI).GetField(name, Private).GetValue(Ide.Form);
-        }
-
-        private static string Write(string relativePath, string text)
-        {
-            string path = Path.Combine(Ide.Folder, relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            return path;
-        }
+        private static VenomIdeMDI Main => Ide.Quiet;
 
         private static string XmlProject(string relativePath, string extra, params string[] files)
         {
-            return Write(relativePath, "<VenomProject>" + extra + "<ProjectFiles>" +
+            return Ide.Write(relativePath, "<VenomProject>" + extra + "<ProjectFiles>" +
                 string.Concat(files.Select(f => "<string>" + f + "</string>")) + "</ProjectFiles></VenomProject>");
-        }
-
-        private static void Call(string handler, params object[] arguments)
-        {
-            if (arguments.Length == 0) arguments = new object[] { null, EventArgs.Empty };
-            MethodInfo method = typeof(VenomIdeMDI).GetMethod(handler, Private);
-            Ide.Run(() => method.Invoke(Ide.Form, arguments));
         }
 
         /// <summary>
@@ -85,7 +51,7 @@ namespace VenomIDE2.Tests
 
         private static void Open(string path)
         {
-            Call("OpenListOfFiles", (object)new[] { path });
+            Ide.Menu("OpenListOfFiles", (object)new[] { path });
         }
 
         private static EditorForm Editor(VenomIdeMDI main, string fileName)
@@ -101,13 +67,9 @@ namespace VenomIDE2.Tests
         private static void Finish()
         {
             Ide.Run(() => Ide.Form.EditorForms.ForEach(ef => ef.SetSavePoint()));
-            Call("Menu_Project_Close_Click");
-            Call("Menu_File_Close_all_Click");
-            Ide.Run(() =>
-            {
-                Ide.Form.ParsingNeeded = false;
-                ParserTimer.Start();
-            });
+            Ide.Menu("Menu_Project_Close_Click");
+            Ide.Menu("Menu_File_Close_all_Click");
+            Ide.Resume();
         }
 
         [Fact]
@@ -115,16 +77,16 @@ namespace VenomIDE2.Tests
         {
             VenomIdeMDI main = Main;
             Ide.Messages.Clear();
-            Call("Menu_File_New_Click");
-            Call("createNewProjectFromCurrentFileToolStripMenuItem_Click");
+            Ide.Menu("Menu_File_New_Click");
+            Ide.Menu("createNewProjectFromCurrentFileToolStripMenuItem_Click");
             Assert.StartsWith("The current document has not been saved", Ide.Messages.Single());
             Finish();
 
-            string code = Write("create/main.vnm", "To Main\r\nEnd\r\n");
+            string code = Ide.Write("create/main.vnm", "To Main\r\nEnd\r\n");
             Open(code);
             Ide.Answer<Form>(dialog => PickFile(null));
             Ide.Answer("No");
-            Call("createNewProjectFromCurrentFileToolStripMenuItem_Click");
+            Ide.Menu("createNewProjectFromCurrentFileToolStripMenuItem_Click");
             string project = Path.Combine(Ide.Folder, "create", "main.vpj");
             Assert.Equal(project, Ide.Run(() => main.project.ProjectFilePathName));
             Assert.StartsWith("VenomIDE - Project: main", Ide.Run(() => main.Text));
@@ -141,14 +103,14 @@ namespace VenomIDE2.Tests
         public void AProjectOpensItsFilesInOrderReportsMissingOnesAndAppliesItsVersion()
         {
             VenomIdeMDI main = Main;
-            Write("open/b.vnm", "Has Private\r\n");
-            Write("open/sub/a.vnm", "A\r\n");
-            Write("lib/c.vnm", "C\r\n");
+            Ide.Write("open/b.vnm", "Has Private\r\n");
+            Ide.Write("open/sub/a.vnm", "A\r\n");
+            Ide.Write("lib/c.vnm", "C\r\n");
             string project = XmlProject("open/order.vpj", "<VenomVersion>20140101</VenomVersion>",
                 "b.vnm", "sub\\a.vnm", "..\\lib\\c.vnm", "gone1.vnm", "gone2.vnm", "gone3.vnm", "gone4.vnm");
             Ide.Messages.Clear();
             Ide.Answer<Form>(dialog => PickFile(project));
-            Call("Menu_Project_Open_Click");
+            Ide.Menu("Menu_Project_Open_Click");
             string folder = Path.Combine(Ide.Folder, "open");
             Assert.Equal(new[] { "Can't find file listed in project: " + Path.Combine(folder, "gone1.vnm"),
                                  "Can't find file listed in project: " + Path.Combine(folder, "gone2.vnm"),
@@ -156,7 +118,7 @@ namespace VenomIDE2.Tests
             Assert.Equal(new[] { "b.vnm", "a.vnm", "c.vnm" }, Tabs(main));
             Assert.Equal(3, Ide.Run(() => main.EditFormFromPath(Path.Combine(Ide.Folder, "lib", "c.vnm")).ProjectOrder));
             Assert.Equal(new[] { 1, 2, 3, 4 }, Ide.Run(() => main.project.SourceCodeList.Take(4).Select(sc => sc.Order).ToArray()));
-            Assert.Equal(folder, Ide.Run(() => ((FileDialog)Field("openFileDialog1")).InitialDirectory));
+            Assert.Equal(folder, Ide.Run(() => T.Get<FileDialog>(Ide.Form, "openFileDialog1").InitialDirectory));
 
             // Version 2014 has "Has" but not yet "Private" among its keywords.
             EditorForm b = Ide.Run(() => Editor(main, "b.vnm"));
@@ -169,11 +131,11 @@ namespace VenomIDE2.Tests
         public void ProjectsSavedByOlderVersionsOpenAndAreSavedAsXmlOnlyWhenAgreed()
         {
             VenomIdeMDI main = Main;
-            Write("old/one.vnm", "1\r\n");
-            Write("old/two.vnm", "2\r\n");
+            Ide.Write("old/one.vnm", "1\r\n");
+            Ide.Write("old/two.vnm", "2\r\n");
             string xml = XmlProject("old/new.vpj", "", "one.vnm");
-            string lines = Write("old/lines.vpj", "two.vnm\r\none.vnm\r\n");
-            string sections = Write("old/sections.vpj", "[Files]\r\nFile1= one.vnm\r\n\r\nFile2=two.vnm\r\n");
+            string lines = Ide.Write("old/lines.vpj", "two.vnm\r\none.vnm\r\n");
+            string sections = Ide.Write("old/sections.vpj", "[Files]\r\nFile1= one.vnm\r\n\r\nFile2=two.vnm\r\n");
             Open(xml);
             Ide.Run(() => main.EditorForms.Single().Editor.InsertText(0, "x"));
 
@@ -191,7 +153,7 @@ namespace VenomIDE2.Tests
                 Assert.Equal("two.vnm\r\none.vnm\r\n", File.ReadAllText(lines));
                 Ide.Answer<ProjectManagerForm>(manager => manager.AcceptButton.PerformClick());
                 Ide.Answer(answer);
-                Call("Menu_Project_Manage_Click");
+                Ide.Menu("Menu_Project_Manage_Click");
             }
             Assert.Contains("<string>two.vnm</string>", File.ReadAllText(lines));
 
@@ -206,17 +168,17 @@ namespace VenomIDE2.Tests
         {
             VenomIdeMDI main = Main;
             Ide.Messages.Clear();
-            Call("Menu_Project_Manage_Click");
+            Ide.Menu("Menu_Project_Manage_Click");
             Assert.Equal("There is no project open.", Ide.Messages.Single());
-            foreach (string name in new[] { "a", "b", "c" }) Write("manage/" + name + ".vnm", name + "\r\n");
-            string added = Write("other dir/d.vnm", "d\r\n");
+            foreach (string name in new[] { "a", "b", "c" }) Ide.Write("manage/" + name + ".vnm", name + "\r\n");
+            string added = Ide.Write("other dir/d.vnm", "d\r\n");
             string project = XmlProject("manage/m.vpj", "", "a.vnm", "b.vnm", "c.vnm");
             Open(project);
             Action<ProjectManagerForm, string> click = (manager, text) => manager.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == text).PerformClick();
 
             // Cancel changes nothing.
             Ide.Answer<ProjectManagerForm>(manager => { click(manager, "Remove"); click(manager, "Cancel"); });
-            Call("Menu_Project_Manage_Click");
+            Ide.Menu("Menu_Project_Manage_Click");
             Assert.Equal(new[] { "a.vnm", "b.vnm", "c.vnm" }, Ide.Run(() => main.project.ProjectFiles));
 
             // c moves up to the top and no further, b goes, d (another folder) comes, last.
@@ -233,7 +195,7 @@ namespace VenomIDE2.Tests
                 click(manager, "Move down");
                 click(manager, "OK");
             });
-            Call("Menu_Project_Manage_Click");
+            Ide.Menu("Menu_Project_Manage_Click");
             string[] files = { "c.vnm", "a.vnm", "..\\other dir\\d.vnm" };
             Assert.Equal(files, Ide.Run(() => main.project.ProjectFiles));
             Assert.Equal(files, Regex.Matches(File.ReadAllText(project), "<string>(.*)</string>").Cast<Match>().Select(m => m.Groups[1].Value));
@@ -247,17 +209,17 @@ namespace VenomIDE2.Tests
         public void ClosingAProjectAsksAboutModifiedFilesAndClosingItsLastFileAsksToCloseIt()
         {
             VenomIdeMDI main = Main;
-            foreach (string name in new[] { "a", "b" }) Write("close/" + name + ".vnm", name);
-            string loose = Write("close/loose.vnm", "l");
+            foreach (string name in new[] { "a", "b" }) Ide.Write("close/" + name + ".vnm", name);
+            string loose = Ide.Write("close/loose.vnm", "l");
             string project = XmlProject("close/c.vpj", "", "a.vnm", "b.vnm");
             Open(project);
             Open(loose);
             Ide.Run(() => Editor(main, "a.vnm").Editor.InsertText(0, "x"));
             Ide.Answer("Cancel");
-            Call("Menu_Project_Close_Click");
+            Ide.Menu("Menu_Project_Close_Click");
             Assert.True(Ide.Run(() => main.project.IsOpen && main.EditorForms.Count == 3));
             Ide.Answer("No");
-            Call("Menu_Project_Close_Click");
+            Ide.Menu("Menu_Project_Close_Click");
             Assert.Equal(new[] { "loose.vnm" }, Tabs(main));
             Assert.DoesNotContain("Project", Ide.Run(() => main.Text));
 
@@ -281,12 +243,12 @@ namespace VenomIDE2.Tests
             string first = XmlProject("recent/first.vpj", ""), second = XmlProject("recent/second.vpj", "");
             Func<string[]> menu = () =>
             {
-                Call("projectToolStripMenuItem_DropDownOpening");
+                Ide.Menu("projectToolStripMenuItem_DropDownOpening");
                 return Ide.Run(() => new[] { "createNewProjectFromCurrentFile", "openProject", "manageProject", "closeProject" }
-                    .Select(name => (ToolStripMenuItem)Field(name + "ToolStripMenuItem"))
+                    .Select(name => T.Get<ToolStripMenuItem>(Ide.Form, name + "ToolStripMenuItem"))
                     .Select(item => item.Text.Replace("&", "").Replace("...", "") + (item.Enabled ? "" : " (off)")).ToArray());
             };
-            Call("Menu_File_New_Click");
+            Ide.Menu("Menu_File_New_Click");
             Assert.Equal(new[] { "New project from current file", "Open a project", "Manage project (off)", "Close project (off)" }, menu());
             Open(first);
             Open(second);
@@ -302,7 +264,7 @@ namespace VenomIDE2.Tests
         public void AProjectFileChangedOutsideIsReloadedWithItsTargetOrIgnored()
         {
             VenomIdeMDI main = Main;
-            foreach (string name in new[] { "a", "b" }) Write("reload/" + name + ".vnm", name);
+            foreach (string name in new[] { "a", "b" }) Ide.Write("reload/" + name + ".vnm", name);
             string project = XmlProject("reload/r.vpj", "", "a.vnm");
             Open(project);
             Action<string, int> changeOutside = (file, seconds) =>

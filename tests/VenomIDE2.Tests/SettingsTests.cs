@@ -18,35 +18,11 @@ namespace VenomIDE2.Tests
         /// <summary>
         /// The main window with its parser timer stopped: parsing is not tested here.
         /// </summary>
-        private static VenomIdeMDI Main
-        {
-            get
-            {
-                Ide.Run(() => ParserTimer.Stop());
-                return Ide.Form;
-            }
-        }
-
-        private static System.Windows.Forms.Timer ParserTimer => Field<System.Windows.Forms.Timer>("ParserTimer");
-
-        private static void Call(string handler, params object[] arguments)
-        {
-            if (arguments.Length == 0) arguments = new object[] { null, EventArgs.Empty };
-            MethodInfo method = typeof(VenomIdeMDI).GetMethod(handler, Private);
-            Ide.Run(() => method.Invoke(Ide.Form, arguments));
-        }
-
-        private static T Field<T>(string name)
-        {
-            return (T)typeof(VenomIdeMDI).GetField(name, Private).GetValue(Ide.Form);
-        }
+        private static VenomIdeMDI Main => Ide.Quiet;
 
         private static EditorForm Open(string name, string text)
         {
-            string path = Path.Combine(Ide.Folder, name);
-            File.WriteAllText(path, text);
-            Call("OpenListOfFiles", (object)new[] { path });
-            return Ide.Run(() => Ide.Form.EditFormFromPath(path));
+            return Ide.Open(Ide.Write(name, text));
         }
 
         /// <summary>
@@ -65,12 +41,8 @@ namespace VenomIDE2.Tests
 
         private static void CloseAll()
         {
-            Call("Menu_File_Close_all_Click");
-            Ide.Run(() =>
-            {
-                Ide.Form.ParsingNeeded = false;
-                ParserTimer.Start();
-            });
+            Ide.Menu("Menu_File_Close_all_Click");
+            Ide.Resume();
         }
 
         [Fact]
@@ -92,7 +64,7 @@ namespace VenomIDE2.Tests
                 });
                 dialog.AcceptButton.PerformClick();
             });
-            Call("editorSettingsToolStripMenuItem_Click");
+            Ide.Menu("editorSettingsToolStripMenuItem_Click");
             Assert.Equal("Could not read the tab width field;\na default value of 4 was used.", message);
             // The font goes from the default style to every style.
             Func<object[]> applied = () => Ide.Run(() => new object[] { ef.Editor.Styles[VenomStyleLexer.STYLE_DEFAULT].Font,
@@ -130,7 +102,7 @@ namespace VenomIDE2.Tests
                 dialog.BackColourButton.PerformClick();
                 dialog.AcceptButton.PerformClick();
             });
-            Call("editorSettingsToolStripMenuItem_Click");
+            Ide.Menu("editorSettingsToolStripMenuItem_Click");
             Assert.Equal(new object[] { "Numbers", Color.Red.ToArgb(), false }, sample);
             Assert.Equal(FontStyle.Italic, numbers().FontStyle);
             Assert.Equal(new object[] { Color.Purple.ToArgb(), Color.Red.ToArgb(), true }, Ide.Run(() => new object[]
@@ -147,7 +119,7 @@ namespace VenomIDE2.Tests
                 dialog.DefaultStylesButton.PerformClick();
                 dialog.CancelButton.PerformClick();
             });
-            Call("editorSettingsToolStripMenuItem_Click");
+            Ide.Menu("editorSettingsToolStripMenuItem_Click");
             Assert.Equal(new object[] { Color.Purple.ToArgb(), FontStyle.Italic }, new object[] { numbers().BackArgb, numbers().FontStyle });
 
             Ide.Answer<EditorSettingsForm>(dialog =>
@@ -155,7 +127,7 @@ namespace VenomIDE2.Tests
                 dialog.DefaultStylesButton.PerformClick();
                 dialog.AcceptButton.PerformClick();
             });
-            Call("editorSettingsToolStripMenuItem_Click");
+            Ide.Menu("editorSettingsToolStripMenuItem_Click");
             Assert.Equal(new object[] { Color.White.ToArgb(), FontStyle.Regular }, new object[] { numbers().BackArgb, numbers().FontStyle });
             Assert.Equal(Color.White.ToArgb(), Ide.Run(() => ef.Editor.Styles[VenomStyleLexer.NUMBER_STYLE].BackColor.ToArgb()));
             CloseAll();
@@ -209,20 +181,20 @@ namespace VenomIDE2.Tests
 
             Ide.Messages.Clear();
             Ide.Answer("Yes");
-            Call("VM1ToolStripMenuItem_Click");
+            Ide.Menu("VM1ToolStripMenuItem_Click");
             Assert.Equal("Set Baud Rate to default for new target setting? (38400 baud)", Ide.Messages[0]);
             Assert.Equal(38400, Ide.Run(() => main.terminalForm.serialPort1.BaudRate));
             Assert.StartsWith("VenomIDE (VM1)", Ide.Run(() => main.Text));
             // VM1's words come from Venom1Keywords.ini.
             Assert.Equal(new[] { VenomStyleLexer.VENOM_MESSAGE_STYLE, VenomStyleLexer.STYLE_DEFAULT }, styles());
-            Call("targetToolStripMenuItem_DropDownOpening");
-            Assert.Equal(new[] { false, true }, Ide.Run(() => new[] { "VM2ToolStripMenuItem", "VM1ToolStripMenuItem" }.Select(item => Field<ToolStripMenuItem>(item).Checked).ToArray()));
+            Ide.Menu("targetToolStripMenuItem_DropDownOpening");
+            Assert.Equal(new[] { false, true }, Ide.Run(() => new[] { "VM2ToolStripMenuItem", "VM1ToolStripMenuItem" }.Select(item => T.Get<ToolStripMenuItem>(Ide.Form, item).Checked).ToArray()));
 
             // VM1 is not parsed; the status bar is left empty.
             Assert.True(Ide.Run(() => main.ParsingNeeded));
             Ide.Run(() => main.ParsingNeeded = false);
-            Call("ParserBackgroundWorker_DoWork", null, null);
-            Call("ParserBackgroundWorker_RunWorkerCompleted", null, null);
+            Ide.Menu("ParserBackgroundWorker_DoWork", null, null);
+            Ide.Menu("ParserBackgroundWorker_RunWorkerCompleted", null, null);
             Assert.Equal("", Ide.Run(() => main.SyntaxErrorToolStripLabel.Text));
 
             Ide.Close();
@@ -234,8 +206,8 @@ namespace VenomIDE2.Tests
             // Back on VM2 the port's rate is asked again; the same target again asks nothing.
             Ide.Messages.Clear();
             Ide.Answer("Yes");
-            Call("VM2ToolStripMenuItem_Click");
-            Call("VM2ToolStripMenuItem_Click");
+            Ide.Menu("VM2ToolStripMenuItem_Click");
+            Ide.Menu("VM2ToolStripMenuItem_Click");
             Assert.Single(Ide.Messages, m => m.StartsWith("Set Baud Rate"));
             Assert.Equal("Set Baud Rate to default for new target setting? (115200 baud)", Ide.Messages[0]);
             Assert.Equal(115200, Ide.Run(() => main.terminalForm.serialPort1.BaudRate));
@@ -259,8 +231,8 @@ namespace VenomIDE2.Tests
                 object config = typeof(VenomIdeMDI).GetMethod("GetOurConfiguration", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 string settingsFolder = Path.GetDirectoryName((string)config.GetType().GetProperty("FilePath").GetValue(config));
                 if (Directory.Exists(settingsFolder)) Directory.Delete(settingsFolder, true);
-                Call("openSettingsDirectoryToolStripMenuItem_Click");
-                Call("openInstallationToolStripMenuItem_Click");
+                Ide.Menu("openSettingsDirectoryToolStripMenuItem_Click");
+                Ide.Menu("openInstallationToolStripMenuItem_Click");
                 Ide.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, what: "the opener");
                 Assert.Equal(new[] { settingsFolder, Ide.Folder }, File.ReadAllLines(opened));
                 Assert.True(Directory.Exists(settingsFolder));
