@@ -139,8 +139,17 @@ namespace VenomIDE2.Tests
             lock (gate)
             {
                 if (form == null || form.IsDisposed) return;
-                Run(() => form.Close());
-                Assert.True(uiThread.Join(30000), "the main window did not close");
+                // Mono ignores closing a window that a modal dialog disables, and a dialog just
+                // answered disables it until its loop ends: asked again until it goes.
+                VenomIdeMDI closing = form;
+                DateTime end = DateTime.Now.AddSeconds(30);
+                do
+                {
+                    try { closing.BeginInvoke((Action)(() => closing.Close())); }
+                    catch (InvalidOperationException) { }
+                    Assert.True(DateTime.Now < end, "the main window did not close");
+                }
+                while (!uiThread.Join(500));
                 form = null;
                 lock (ideWork)
                 {
