@@ -14,6 +14,17 @@ namespace VenomIDE2.Properties
             get { return defaultInstance; }
         }
 
+        /// <summary>
+        /// Mono saves a setting that was not assigned in this run as an empty value, whatever its
+        /// default: each is given its own value first.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (global::System.Configuration.SettingsProperty property in Properties)
+                this[property.Name] = this[property.Name];
+            base.Save();
+        }
+
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("115200")]
         public int BaudRate

@@ -82,6 +82,17 @@ namespace VenomIDE2.Tests
         }
 
         [Fact]
+        public void SettingsLeftAtTheirDefaultsAreSavedWithTheirValuesWhenTheMainWindowCloses()
+        {
+            string path = Ide.Write("recent.vnm", "");
+            Ide.Open(path);
+            Ide.Close();
+            var saved = new Properties.Settings();
+            Assert.Equal(new object[] { "Courier New", 10, 4, false }, new object[] { saved.EditorFontName, saved.EditorFontSize, saved.EditorTabWidth, saved.EditorUseTabs });
+            Assert.Contains(path, saved.RecentFiles);
+        }
+
+        [Fact]
         public void CodeStylesAreShownChangedResetAndLeftAloneOnCancel()
         {
             VenomIdeMDI main = Main;
