@@ -184,6 +184,9 @@ namespace VenomIDE2
         private void venomIdeMDI_MdiChildActivate(object sender, EventArgs e)
         {
             if (venomIdeMDI.ActiveMdiChild != this) return;
+            // A parse covers the project, or the active loose file alone.
+            EditorForm last = venomIdeMDI.ActiveEditForm;
+            if (last != this && (!IsInProject || last == null || !last.IsInProject)) venomIdeMDI.ParsingNeeded = true;
             venomIdeMDI.ActiveEditForm = this;
             ShowCaretContext();
         }

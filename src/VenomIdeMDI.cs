@@ -959,6 +959,8 @@ namespace VenomIDE2
                         break;
                 }
             }
+            // The restored editors are parsed as opened files are.
+            if (restore) ReconfigureSourceCode();
             // Dock the two child windows that do not belong to EditorForms.        
             terminalForm.SetUpPostCheck(DockStyle.Left);
             navPanel.SetUpPostCheck(DockStyle.Right);

@@ -237,6 +237,34 @@ namespace VenomIDE2.Tests
         }
 
         [Fact]
+        public void AnEditorRestoredAtStartIsParsedWithoutAnEdit()
+        {
+            string path = Ide.Write("restored.vnm", "Class Helper\r\nEnd\r\nTo main\r\nEnd\r\n");
+            Ide.Open(path);
+            Reparse(false);
+            Ide.Close();
+            VenomIdeMDI main = Main;
+            SourceCode restored = Ide.Run(() => main.EditFormFromPath(path).sourceCode);
+            TreeView map = T.Get<TreeView>(main.navPanel, "mapTreeView");
+            Ide.WaitFor(() => map.Nodes.Count == 1, 20000, "the map");
+            Assert.Equal(new[] { "Class Helper", "To main" }, Ide.Run(() => map.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text)));
+            Assert.Contains(Ide.Run(() => restored.SymbolList), s => s.Identifier == "Helper");
+            Assert.Equal("No errors detected", Status);
+            Ide.Menu("Menu_File_Close_all_Click");
+        }
+
+        [Fact]
+        public void ActivatingAnotherLooseFileShowsItsOwnResult()
+        {
+            EditorForm warned = Ide.Open(Ide.Write("warned.vnm", "Print 1\r\nTo main\r\nEnd\r\n"));
+            Ide.Open(Ide.Write("clean.vnm", "To main\r\nEnd\r\n"));
+            Ide.WaitFor(() => Main.SyntaxErrorToolStripLabel.Text == "No errors detected", 20000, "the parse of clean.vnm");
+            Ide.Run(() => Main.MdiTabControl.SelectedTab = warned.MyTabPage);
+            Ide.WaitFor(() => Main.SyntaxErrorToolStripLabel.Text == "1 warnings", 20000, "the parse of warned.vnm");
+            Ide.Menu("Menu_File_Close_all_Click");
+        }
+
+        [Fact]
         public void StalledParseIsReportedAndAbortedAndAParserExceptionIsReportedUntilTheUserSaysNo()
         {
             Parse("s.vnm", "To main\nEnd\n");
