@@ -5,6 +5,9 @@
 # SerialPort opens its pty; the stand-in ends with the IDE. The flasher's stand-in
 # (stubs/flasher: cmd.exe and vflash.cmd) is put on PATH, where File > Download OS finds it.
 set -euo pipefail
+# Files named on the command line are taken from the caller's folder; options (-L12) pass as they are.
+args=()
+for arg in "$@"; do [[ $arg == -?* || $arg == /* ]] || arg=$PWD/$arg; args+=("$arg"); done
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 export PATH="$PWD/stubs/flasher:$PATH"
@@ -16,4 +19,4 @@ python3 ../../../stubs/board/board.py COM1 &
 board=$!
 trap 'kill $board' EXIT
 while [ ! -L COM1 ]; do kill -0 $board; sleep 0.1; done
-LD_PRELOAD="$PWD/../../ptymodem.so" mono VenomIDE2.exe "$@"
+LD_PRELOAD="$PWD/../../ptymodem.so" mono VenomIDE2.exe "${args[@]}"
