@@ -29,10 +29,16 @@ namespace VenomIDE2
         {
             if (MdiParent != null)
             {
+                // The maximised state, which the MDI children share, leaves with the panel: the
+                // editor last active is brought to the front and given it back.
+                EditorForm lastEditForm = venomIdeMDI.ActiveEditForm;
+                bool maximised = MaximisedInMdi();
                 RemoveMyTab();
                 WindowState = FormWindowState.Normal;
                 DetachMdiWindowManager();
                 MdiParent = null;
+                lastEditForm?.Activate();
+                if (maximised && lastEditForm != null) lastEditForm.WindowState = FormWindowState.Maximized;
             }
             TopLevel = false;
             FormBorderStyle = FormBorderStyle.None;

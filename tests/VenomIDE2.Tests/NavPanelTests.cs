@@ -260,6 +260,18 @@ namespace VenomIDE2.Tests
             Assert.Equal("Undock terminal window|Undock navigation window|+-Docked view|Single file view|Terminal view", Menu());
             Assert.Equal("a.vnm,b.vnm", Tabs());
 
+            // Undocked and docked again, each panel leaves the editors as they were: the active one
+            // active and maximised (Mono gives the maximised state to the active MDI child alone).
+            Func<object[]> editors = () => Ide.Run(() => new object[] { ed[0].WindowState, ed[1].WindowState, Main.ActiveMdiChild, Main.ActiveEditForm });
+            object[] before = editors();
+            Assert.Equal(new object[] { FormWindowState.Maximized, ed[1] }, new[] { before[1], before[2] });
+            foreach (string toggle in new[] { "dockTerminalToolStripMenuItem_Click", "dockNavigationToolStripMenuItem_Click" })
+            {
+                Call(Main, toggle);
+                Call(Main, toggle);
+                Assert.Equal(before, editors());
+            }
+
             Call(Main, "terminalViewToolStripMenuItem_Click");
             Assert.Equal("Terminal,Navigation,a.vnm,b.vnm", Tabs());
             Assert.True(Ide.Run(() => Main.ActiveMdiChild == Main.terminalForm && Main.terminalForm.Width > 900));
