@@ -23,6 +23,7 @@ namespace VenomIDE2
         internal string FilePathName;
         internal int ProjectOrder;
         internal bool FormHasBeenClosed;
+        private bool closingWithMainWindow;
         internal bool FileModificationDetectionEnabled = true;
         internal bool DontPersistFile;
         internal int topMostParserLineStyled;
@@ -194,6 +195,8 @@ namespace VenomIDE2
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             base.OnFormClosing(e);
+            // Mono hands FormClosed the user's reason when the main window closes; FormClosing has it right.
+            closingWithMainWindow = e.CloseReason == CloseReason.MdiFormClosing;
             if (!venomIdeMDI.SaveModifiedFiles_PreCheck(new List<EditorForm> { this })) e.Cancel = true;
         }
 
@@ -209,7 +212,7 @@ namespace VenomIDE2
             venomIdeMDI.project.CloseSourceCode(this);
             venomIdeMDI.navPanel.BreadCrumbs.RemoveRefsToForm(this);
             base.OnFormClosed(e);
-            if (IsInProject && e.CloseReason != CloseReason.MdiFormClosing
+            if (IsInProject && !closingWithMainWindow
                 && !venomIdeMDI.EditorForms.Any(ef => ef.IsInProject && !ef.FormHasBeenClosed))
                 venomIdeMDI.project.ProjectCloseQuestionBox();
         }

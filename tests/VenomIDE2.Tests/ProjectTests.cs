@@ -233,7 +233,12 @@ namespace VenomIDE2.Tests
             Ide.Run(() => main.EditorForms.Single().Close());
             Assert.StartsWith("You have closed all the files in the project", Ide.Messages.Single());
             Assert.False(Ide.Run(() => main.project.IsOpen));
-            Finish();
+
+            // Closing the main window closes them without asking.
+            Open(project);
+            Ide.Messages.Clear();
+            Ide.Close();
+            Assert.Empty(Ide.Messages);
         }
 
         [Fact]
