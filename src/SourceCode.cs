@@ -439,7 +439,7 @@ namespace VenomIDE2
         internal SymbolReference SymbolAt(int position)
 		{
 			SymbolReference sr;
-			if (SymbolsByPosition.TryGetValue(position, out sr))
+			if (SymbolsByPosition != null && SymbolsByPosition.TryGetValue(position, out sr))
 				return sr;
 			return null;
 		}

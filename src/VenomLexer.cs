@@ -249,8 +249,8 @@ namespace VenomIDE2
         }
 
         /// <summary>
-        /// Links uses to definitions, marks reachable procedures, then sorts errors. Any exception
-        /// here is swallowed, leaving that work partly done.
+        /// Links uses to definitions, marks reachable procedures, then sorts errors. An exception
+        /// here goes on to the parse's caller, which reports it.
         /// </summary>
         internal void PostProcessing()
         {
@@ -263,6 +263,7 @@ namespace VenomIDE2
             catch
             {
                 Debug.WriteLine("Exception during parser post processing!");
+                throw;
             }
         }
 
@@ -1139,7 +1140,6 @@ namespace VenomIDE2
                         tok = new Token(this, TokType.GlobalName, name);
 
                         sr = tok.SymbolRef;
-                        AddUserSymbol(sr);
 
                         bool isGlobal = GlobalNames.TryGetValue(name, out SymbolReference sr2);
                         if (isGlobal)
@@ -1156,6 +1156,9 @@ namespace VenomIDE2
 
                         if (isGlobal)
                         {
+                            // Only a name that is global is recorded as one; any other becomes
+                            // the unknown name below.
+                            AddUserSymbol(sr);
                             if (Mode.HasFlag(LexModes.SetClassGlobals))
                             {
                                 if (ClassGlobalNames.ContainsKey(name))
@@ -1330,13 +1333,14 @@ namespace VenomIDE2
                         NonFatalSyntaxError("#Else without #If", new Token(this, TokType.PreProc));
                     if (CurrentHashIfState.HasFlag(HashIfState.SeenElse))
                         NonFatalSyntaxError("Too many #Elses", new Token(this, TokType.PreProc));
-                    // #Else turns on only when no earlier branch of this #If was taken. SeenElse
-                    // makes a later #ElIf or second #Else an error.
+                    // #Else turns on only when no earlier branch of this #If was taken and the
+                    // enclosing region is live. SeenElse makes a later #ElIf or second #Else an
+                    // error.
                     if (CurrentHashIfState.HasFlag(HashIfState.SeenOn))
                     {
                         CurrentHashIfState &= ~HashIfState.On;
                     }
-                    else
+                    else if (HashIfStack.Count == 0 || HashIfStack.Peek().HasFlag(HashIfState.On))
                     {
                         CurrentHashIfState |= HashIfState.On;
                     }

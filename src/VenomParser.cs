@@ -1407,11 +1407,12 @@ namespace VenomIDE2
             LexModes oldLexMode = this.Lex.Mode;
 
             // The lexer looks up names in the base class while the message name is read, then the
-            // current class is put back.
+            // current class is put back, also when the name is a syntax error.
             this.Lex.CurrentClassRef = baseCSR;	//used if Lex mode is update
             this.Lex.Mode = LexModes.SeeMembers;
-            Token messageTok = this.Lex.MustHaveToken_ForceNameLikeSymbols(TokType.MemberName);
-            this.Lex.CurrentClassRef = oldCSR;
+            Token messageTok;
+            try { messageTok = this.Lex.MustHaveToken_ForceNameLikeSymbols(TokType.MemberName); }
+            finally { this.Lex.CurrentClassRef = oldCSR; }
             this.Lex.Mode = oldLexMode; // request it back again
 
             this.OptionalParameterList();
@@ -1986,8 +1987,14 @@ namespace VenomIDE2
                     case TokType.Star: lhs.Value = (int)lhs.Value * (int)rhs.Value; break;
                     case TokType.Slash:
                     // Slash and Div both use integer division: 7/2 gives 3. A zero right operand
-                    // throws DivideByZeroException.
-                    case TokType.Div: lhs.Value = (int)lhs.Value / (int)rhs.Value; break;
+                    // is an error, and the expression is not constant.
+                    case TokType.Div:
+                        if ((int)rhs.Value == 0)
+                        {
+                            this.Lex.NonFatalSyntaxError("Division by zero.", node.Token);
+                            return null;
+                        }
+                        lhs.Value = (int)lhs.Value / (int)rhs.Value; break;
                     case TokType.Equals: lhs.Value = (int)lhs.Value == (int)rhs.Value ? 1 : 0; break;
                     case TokType.GreaterThan: lhs.Value = (int)lhs.Value > (int)rhs.Value ? 1 : 0; break;
                     // This is written as a negated less-than: 5 >= 5 gives 1.

@@ -89,18 +89,19 @@ namespace VenomIDE2.Tests
         public void SyntaxCheckReportsErrorsOnTheirLinesAndCountsThemInTheStatusBar()
         {
             List<SourceCode> files = Parse("a.vnm", "Class Shape\n  sides Int\n  To Grow\n    area := 3\n  End\nEnd\n" +
-                           "To check(n)\n  Break\n  Select Case n\n    Case 1 Print \"one\"\n    Case 2, 1 Print \"two\"\n  Print \"open\nEnd\n",
+                           "To check(n)\n  Break\n  Select Case n\n    Case 1 Print \"one\"\n    Case 2, 1 Print \"two\"\n    Case 4 / 0 Print \"none\"\n  Print \"open\nEnd\n",
                   "b.vnm", "Print \"hi\"\nTo main\n  #If 1\n  check(1)\nEnd\n");
             Assert.Equal(new[]
             {
                 "a.vnm:4 Undeclared Local, Member or Global variable used inside Class",
                 "a.vnm:8 Break used outside of loop.",
                 "a.vnm:11 Duplicate Case value.",
-                "a.vnm:12 Unbalanced quotation mark",
+                "a.vnm:12 Division by zero.",
+                "a.vnm:13 Unbalanced quotation mark",
                 "b.vnm:1 Unenclosed code will execute during download",
                 "b.vnm:6 Missing #EndIf? : 1",
             }, Errors());
-            Assert.Equal("5 errors and 1 warnings", Status);
+            Assert.Equal("6 errors and 1 warnings", Status);
             Assert.Equal("Syntax error, line 11: Duplicate Case value.", Ide.Run(() => Main.venomParser.Lex.SyntaxErrorList[2].ToString()));
             // Each error's span carries its indicator in the file's open editor; a warning its own.
             Ide.Run(() =>
@@ -125,7 +126,8 @@ namespace VenomIDE2.Tests
                 "a.vnm", "#Define LIMIT 10\nClass Animal\n  legs Int\n  Private secret Int\n  To Initialise\n    legs := 4\n    Return This\n  End\nEnd\n" +
                          "To helper(count)\n  Local total\n  total := count + LIMIT\n  Return total\nEnd\n",
                 "b.vnm", "Class Dog : Animal\n  To Speak\n    Local n\n    n := legs + secret\n    Return n\n  End\nEnd\n" +
-                         "To main\n  Make rex Dog\n  helper(LIMIT)\nEnd\n");
+                         "To main\n  Make rex Dog\n  helper(LIMIT)\nEnd\n",
+                "c.vnm", "Class Cat : Animal\n  To Purr\n    Base.1\n  End\n  tail Int\nEnd\n");
             Ide.Run(() =>
             {
                 SourceCode a = files[0], b = files[1];
@@ -146,12 +148,14 @@ namespace VenomIDE2.Tests
                 Assert.True(dog.ClassData.Instantiated);
                 // A Private member of the base class is not seen from the derived class.
                 Assert.Null(Symbol(b, "secret", 4).Definition);
+                // After a Base send's bad message name, members go on into their own class.
+                Assert.Same(Symbol(files[2], "Cat", 1), Symbol(files[2], "tail", 5).Scope);
                 // The symbol map of a closed file: definitions with their source lines.
                 Assert.Equal(new[] { "#Define LIMIT 10", "Class Animal", "legs Int", "Private secret Int", "To Initialise", "To helper(count)" },
                              a.NavigationNodeList().Select(nn => nn.Text));
                 Assert.Equal(9, a.LineNumberFromPosition(Symbol(a, "helper", 10).Position));
             });
-            Assert.Equal(new[] { "b.vnm:4 Undeclared Local, Member or Global variable used inside Class" }, Errors());
+            Assert.Equal(new[] { "b.vnm:4 Undeclared Local, Member or Global variable used inside Class", "c.vnm:3 Expected Member name" }, Errors());
             Ide.Close();
         }
 
@@ -193,16 +197,17 @@ namespace VenomIDE2.Tests
         [Fact]
         public void HashIfElIfAndElseKeepOnlyTheFirstTrueBranch()
         {
-            EditorForm h = Parse("h.vnm", "#Define VERSION 3\n#If VERSION > 5\nTo high\nEnd\n#ElIf VERSION = 3\nTo three\n" +
+            // An #Else inside a switched-off branch stays off.
+            EditorForm h = Parse("h.vnm", "#Define VERSION 3\n#If VERSION > 5\n#If 0\n#Else\nTo high\nEnd\n#EndIf\n#ElIf VERSION = 3\nTo three\n" +
                            "  #If 0\n  Break\n  #ElIf 1\n  Nop\n  #Else\n  Break\n  #EndIf\nEnd\n" +
                            "#ElIf 1\nTo later\nEnd\n#Else\nTo other\nEnd\n#EndIf\n#Else\n#EndIf\n")[0].EditorForm;
             Assert.True(Defined("three"));
             Assert.False(Defined("high") || Defined("later") || Defined("other"));
-            Assert.Equal(new[] { "h.vnm:22 #Else without #If", "h.vnm:23 Unexpected #EndIf" }, Errors());
+            Assert.Equal(new[] { "h.vnm:25 #Else without #If", "h.vnm:26 Unexpected #EndIf" }, Errors());
             // The switched-off lines (counted from 0, the end exclusive) form the editor's regions.
-            Assert.Equal(new[] { "2-4", "7-8", "11-12", "15-20" },
+            Assert.Equal(new[] { "2-7", "10-11", "14-15", "18-23" },
                          Ide.Run(() => h.HashIfRegions.Select(r => r.StartLine + "-" + r.EndLine).ToArray()));
-            Assert.Equal(VenomStyleLexer.HASHIFOFF_STYLE, Ide.Run(() => h.Editor.GetStyleAt(h.Editor.Lines[16].Position)));
+            Assert.Equal(VenomStyleLexer.HASHIFOFF_STYLE, Ide.Run(() => h.Editor.GetStyleAt(h.Editor.Lines[19].Position)));
             Ide.Close();
         }
 
@@ -284,7 +289,9 @@ namespace VenomIDE2.Tests
             Assert.Equal("1 errors", Status);
             Assert.False(Ide.Run(() => worker.IsBusy));
 
-            // Dividing by zero in an #If throws out of the parser.
+            // A fault inside the parse (here the file's token list taken away) throws out of the
+            // parser.
+            SourceCode x = Parse("x.vnm", "To main\nEnd\n")[0];
             var reports = new List<string>();
             Ide.Answer<Form>(f =>
             {
@@ -292,12 +299,14 @@ namespace VenomIDE2.Tests
                 f.Controls.OfType<CheckBox>().First().Checked = false;
                 f.Controls.OfType<Button>().First().PerformClick();
             });
-            Parse("x.vnm", "#If 1 / 0\n#EndIf\n");
-            Assert.StartsWith("Parser exception: Parser exception in x.vnm, line 1:\r\nSystem.DivideByZeroException", Assert.Single(reports));
+            Ide.Run(() => x.TokenList = null);
+            Reparse();
+            Assert.Matches(@"^Parser exception: Parser exception in x\.vnm, line \d+:\r\nSystem\.NullReferenceException", Assert.Single(reports));
             Assert.False(Main.ParserExeptionFlag);
             Ide.Answer<Form>(f => { reports.Add(f.Text); f.Close(); });
             Reparse();
             Assert.Single(reports);
+            Ide.Run(() => x.TokenList = new List<Token>());
             // The answer left for a second report is used up here.
             Ide.Start(() => Main.DeveloperDebugExceptionDialogue("", "drain", out bool again));
             Ide.WaitFor(() => Ide.PendingAnswers == 0);
