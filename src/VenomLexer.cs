@@ -546,9 +546,11 @@ namespace VenomIDE2
             if (FirstTokenAfterCursor == null && t.Position >= CursorPosition)
                 FirstTokenAfterCursor = t;
 
-            // Every scanned token is logged, including macro names echoed before expansion. A
-            // token pushed back and re-read is not logged twice.
-            SourceCode.TokenList.Add(t);
+            // Every scanned token is logged once; a token pushed back and re-read is not logged
+            // twice. A macro's name is not logged: the first token of its expansion, logged by the
+            // nested call that read it, stands at the name's position.
+            if (SourceCode.TokenList.LastOrDefault() != t)
+                SourceCode.TokenList.Add(t);
             return t;
         }
 
@@ -1892,6 +1894,8 @@ namespace VenomIDE2
                 // the block.
                 if (end > 0)
                     end += searchStr.Length;
+                else
+                    end = Text.Length;
 
             }
             while (ReadPoint < end)

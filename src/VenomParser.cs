@@ -1034,11 +1034,13 @@ namespace VenomIDE2
         {
             ParseNode prefixOp = null, firstPrefixOp = null, prevPrefixOp = null;
 
-            // Prefix operators are gathered first and linked after the factor: the last one's LHS
-            // becomes the factor, and the first one is returned as the root.
+            // Prefix operators are gathered first, each one the LHS of the one before, and linked
+            // after the factor: the last one's LHS becomes the factor, and the first one is
+            // returned as the root.
             while ((prefixOp = this.GetPrefixOp()) != null)
             {
                 if (firstPrefixOp == null) firstPrefixOp = prefixOp;
+                else prevPrefixOp.LHS = prefixOp;
                 prevPrefixOp = prefixOp;
             }
 
@@ -1071,8 +1073,6 @@ namespace VenomIDE2
 
             if (firstPrefixOp != null)
             {
-                // Only the innermost prefix is linked to the factor. With two or more prefixes,
-                // the outer prefix nodes keep no LHS pointing to the inner ones.
                 prevPrefixOp.LHS = pNode;
                 pNode = firstPrefixOp;
             }

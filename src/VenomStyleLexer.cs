@@ -334,9 +334,10 @@ namespace VenomIDE2
                         }
                         else
                         {
-                            // Unlike LoadDictionary this throws on a duplicate word (case
-                            // ignored), and the catch below then drops every word after it.
-                            dictionary.Add(word, lastStyle);
+                            // As in LoadDictionary, the first of two words differing only in
+                            // case keeps its style.
+                            if (!dictionary.ContainsKey(word))
+                                dictionary.Add(word, lastStyle);
                         }
                         
                     }
@@ -717,9 +718,7 @@ namespace VenomIDE2
                 StyleToken(EMBEDDED_TEXT_STYLE);
 
  
-                // Goes 2 past the end of "TextBlock End", since p + 2 already skipped the CRLF;
-                // the overshoot is clamped in GetTokenStartAndLength.
-                _readpoint += "\r\nTextBlock End".Length;  // points to first space after end
+                _readpoint += "TextBlock End".Length;  // points to first space after end
                 StyleToken(VENOM_KEYWORD_STYLE);
             }
             else
