@@ -267,7 +267,7 @@ namespace VenomIDE2
         }
 
         /// <summary>
-        /// The symbol the caret is at the start of or inside.
+        /// The symbol the caret is at the start of, inside or just after.
         /// </summary>
         private int SymbolStartAtCaret { get { return Editor.WordStartPosExclRhs(Editor.CurrentPosition); } }
 

@@ -169,7 +169,7 @@ namespace VenomIDE2
 			process.Exited += (sender, args) => tcs.TrySetResult(null);
 			// A default token can never be cancelled, so no registration is made for it.
 			if (cancellationToken != default(CancellationToken))
-				cancellationToken.Register(() => tcs.SetCanceled());
+				cancellationToken.Register(() => tcs.TrySetCanceled());
 			return tcs.Task;
 		}
 
@@ -933,7 +933,7 @@ namespace VenomIDE2
 
             // if pos is right at the end of a word, want to look up the preceding word.
             if (pos == wordEnd)
-                return pos;
+                return wordStart;
             return wordStart;
         }
 

@@ -1130,7 +1130,7 @@ namespace VenomIDE2
 
             singleFileViewToolStripMenuItem.Checked = (terminalForm.Dock == DockStyle.None && navPanel.Dock == DockStyle.None
                                                        && ActiveMdiChild == ActiveEditForm
-                                                       && ActiveEditForm.WindowState == FormWindowState.Maximized);
+                                                       && ActiveEditForm?.WindowState == FormWindowState.Maximized);
             singleFileViewToolStripMenuItem.Enabled = (ActiveEditForm != null);
         }
 

@@ -30,7 +30,7 @@ namespace VenomIDE2
 
         internal async Task DownloadSelectedText(String text, String fileName, int LineNumber)
         {
-            await PrepareForDownload();
+            if (!await PrepareForDownload()) return;
 
             // FirstFile is left false, so the selection is never sent as the start of a program.
             // DeleteOldFile is false, so the old file on the device is kept.

@@ -239,7 +239,7 @@ namespace VenomIDE2
 
         private void Menu_File_Save_as_Click(object sender, EventArgs e)
         {
-            // There is no null check here, so this handler assumes an editor window is active.
+            if (NoEditorWindows) return;
             ActiveEditForm.SaveAs();
         }
 
@@ -586,7 +586,7 @@ namespace VenomIDE2
                 return false;
             }
             if (!terminalForm.CanTransmit()) return false;
-            await PrepareForDownload();
+            if (!await PrepareForDownload()) return false;
             var helper = new SourceCode(filePathName, 0);
             return await AwaitSignalAfter(() => { helper.Download(true, true, project); return Task.CompletedTask; });
         }
@@ -643,12 +643,13 @@ namespace VenomIDE2
 
         /// This procedure preforms various jobs whenever a download is initiated.
         /// It must be run by download procedures that download source code or that send files to the SD card.
+        /// False when syntax errors stop the download; the caller then sends nothing.
         /// </summary>
-        private async Task PrepareForDownload()
+        private async Task<bool> PrepareForDownload()
         {
             terminalForm.ShowCommandPrompt = false;
 
-            if (CheckForSyntaxErrors()) return;
+            if (CheckForSyntaxErrors()) return false;
 
             terminalForm.CheckClearScreen();
 
@@ -658,6 +659,7 @@ namespace VenomIDE2
             // We must allow the program to disable serial input on download.  Otherwise logfile transmit messages are
             // interspersed within the .hex file
             await ExplicitSubmitCommand(VenomRxDisableString);
+            return true;
         }
 
         // Encodes a program for sending to the VM: a header line with the file path, start line, checksum and flags,
@@ -882,8 +884,14 @@ namespace VenomIDE2
             if (ef == null && project.IsOpen)
             {
                 // A file not already open is looked up in the project folder; without an open
-                // project the error cannot be located.
-                ef  = OpenForEditing(project.FullPathName(errorInformation.FileName));
+                // project the error cannot be located. Abort or Ignore on a missing file ends the
+                // navigation.
+                try
+                {
+                    ef  = OpenForEditing(project.FullPathName(errorInformation.FileName));
+                }
+                catch (AbortException) { return; }
+                catch (IgnoreException) { return; }
             }
             if (ef == null) MessageBox.Show("Could not find source file: " + errorInformation.FileName, "Find error source");
             else

@@ -224,8 +224,8 @@ namespace VenomIDE2 {
                     while (true) {
                         string s = tr.ReadLine(); lineNum++;
                         if (s == null) break;
-                        // An empty line in an old-format file makes s[0] throw; the catch below
-                        // then reports the failure and leaves the project closed.
+                        // An empty line, such as a trailing one, names no file.
+                        if (s.Length == 0) continue;
                         if (s[0] != '[') {
                             ProjectFiles.Add(s);
 

@@ -268,6 +268,8 @@ namespace VenomIDE2.Tests
                 Ide.Run(() => Key(ef.Editor, Keys.Shift | Keys.F12));
                 return Items(list);
             };
+            // The caret just after a word takes that word.
+            Assert.Equal(Listed(ef, 2, 5, 9), references(2, "total"));
             Assert.Equal(Listed(ef, 2, 5, 9), references(2, "to"));
             Assert.Equal(Listed(ef, 3, 13), references(13, "Init"));
             Assert.Equal(Listed(ef, 4, 17), references(17, "Gr"));

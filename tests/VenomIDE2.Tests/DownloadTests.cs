@@ -213,6 +213,16 @@ namespace VenomIDE2.Tests
                 Ide.Run(() => editor.Editor.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Download selected text").PerformClick());
                 Received(board, "RxDisable\r" + Packet("s.vnm", 3, "To helper\r\n  Print 1\r\n", DontReport | ShowWarnings | LastFile), "the selection");
                 Assert.EndsWith("\n  To helper\nLoaded s.vnm lines 4-5 ($" + Regex.Match(board.Received, @"\$([0-9A-F]+)  ").Groups[1].Value + ", flags $91)\n> ", board.Screen);
+
+                // Syntax errors stop it, as they stop the other downloads: the board hears only
+                // the command after it.
+                EditorForm bad = Open(board, Ide.Write("e.vnm", "To main\r\n  Break\r\nEnd\r\n"));
+                Ide.Run(() => bad.Editor.SelectLines(0, 2));
+                board.ClearReceived();
+                Ide.Run(() => bad.Editor.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Download selected text").PerformClick());
+                Assert.StartsWith("There are syntax errors in the Venom code.", Ide.Messages.Last());
+                board.Command("Print 2");
+                Assert.Equal("Print 2\r", board.Received);
             });
         }
 
@@ -274,6 +284,15 @@ namespace VenomIDE2.Tests
                 Ide.Run(() => list.Items[1].Selected = true);
                 Ide.Run(() => T.Call(analyser, "entryList_ItemActivate", null, EventArgs.Empty));
                 Assert.Equal("Could not find source file: t.vnm", Ide.Messages.Single());
+                // In a project the file is looked for in its folder; Ignore on its absence ends the
+                // navigation.
+                Ide.Write("dump/u.vnm", "To u\r\nEnd\r\n");
+                string vpj = Ide.Write("dump/p.vpj", "<VenomProject><ProjectFiles><string>u.vnm</string></ProjectFiles></VenomProject>");
+                Ide.Run(() => board.Main.project.Open(vpj));
+                Ide.Answer("Ignore");
+                Ide.Run(() => T.Call(analyser, "entryList_ItemActivate", null, EventArgs.Empty));
+                Assert.Equal("File does not exist: " + Path.Combine(Ide.Folder, "dump", "t.vnm"), Ide.Messages.Last());
+                Assert.Equal(new[] { "u.vnm" }, Ide.Run(() => board.Main.EditorForms.Select(ef => ef.FileName)));
 
                 Ide.Run(() => board.Terminal.ClearTerminalScreen());
                 Ide.Run(() => T.Click(board.Main, "analyseStackDumpToolStripMenuItem_Click"));

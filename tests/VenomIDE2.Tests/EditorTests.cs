@@ -70,6 +70,23 @@ namespace VenomIDE2.Tests
         }
 
         [Fact]
+        public void SaveAsWritesTheTextUnderTheNameGivenAndDoesNothingWithoutAnEditor()
+        {
+            Ide.Menu("Menu_File_Save_as_Click");
+            EditorForm ef = Ide.Open(Ide.Write("first.vnm", "To Main\r\nEnd\r\n"));
+            string copy = Path.Combine(Ide.Folder, "second.vnm");
+            Ide.Answer<Form>(dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = copy;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+            });
+            Ide.Menu("Menu_File_Save_as_Click");
+            Assert.Equal("To Main\r\nEnd\r\n", File.ReadAllText(copy));
+            Assert.Equal(new[] { copy, "second.vnm" }, Ide.Run(() => new[] { ef.FilePathName, ef.MyTabPage.Text }));
+            CloseAll();
+        }
+
+        [Fact]
         public void DroppedFilesOpenAndADroppedProjectOpensTheProject()
         {
             VenomIdeMDI main = Main;

@@ -134,7 +134,8 @@ namespace VenomIDE2.Tests
             Ide.Write("old/one.vnm", "1\r\n");
             Ide.Write("old/two.vnm", "2\r\n");
             string xml = XmlProject("old/new.vpj", "", "one.vnm");
-            string lines = Ide.Write("old/lines.vpj", "two.vnm\r\none.vnm\r\n");
+            // A blank line names no file.
+            string lines = Ide.Write("old/lines.vpj", "two.vnm\r\none.vnm\r\n\r\n");
             string sections = Ide.Write("old/sections.vpj", "[Files]\r\nFile1= one.vnm\r\n\r\nFile2=two.vnm\r\n");
             Open(xml);
             Ide.Run(() => main.EditorForms.Single().Editor.InsertText(0, "x"));
@@ -150,7 +151,7 @@ namespace VenomIDE2.Tests
             // Manage asks before overwriting the old format; Cancel leaves the file as it was.
             foreach (string answer in new[] { "Cancel", "OK" })
             {
-                Assert.Equal("two.vnm\r\none.vnm\r\n", File.ReadAllText(lines));
+                Assert.Equal("two.vnm\r\none.vnm\r\n\r\n", File.ReadAllText(lines));
                 Ide.Answer<ProjectManagerForm>(manager => manager.AcceptButton.PerformClick());
                 Ide.Answer(answer);
                 Ide.Menu("Menu_Project_Manage_Click");
