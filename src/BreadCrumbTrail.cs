@@ -330,9 +330,9 @@ namespace VenomIDE2
                 else
                 {
                     int neg = -edit.Length;
-                    // Example: deleting 5 chars at 100 moves a crumb at 110 to 105. A crumb at 104
-                    // falls inside the deleted text and is flagged.
-                    if (Position > edit.Position + neg)
+                    // Example: deleting 5 chars at 100 moves a crumb at 110 to 105, and one at 105 to
+                    // 100. A crumb at 104 falls inside the deleted text and is flagged.
+                    if (Position >= edit.Position + neg)
                     {
                         Position -= neg;
                     }

@@ -1112,7 +1112,8 @@ namespace VenomIDE2
             return scintilla.SelectionRange();
         }
 
-        // Note last arg is inclusive just as if you typed the two numbers into the Find and Replace dialog's 'lines' selection.
+        // Note last arg is inclusive just as if you typed the two numbers into the Find and Replace dialog's 'lines' selection:
+        // the first line is counted from 0 and the last from 1, so (first - 1, last) covers the lines typed.
         internal static Range RangeFromLines(this Scintilla Editor, int startLineNumber, int endLineNumber)
         {
             Line startLine = Editor.Lines[startLineNumber];

@@ -331,6 +331,7 @@ namespace VenomIDE2
                 // when HTML is being pasted the LineEnding gets doubled, needs to be a bug with ScintillaNET. 
                 // - There may be a better way to fix this issue, but this works
                 var text = data.GetData(DataFormats.Text) as string;
+                if (text == null) return;
                 // Only doubled CRLF pairs are collapsed. Three line breaks in a row become two,
                 // not one.
                 var intstr = text.Replace("\r\n\r\n", "\r\n");

@@ -836,8 +836,9 @@ namespace VenomIDE2
                         VisualDesigner = new VisualDesigner(this);
                     VisualDesigner.ShowDialog();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, "Visual Designer");
                 }
             }
         }

@@ -102,7 +102,7 @@ namespace VenomIDE2
                     command, arguments, ex.Message);
                 throw new WindowsCommandLineException(error);
             }
-            
+            p.Dispose();
         }
     }
 
