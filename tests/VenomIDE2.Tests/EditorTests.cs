@@ -73,8 +73,8 @@ namespace VenomIDE2.Tests
         public void SaveAsWritesTheTextUnderTheNameGivenAndDoesNothingWithoutAnEditor()
         {
             Ide.Menu("Menu_File_Save_as_Click");
-            EditorForm ef = Ide.Open(Ide.Write("first.vnm", "To Main\r\nEnd\r\n"));
-            string copy = Path.Combine(Ide.Folder, "second.vnm");
+            EditorForm ef = Ide.Open(Ide.Write("saveas/first.vnm", "To Main\r\nEnd\r\n"));
+            string copy = Path.Combine(Ide.Folder, "saveas", "second.vnm");
             Ide.Answer<Form>(dialog =>
             {
                 dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = copy;
