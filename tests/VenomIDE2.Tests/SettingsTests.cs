@@ -242,7 +242,9 @@ namespace VenomIDE2.Tests
                 object config = typeof(VenomIdeMDI).GetMethod("GetOurConfiguration", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 string settingsFolder = Path.GetDirectoryName((string)config.GetType().GetProperty("FilePath").GetValue(config));
                 if (Directory.Exists(settingsFolder)) Directory.Delete(settingsFolder, true);
+                // Each opener runs on its own; the second is asked for once the first has run.
                 Ide.Menu("openSettingsDirectoryToolStripMenuItem_Click");
+                Ide.WaitFor(() => File.Exists(opened), what: "the first opener");
                 Ide.Menu("openInstallationToolStripMenuItem_Click");
                 Ide.WaitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2, what: "the opener");
                 Assert.Equal(new[] { settingsFolder, Ide.Folder }, File.ReadAllLines(opened));
