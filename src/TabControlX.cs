@@ -59,6 +59,7 @@ namespace VenomIDE2
 			Font titleFont = this.Font;
 			// Draw it
 			g.DrawString(strTitle, titleFont, b, new PointF((float)r.X, (float)r.Y));
+			b.Dispose();
 
 		} // protected override void OnDrawItem(DrawItemEventArgs e)
 
@@ -80,6 +81,7 @@ namespace VenomIDE2
 
 			// Draw the tab close icon
 			g.DrawImage(img, pt);
+			p.Dispose();
 
 		} // private void DrawCloseBox(Graphics g, Brush b, Rectangle r, Image img)
 
@@ -129,6 +131,9 @@ namespace VenomIDE2
 		/// </summary>
 		protected override void OnMouseClick(MouseEventArgs e)
 		{
+			// Call MouseClick event in case someone's using it
+			base.OnMouseClick(e);
+
 			Point p = e.Location;
 
 			// Every tab is tested, not just the first match, and CloseTab runs inside the loop
@@ -160,10 +165,10 @@ namespace VenomIDE2
 			if (lastCloseboxIndex == index)
 				return;
 
-			// Only the new tab's image is changed here; the previous highlight is not reset when
-			// moving straight from one close box to another.
 			if (index >= 0)
 			{
+				// Moving straight from one close box to another clears the previous highlight.
+				ResetCloseBoxImage();
 				// If the cursor is on the tab, replace the image on it
 				TabPages[index].ImageIndex = 1;
 			}

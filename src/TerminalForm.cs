@@ -201,7 +201,7 @@ namespace VenomIDE2
                 int newfs;
                 if (e.Delta > 0)
                 {
-                    if (_fontSize > MaxFontSize) return;
+                    if (_fontSize >= MaxFontSize) return;
                     newfs = ++_fontSize;
                     ChangeFont(newfs);
                 }
@@ -809,6 +809,7 @@ namespace VenomIDE2
         {
             using (Graphics graphicsObject = pictureBox1.CreateGraphics())
             {
+                termFont?.Dispose();
                 termFont = new Font("Courier New", _fontSize);
                 string measureString = new string('x', TerminalColumns);
                 // Measures a string of TerminalColumns 'x' characters and divides by the count,
@@ -1663,10 +1664,9 @@ namespace VenomIDE2
                         default:
                             // Any other CSI sequence is swallowed: digits and ';' are parameters,
                             // and the first other byte is the final character, which is consumed
-                            // too.
-                            do
+                            // too (with no parameters, it is the byte already read).
+                            while (((ch >= '0') && (ch <= '9')) || (ch == ';'))
                                 ch = (char)serialPort1.ReadByte();
-                            while (((ch >= '0') && (ch <= '9')) || (ch == ';'));
                             break;
                     }
                     break;
