@@ -336,6 +336,7 @@ namespace VenomIDE2
         private void JumpTo(SymbolReference target)
         {
             EditorForm targetForm = target.SourceCode.OpenForEditing();
+            if (targetForm == null) return;
             venomIdeMDI.navPanel.AddBreadcrumb(targetForm, target.Position, this);
             targetForm.NavigateTo(target.Position);
         }

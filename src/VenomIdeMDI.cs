@@ -490,9 +490,15 @@ namespace VenomIDE2
             return form;
         }
 
+        /// <summary>
+        /// Null when the file is missing and the user answers Abort or Ignore.
+        /// </summary>
         internal EditorForm OpenForEditing(string filePathName)
         {
-            var ef = EditorWindow(filePathName);
+            EditorForm ef;
+            try { ef = EditorWindow(filePathName); }
+            catch (AbortException) { return null; }
+            catch (IgnoreException) { return null; }
             ReconfigureSourceCode();    // just to ensure that it is configured properly!
             return ef;
         }
@@ -885,14 +891,8 @@ namespace VenomIDE2
             if (ef == null && project.IsOpen)
             {
                 // A file not already open is looked up in the project folder; without an open
-                // project the error cannot be located. Abort or Ignore on a missing file ends the
-                // navigation.
-                try
-                {
-                    ef  = OpenForEditing(project.FullPathName(errorInformation.FileName));
-                }
-                catch (AbortException) { return; }
-                catch (IgnoreException) { return; }
+                // project the error cannot be located.
+                ef  = OpenForEditing(project.FullPathName(errorInformation.FileName));
             }
             if (ef == null) MessageBox.Show("Could not find source file: " + errorInformation.FileName, "Find error source");
             else

@@ -284,14 +284,15 @@ namespace VenomIDE2.Tests
                 Ide.Run(() => list.Items[1].Selected = true);
                 Ide.Run(() => T.Call(analyser, "entryList_ItemActivate", null, EventArgs.Empty));
                 Assert.Equal("Could not find source file: t.vnm", Ide.Messages.Single());
-                // In a project the file is looked for in its folder; Ignore on its absence ends the
-                // navigation.
+                // In a project the file is looked for in its folder; Ignore on its absence opens
+                // nothing.
                 Ide.Write("dump/u.vnm", "To u\r\nEnd\r\n");
                 string vpj = Ide.Write("dump/p.vpj", "<VenomProject><ProjectFiles><string>u.vnm</string></ProjectFiles></VenomProject>");
                 Ide.Run(() => board.Main.project.Open(vpj));
                 Ide.Answer("Ignore");
                 Ide.Run(() => T.Call(analyser, "entryList_ItemActivate", null, EventArgs.Empty));
-                Assert.Equal("File does not exist: " + Path.Combine(Ide.Folder, "dump", "t.vnm"), Ide.Messages.Last());
+                Assert.Equal(new[] { "File does not exist: " + Path.Combine(Ide.Folder, "dump", "t.vnm"), "Could not find source file: t.vnm" },
+                             Ide.Messages.Skip(1));
                 Assert.Equal(new[] { "u.vnm" }, Ide.Run(() => board.Main.EditorForms.Select(ef => ef.FileName)));
 
                 Ide.Run(() => board.Terminal.ClearTerminalScreen());

@@ -138,6 +138,14 @@ namespace VenomIDE2.Tests
                 typeof(Control).GetMethod("OnMouseClick", Private).Invoke(main.MdiTabControl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, close.X + 4, close.Y + 4, 0) });
             });
             Assert.Empty(Ide.Run(() => main.EditorForms));
+
+            // A recent file gone from the disk is asked about; Ignore opens nothing.
+            File.Delete(b);
+            Ide.Messages.Clear();
+            Ide.Answer("Ignore");
+            Ide.Run(() => main.recentFilesToolStripMenuItem.DropDownItems.Cast<ToolStripItem>().First(item => item.Text == b).PerformClick());
+            Assert.Equal("File does not exist: " + b, Ide.Messages.Single());
+            Assert.Empty(Ide.Run(() => main.EditorForms));
             CloseAll();
         }
 
