@@ -101,7 +101,7 @@ namespace VenomIDE2
 
             foreach (var fileName in fileNames)
             {
-                EditorWindow(fileName);
+                OpenForEditing(fileName);
                 RecentFiles.Add(fileName);
             }
             ReconfigureSourceCode();

@@ -132,15 +132,19 @@ namespace VenomIDE2.Tests
         public void SecondaryCopyOpensItsCommandLineTakesFilesFromOthersAndExitsWithoutSavingSettings()
         {
             string first = Ide.Write("cmd/first.vnm", "To a\r\n  Print 1\r\n  Print 2\r\nEnd\r\n"), sent = Ide.Write("cmd/sent.vnm", "To b\r\nEnd\r\n");
+            string missing = Path.Combine(Ide.Folder, "cmd", "missing.vnm"), later = Ide.Write("cmd/later.vnm", "To c\r\nEnd\r\n");
             Ide.Close();
             Ide.Messages.Clear();
             string recent = Properties.Settings.Default.RecentFiles;
-            Ide.Invocation = d => { d.SecondaryInstance = d.GotCommandLine = true; d.FilePathNames.Add(first); d.GotoLineNumber = 3; };
+            Ide.Invocation = d => { d.SecondaryInstance = d.GotCommandLine = true; d.FilePathNames.AddRange(new[] { first, missing, later }); d.GotoLineNumber = 3; };
+            // A missing file is asked about; Ignore leaves it out and the files after it open.
+            Ide.Answer("Ignore");
             VenomIdeMDI main = Main();
             Assert.StartsWith("VenomIDE (2nd)", Ide.Run(() => main.Text));
-            Assert.Empty(Ide.Messages);     // no port is opened (COM1 is not there)
+            Assert.Equal(new[] { "File does not exist: " + missing }, Ide.Messages);     // no port is opened (COM1 is not there)
             Assert.False(Ide.Run(() => main.terminalForm.serialPort1.IsOpen));
             Assert.Equal(3, Ide.Run(() => main.EditFormFromPath(first).CurrentLine));
+            Assert.True(Ide.Run(() => main.AlreadyOpen(later)));
 
             // Another copy hands a file over as WM_COPYDATA.
             var data = new WindowsNativeMethodsHelper.COPYDATASTRUCT { cbData = sent.Length + 1, lpData = sent };
