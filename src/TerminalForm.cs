@@ -26,14 +26,21 @@ namespace VenomIDE2
         private const int LeftMargin        = 3;
         private const int MaxFontSize       = 40;
         /// <summary>
-        /// Evaluates to 1, the smallest font size Ctrl+wheel can reach.
+        /// The smallest font size Ctrl+wheel can reach.
         /// </summary>
-        private const int MinFontSize       = MaxFontSize - MaxFontSize + 1;
+        private const int MinFontSize       = 1;
         /// <summary>
-        /// Besides the blink period in ticks, the same value serves as the minimum width for
-        /// "resize to widest" and as the tool tip line limit.
+        /// The cursor's blink period, in timer ticks.
         /// </summary>
         private const int flashSetting      = 20;
+        /// <summary>
+        /// "Resize to widest" makes the terminal at least this many columns wide.
+        /// </summary>
+        private const int MinWidestColumns  = 20;
+        /// <summary>
+        /// A clipboard with more line feeds than this is not shown in the paste item's tool tip.
+        /// </summary>
+        private const int MaxToolTipLines   = 20;
 
         private const int MaxLogSize = 500000;
 
@@ -198,19 +205,16 @@ namespace VenomIDE2
         {
             if (Control.ModifierKeys == Keys.Control)
             {
-                int newfs;
                 if (e.Delta > 0)
                 {
                     if (_fontSize >= MaxFontSize) return;
-                    newfs = ++_fontSize;
-                    ChangeFont(newfs);
+                    ChangeFont(++_fontSize);
                 }
                 else
                 {
                     if (_fontSize <= MinFontSize) return;
 
-                    newfs = --_fontSize;
-                    ChangeFont(newfs);
+                    ChangeFont(--_fontSize);
                 }
             }
             else
@@ -335,19 +339,19 @@ namespace VenomIDE2
                 // The progress bar only tracks transfers of more than 1000 pending units. Maximum
                 // rises to the largest backlog seen, and Value is the amount already sent. With
                 // 5000 queued, Maximum becomes 5000, and when 2000 remain Value is 3000.
-                int bigProgressBarLength = OutputQueueSize();
-                if (bigProgressBarLength > 1000)
+                int pendingOutput = OutputQueueSize();
+                if (pendingOutput > 1000)
                 {
-                    if (bigProgressBarLength > terminalProgressBar.Maximum)
+                    if (pendingOutput > terminalProgressBar.Maximum)
                     {
-                        terminalProgressBar.Maximum = bigProgressBarLength;
+                        terminalProgressBar.Maximum = pendingOutput;
                     }
-                    terminalProgressBar.Value = terminalProgressBar.Maximum - bigProgressBarLength;
+                    terminalProgressBar.Value = terminalProgressBar.Maximum - pendingOutput;
                 }
 
                 // Once the queue has drained, the bar resets to empty with Maximum 1, ready for
                 // the next download to set its own size.
-                if (bigProgressBarLength == 0 && terminalProgressBar.Value > 0)
+                if (pendingOutput == 0 && terminalProgressBar.Value > 0)
                 {
                     terminalProgressBar.Value = 0;
                     terminalProgressBar.Maximum = 1;
@@ -406,8 +410,7 @@ namespace VenomIDE2
             hScrollBar1.SmallChange = 1;
             // One page of horizontal scrolling is as many columns as fit in the picture box.
             // Maximum leaves two columns of slack beyond TerminalColumns.
-            int disp = (int)(pictureBox1.Width / fontWidth);
-            hScrollBar1.LargeChange = disp;
+            hScrollBar1.LargeChange = (int)(pictureBox1.Width / fontWidth);
             hScrollBar1.Maximum = TerminalColumns + 2;
         }
 
@@ -599,8 +602,7 @@ namespace VenomIDE2
 
         private void pasteClipboard()
         {
-            string pasteText = Clipboard.GetText();
-            SendString(pasteText);
+            SendString(Clipboard.GetText());
         }
 
         private void clearTerminal_Click(object sender, EventArgs e)
@@ -690,22 +692,20 @@ namespace VenomIDE2
 
         private void updateStatusStrip()
         {
-            string preext;
+            string prefix;
             if (AltPortIndex < 1)
             {
                 terminalConnectionLabel.BackColor = SystemColors.ControlLightLight;
-                preext = "";
+                prefix = "";
             }
             else
             {
                 terminalConnectionLabel.BackColor = Color.Yellow;
-                preext = "Alt: ";
+                prefix = "Alt: ";
             }
 
-            string com_port = serialPort1.PortName;
-            string extextstr = preext + com_port + ": "
+            terminalConnectionLabel.Text = prefix + serialPort1.PortName + ": "
                               + serialPort1.BaudRate + " Bd, " + HandshakeString(serialPort1.Handshake);
-            terminalConnectionLabel.Text = extextstr;
             if (serialPort1.IsOpen)
             {
                 ConnectionStatus.Text = "Open";
@@ -943,8 +943,7 @@ namespace VenomIDE2
         private void terminalRightClick(MouseEventArgs e)
         {
             ActiveControl = pictureBox1;
-            Point p = new Point(e.Location.X, e.Location.Y);
-            contextMenuStrip1.Show(this, p);
+            contextMenuStrip1.Show(this, e.Location);
         }
 
         private void resizeToColumnWidthToolStripMenuItem_Click(object sender, EventArgs e)
@@ -955,10 +954,10 @@ namespace VenomIDE2
         private void resizeToWidestTextToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int widestColumn = GetWidestColumnUsed(false);
-            // Never shrinks below flashSetting (20) columns, even when the visible text is
+            // Never shrinks below MinWidestColumns (20) columns, even when the visible text is
             // narrower.
-            if (widestColumn < flashSetting) // arbitrary number - less than a typical welcome message
-                widestColumn = flashSetting;
+            if (widestColumn < MinWidestColumns) // arbitrary number - less than a typical welcome message
+                widestColumn = MinWidestColumns;
 
             TerminalSetToColumnWidth(widestColumn);
         }
@@ -977,12 +976,12 @@ namespace VenomIDE2
         {
             copyToolStripMenuItem.Enabled = selection.Active;
             pasteToolStripMenuItem.Enabled = Clipboard.ContainsText();
-            Control coc = WidthSettingControl();
+            Control widthControl = WidthSettingControl();
 
-            resizeToColumnWidthToolStripMenuItem.Enabled = canExpandToColumnWidth(TerminalColumns, coc);
+            resizeToColumnWidthToolStripMenuItem.Enabled = canExpandToColumnWidth(TerminalColumns, widthControl);
             resizeToColumnWidthToolStripMenuItem.Text = "Resize to " + TerminalColumns + " columns";
 
-            resizeToWidestTextToolStripMenuItem.Enabled = canExpandToColumnWidth(GetWidestColumnUsed(false), coc);
+            resizeToWidestTextToolStripMenuItem.Enabled = canExpandToColumnWidth(GetWidestColumnUsed(false), widthControl);
 
             closeToolStripMenuItem.Text = serialPort1.IsOpen ? "Close port" : "Open port";
             alternativePortToolStripMenuItem.Enabled = AltPortAvailable();
@@ -994,9 +993,9 @@ namespace VenomIDE2
         {
             string cb = Clipboard.GetText();
             int lines = cb.Count(c => c == '\n');
-            // A clipboard with more than flashSetting (20) line feeds is replaced by a placeholder
+            // A clipboard with more than MaxToolTipLines (20) line feeds is replaced by a placeholder
             // in the tool tip.
-            if (lines > flashSetting)
+            if (lines > MaxToolTipLines)
                 cb = "(Clipboard too large to show in tool tip)";
             return cb;
         }
@@ -1032,29 +1031,29 @@ namespace VenomIDE2
 
         private void TerminalSetToColumnWidth(int cols)
         {
-            Control coc = WidthSettingControl(); // changes width of 'this' (maybe not set)
+            Control widthControl = WidthSettingControl(); // changes width of 'this' (maybe not set)
 
-            int setWidth = ControlWidthForColumns(cols, coc);
+            int setWidth = ControlWidthForColumns(cols, widthControl);
             int maxWidth = maxTerminalWidth();
             setWidth = Math.Min(setWidth, maxWidth);
 
             if (MaximisedInMdi())
             {                
-                // When the main window is maximised in MDI, its width is set instead. If it sits
-                // right of the screen centre it is moved left by the growth so it grows toward the
-                // centre.
+                // When the terminal is maximised in the main window, the main window's width is
+                // set instead. If it sits right of the screen centre it is moved left by the growth
+                // so it grows toward the centre.
                 int xShift = setWidth - venomIdeMDI.Width;
-                int terminalX = venomIdeMDI.Location.X;
-                int middleTerminal = terminalX + venomIdeMDI.Width / 2;
+                int mainX = venomIdeMDI.Location.X;
+                int middleMain = mainX + venomIdeMDI.Width / 2;
                 int middleScreen = Screen.PrimaryScreen.Bounds.Width / 2;
-                if (middleTerminal > middleScreen)
+                if (middleMain > middleScreen)
                 {
-                    Point terminalLocation = venomIdeMDI.Location;
-                    venomIdeMDI.Location = new Point(terminalLocation.X - xShift, terminalLocation.Y);
+                    Point mainLocation = venomIdeMDI.Location;
+                    venomIdeMDI.Location = new Point(mainLocation.X - xShift, mainLocation.Y);
                 }
             }
 
-            coc.Width = setWidth;
+            widthControl.Width = setWidth;
         }
 
         private bool canExpandToColumnWidth(int cols, Control container)
@@ -1068,8 +1067,7 @@ namespace VenomIDE2
             // main window) is carried over so that exactly `columns` columns fit.
             int marginsEtc = container.Width - pictureBox1.Width;
             // leave a margin either side, and give room for the vertical scroll bar
-            int w = (int)(fontWidth * columns) + vScrollBar1.Width + marginsEtc + LeftMargin*2;
-            return w;
+            return (int)(fontWidth * columns) + vScrollBar1.Width + marginsEtc + LeftMargin*2;
         }
 
         private int maxTerminalWidth()
@@ -1436,7 +1434,7 @@ namespace VenomIDE2
                 // each port keeps its own log.
                 logFileName = "VenomIDE_" + serialPort1.PortName + "_logfile.txt";
                 // Infinite write timeout: writes block until the handshake lets the data through.
-                serialPort1.WriteTimeout = -1;
+                serialPort1.WriteTimeout = SerialPort.InfiniteTimeout;
                 serialPort1.Open();
                 // The log is opened lazily by this first write, when logging is enabled.
                 MarkLogFile("Open log file ");
@@ -1807,10 +1805,10 @@ namespace VenomIDE2
                     // Byte arrays use the same 1000-byte slicing as strings.
                     xferLength = 1000;
                     if (offset + xferLength > totalLength) xferLength = totalLength - offset;
-                    int dsOldOffset = offset;
+                    int chunkStart = offset;
                     offset += xferLength;
                     chunkLeft = totalLength - offset;
-                    serialPort1.Write(ba, dsOldOffset, xferLength);
+                    serialPort1.Write(ba, chunkStart, xferLength);
                 }
             }
         }
@@ -1992,7 +1990,7 @@ namespace VenomIDE2
                 // Ctrl+letter sends the matching control code: Ctrl+A is 1 and Ctrl+Z is 26. Keys
                 // outside A to Z come out above 26, including those before A that wrap round as a
                 // negative value, and are not sent.
-                char ch2 = (char)((int)(1 + (e.KeyCode - Keys.A)));
+                char ch2 = (char)(1 + (e.KeyCode - Keys.A));
                 if (ch2 > 26) return;
                 SendCharWithCheck(ch2);
                 return;
@@ -2243,7 +2241,7 @@ namespace VenomIDE2
 
         internal bool AltPortAvailable()
         {
-            return !(ComPortDataArray[1] == null);
+            return ComPortDataArray[1] != null;
         }
 
         internal ComPortSettings GetMainPortSettings()
