@@ -334,9 +334,7 @@ namespace VenomIDE2
                 if (text == null) return;
                 // Only doubled CRLF pairs are collapsed. Three line breaks in a row become two,
                 // not one.
-                var intstr = text.Replace("\r\n\r\n", "\r\n");
-
-                Clipboard.SetData(DataFormats.Text, intstr);
+                Clipboard.SetData(DataFormats.Text, text.Replace("\r\n\r\n", "\r\n"));
             }
         }
 
@@ -508,11 +506,11 @@ namespace VenomIDE2
                             extModLockout = true;
                             if (edForm.sourceCode.AutoLoadExternalMods)
                             {
-                                edForm.ReLoad();    // calls DisableModificationDetection();
+                                edForm.ReLoad();    // calls sourceCode.SetLocalDateStamp()
                             }
                             else
                             {
-                                edForm.ReloadOrIgnore();    // calls DisableModificationDetection();
+                                edForm.ReloadOrIgnore();    // calls sourceCode.SetLocalDateStamp()
                             }
                             extModLockout = false;
                         }
@@ -560,10 +558,9 @@ namespace VenomIDE2
             {
                 case WM_COPYDATA:
                 {
-                    var mystr = (WindowsNativeMethodsHelper.COPYDATASTRUCT) m.GetLParam(typeof (WindowsNativeMethodsHelper.COPYDATASTRUCT));
-                    string strData = mystr.lpData;
+                    var copyData = (WindowsNativeMethodsHelper.COPYDATASTRUCT) m.GetLParam(typeof (WindowsNativeMethodsHelper.COPYDATASTRUCT));
 
-                    OpenListOfFiles(new[] { strData });
+                    OpenListOfFiles(new[] { copyData.lpData });
 
                     if (WindowState == FormWindowState.Minimized) WindowState = FormWindowState.Normal;
 
@@ -605,8 +602,7 @@ namespace VenomIDE2
         {
             // This is the per-user local configuration file. OpenSettingsDirectory creates its
             // folder before opening it, since the folder may not exist yet.
-            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
-            return config;
+            return ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
         }
 
         internal void ReconfigureSourceCode()
@@ -774,18 +770,18 @@ namespace VenomIDE2
 
         internal String HelpFileForTarget()
         {
-            string helpPdfFilename;
+            string helpFileName;
             switch (targetType)
             {
                 case TargetType.VM1:
-                    helpPdfFilename = @"D017_Venom-SC_Help.chm";
+                    helpFileName = @"D017_Venom-SC_Help.chm";
                     break;
                 case TargetType.VM2:
                 default:
-                    helpPdfFilename = @"D042_Venom2_Help.chm";
+                    helpFileName = @"D042_Venom2_Help.chm";
                     break;
             }
-            return helpPdfFilename;
+            return helpFileName;
         }
 
         private void targetToolStripMenuItem_DropDownOpening(object sender, EventArgs e)
@@ -914,14 +910,14 @@ namespace VenomIDE2
 
                 ParseSourceList(localSourceList);
             }
-            catch (Exception eExption)
+            catch (Exception ex)
             {
-                Debug.WriteLine("Exception in Parsing: " + eExption.Message);
+                Debug.WriteLine("Exception in Parsing: " + ex.Message);
 
                 if (ParserExeptionFlag)
                 {
                     string title = "Parser exception";
-                    string report = ParserExceptionReport(title, eExption);
+                    string report = ParserExceptionReport(title, ex);
                     MainForm.DeveloperDebugExceptionDialogue(report, title, out ParserExeptionFlag);
                 }
             }

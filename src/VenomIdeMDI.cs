@@ -298,7 +298,7 @@ namespace VenomIDE2
 
         private void createNewProjectFromCurrentFileToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // This handler also reads ActiveEditForm without a null check; the Project menu only
+            // This handler reads ActiveEditForm without a null check; the Project menu only
             // enables this item when an editor is active and no project is open.
             if (ActiveEditForm.FilePathName == null)
             {
@@ -317,10 +317,10 @@ namespace VenomIDE2
 
         private void Menu_Project_Open_Click(object sender, EventArgs e)
         {
-            string statusPathName = project.ShowOpenProjectDialog();
-            if (statusPathName != null)
+            string projectPathName = project.ShowOpenProjectDialog();
+            if (projectPathName != null)
             {
-                OpenProject(statusPathName);
+                OpenProject(projectPathName);
             }
         }
 
@@ -349,8 +349,8 @@ namespace VenomIDE2
             // An existing copy in the current directory is overwritten, and the copy is then
             // unblocked so it can be used without a security prompt.
             File.Copy(sourceFilePathName, currDirFilePathName, true);
-            FileUnblocker test = new FileUnblocker();
-            test.Unblock(currDirFilePathName);
+            FileUnblocker unblocker = new FileUnblocker();
+            unblocker.Unblock(currDirFilePathName);
         }
 
         private void Menu_Project_Close_Click(object sender, EventArgs e)
@@ -647,6 +647,7 @@ namespace VenomIDE2
             return list;
         }
 
+        /// <summary>
         /// This procedure preforms various jobs whenever a download is initiated.
         /// It must be run by download procedures that download source code or that send files to the SD card.
         /// False when syntax errors stop the download; the caller then sends nothing.
@@ -719,7 +720,7 @@ namespace VenomIDE2
             int len = lineBytes.Length;
             for (int i = 0; i < len; i++)
             {
-                sum += (int)lineBytes[i];
+                sum += lineBytes[i];
             }
             return sum;
         }
@@ -923,10 +924,10 @@ namespace VenomIDE2
             // Populate the static data
             foreach (var s in EditorForms)
             {
-                var editform = new PersistWindowData(s);
+                var windowData = new PersistWindowData(s);
                 // Terminal and nav panel are always saved; untitled editors and those marked
                 // DontPersistFile are left out.
-                if (s.FilePathName != null && !s.DontPersistFile) list.Add(editform);
+                if (s.FilePathName != null && !s.DontPersistFile) list.Add(windowData);
             }
             
             // Write all data to the settings as XML
