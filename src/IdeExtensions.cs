@@ -50,14 +50,11 @@ namespace VenomIDE2
         DefineMacros = 0x200,
 
         // Common combos
-        MessageSendMode = 32 + 64,
+        MessageSendMode = SeeMembers + LateBoundMessages,
         SeeAndDefineGlobals = DefineGlobals + SeeGlobals,
         ProcedureBody = DefineGlobals + SeeLocals + SeeGlobals,
         MethodBody = DefineGlobals + SeeLocals + SeeGlobals + SeeMembers + RestrictToClassGlobals,
-        /// <summary>
-        /// 2 + 1 + 128 is SeeGlobals | DefineGlobals | SetClassGlobals.
-        /// </summary>
-        ClassGlobalDeclaration = 2 + 1 + 128
+        ClassGlobalDeclaration = SeeGlobals + DefineGlobals + SetClassGlobals
     };
 
     /// <summary>

@@ -57,15 +57,14 @@ namespace VenomIDE2
       internal EditorForm EditForm { get { return this.SourceCode.EditorForm; } }
 
       internal bool IsNameLike() {
-         // Name-like token types sit in the enum range 128 to 138; reordering TokType changes this
-         // test.
-         return (int)Type > 127 && (int)Type < 139;
+         // Name-like token types sit between NamelikeTokensStart and NamelikeTokensEnd in TokType.
+         return Type > TokType.NamelikeTokensStart && Type < TokType.NamelikeTokensEnd;
       }
 
       internal bool IsAssignableName() {
-         // Only the first four name-like types, 128 to 131, can be assigned to, a subset of
-         // IsNameLike.
-         return (int)Type > 127 && (int)Type < 128+4;
+         // Only the name-like types before NameLikeTokensAssignmentEnd can be assigned to, a
+         // subset of IsNameLike.
+         return Type > TokType.NamelikeTokensStart && Type < TokType.NameLikeTokensAssignmentEnd;
       }
       public string SourceLine() {
          // LineNumber is one-based while Line takes a zero-based index, so line 5 reads index 4.

@@ -364,14 +364,14 @@ namespace VenomIDE2
         /// </summary>
         internal Token MustHaveToken(TokType type)
         {
-            Token peekTok = GetToken();
+            Token tok = GetToken();
 
-            if (peekTok.Type != type)
+            if (tok.Type != type)
             {
-                FatalSyntaxError(ExpectedErrorString(type), peekTok);
+                FatalSyntaxError(ExpectedErrorString(type), tok);
             }
 
-            return peekTok;
+            return tok;
         }
 
         /// <summary>
@@ -380,20 +380,19 @@ namespace VenomIDE2
         /// </summary>
         internal Token MustHaveToken_ForceNameLikeSymbols(TokType type)
         {
-            Token peekTok = GetToken();
+            Token tok = GetToken();
 
-            if (peekTok.Type != type)
+            if (tok.Type != type)
             {
-                string error = ExpectedErrorString(type);
-                if(peekTok.IsNameLike())
+                if(tok.IsNameLike())
                 {
-                    NonFatalSyntaxError(ExpectedErrorString(type), peekTok);
-                    peekTok.SymbolRef.TokenType = type;
+                    NonFatalSyntaxError(ExpectedErrorString(type), tok);
+                    tok.SymbolRef.TokenType = type;
                 }
                 else
-                    FatalSyntaxError(ExpectedErrorString(type), peekTok);
+                    FatalSyntaxError(ExpectedErrorString(type), tok);
             }
-            return peekTok;
+            return tok;
         }
 
         private string ExpectedErrorString(TokType type)
@@ -420,9 +419,9 @@ namespace VenomIDE2
         /// </summary>
         internal bool TryForToken(TokType type)
         {
-            Token type2 = GetToken();
+            Token tok = GetToken();
 
-            if (type2.Type != type)
+            if (tok.Type != type)
             {
                 ReplaceToken();
                 return false;
@@ -581,15 +580,14 @@ namespace VenomIDE2
                 FirstTokenAfterCursor = TokenAfterCurWas;
             }
 
-            char result = ReadChar();
-            return result;
+            return ReadChar();
         }
 
         private Token ReadSymbol()
         {
             char ch1 = ReadChar();
             TokType toktype;
-            int iTmp = 0;
+            int value = 0;
             switch (ch1)
             {
                 case '.':
@@ -684,7 +682,7 @@ namespace VenomIDE2
                     toktype = TokType.StringConstant;
                     break;
                 case '\'':
-                    iTmp = ReadCharacterConstant();
+                    value = ReadCharacterConstant();
                     toktype = TokType.IntegerConstant;
                     break;
                 case '$':
@@ -710,7 +708,7 @@ namespace VenomIDE2
                 default:
                     return new Token(this, TokType.Unknown, ch1);
             }
-            return new Token(this, toktype, iTmp);
+            return new Token(this, toktype, value);
         }
 
         private void ReadQuery()
@@ -883,13 +881,11 @@ namespace VenomIDE2
 
                     // float.Parse uses the current culture, so a locale with a decimal comma
                     // rejects "1.5" and reports it as badly formed.
-                    object value = float.Parse(number);
-                    tok = new Token(this, TokType.FloatConstant, value);
+                    tok = new Token(this, TokType.FloatConstant, float.Parse(number));
                 }
                 else
                 {
-                    object value = int.Parse(number);
-                    tok = new Token(this, TokType.IntegerConstant, value);
+                    tok = new Token(this, TokType.IntegerConstant, int.Parse(number));
                 }
             }
             catch
@@ -903,9 +899,7 @@ namespace VenomIDE2
 
         private void ReadDecimalDigits(StringBuilder charBuff)
         {
-            Func<char, bool> IsDecimal;
-            
-            IsDecimal = (c) => (c >= '0' && c <= '9');
+            Func<char, bool> IsDecimal = (c) => (c >= '0' && c <= '9');
 
             do
             {
@@ -944,9 +938,7 @@ namespace VenomIDE2
             try
             {
 
-                string strNumber = charBuff.ToString();
-                object value = Convert.ToInt32(strNumber, numberBase);
-                tok = new Token(this, TokType.IntegerConstant, value);
+                tok = new Token(this, TokType.IntegerConstant, Convert.ToInt32(charBuff.ToString(), numberBase));
             }
             catch
             {
@@ -1204,8 +1196,7 @@ namespace VenomIDE2
                 }
                 charBuff.Append(ch);
             }
-            string name = charBuff.ToString();
-            return name;
+            return charBuff.ToString();
         }
 
         /// <summary>
@@ -1697,8 +1688,7 @@ namespace VenomIDE2
 
             if (CurrentMacro != null)
             {
-                ch = CurrentMacro.ReadChar();
-                return ch;
+                return CurrentMacro.ReadChar();
             }
             else if (AlwaysReadEOT)
                 return '\0';
@@ -1708,7 +1698,7 @@ namespace VenomIDE2
             if (CharWasReplaced)
             {
                 CharWasReplaced = false;
-                return LastCharRead;  // Note: LastChatRead may not be what we expect at file end (see above)
+                return LastCharRead;  // Note: LastCharRead may not be what we expect at file end (see above)
             }
 
             // Line and column advance when the character after a '\n' is read, not on the '\n'
@@ -1716,7 +1706,7 @@ namespace VenomIDE2
             if (NewLineFlag)
             {
                 ++LineNumber;
-                Column = 0;
+                Column = InitialColumn;
                 NewLineFlag = false;
             }
 
@@ -1805,7 +1795,7 @@ namespace VenomIDE2
             // SyntaxErrorList.Last() is reached only when the line matches LastErrorLine, which is
             // set only when an entry is added, so the list is non-empty there.
             if ((LastErrorLine != tok.LineNumber) || // Only one message per line, 
-            ((level > 0) && (SyntaxErrorList.Last().Level == SyntaxErrorClass.ErrorLevel.Warning)))
+            ((level > SyntaxErrorClass.ErrorLevel.Warning) && (SyntaxErrorList.Last().Level == SyntaxErrorClass.ErrorLevel.Warning)))
             // Except over-ride that for fatal errors when there is only a preceeding warning
             {
                 LastErrorLine = tok.LineNumber;
@@ -1935,8 +1925,7 @@ namespace VenomIDE2
                 }
             }
 
-            List<SymbolReference> items = result.Values.OrderBy(sr => sr.Identifier).ToList();
-            return items;
+            return result.Values.OrderBy(sr => sr.Identifier).ToList();
         }
 
         private void AddMatchingUserSymbols(Dictionary<string, SymbolReference> dic, AutoCompletionContext context)
@@ -2045,8 +2034,8 @@ namespace VenomIDE2
 
         internal SymbolReference GlobalSymbol(string name)
         {
-            if (GlobalNames.TryGetValue(name, out SymbolReference alpha))
-                return alpha;
+            if (GlobalNames.TryGetValue(name, out SymbolReference symbol))
+                return symbol;
             else
                 return null;
         }
@@ -2062,7 +2051,7 @@ namespace VenomIDE2
         }
         internal int SyntaxErrorsCount()
         {
-            return SyntaxErrorList.Count(x => x.Level > 0);
+            return SyntaxErrorList.Count(x => x.Level > SyntaxErrorClass.ErrorLevel.Warning);
         }
 
         /// <summary>
@@ -2083,8 +2072,7 @@ namespace VenomIDE2
 
                 while (true)
                 {
-                    string line;
-                    line = sr.ReadLine();
+                    string line = sr.ReadLine();
                     if (line == null)
                         break;
 
@@ -2092,19 +2080,19 @@ namespace VenomIDE2
                     {
                         if (line[0].IsVenomIdStart())
                         {
-                            VenomNativeName tok = new VenomNativeName(line, nativeID++, type);
+                            VenomNativeName nativeName = new VenomNativeName(line, nativeID++, type);
 
                             if (type == VenomNativeName.Type.MessageName)
                             {
-                                VenomMessages.Add(line, tok);
+                                VenomMessages.Add(line, nativeName);
                             }
                             else if (type == VenomNativeName.Type.ClassName)
                             {
-                                VenomClasses.Add(line, tok);
+                                VenomClasses.Add(line, nativeName);
                             }
                             else if (type == VenomNativeName.Type.SystemImpliedMessage)
                             {
-                                SystemImpliedMessages.Add(line, tok);
+                                SystemImpliedMessages.Add(line, nativeName);
                             }
                         }
                         else

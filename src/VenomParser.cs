@@ -345,7 +345,7 @@ namespace VenomIDE2
                     }
                 }
                 catch (SyntaxErrorException) { }
-            };
+            }
 
             // Inclusive count: a class on lines 10 through 14 gives 14 - 10 + 1 = 5.
             cNameRef.LinesLong = this.Lex.LastToken.LineNumber - tok.LineNumber + 1;
@@ -616,7 +616,7 @@ namespace VenomIDE2
 
             int oldIndnt;
             ParseNode expr;
-            Token caseTok, catchTok, nameTok;
+            Token catchTok, nameTok;
 
             // used to detect Indent by step & sequence of blocks
             switch (tok.Type)
@@ -855,7 +855,7 @@ namespace VenomIDE2
 
         private void GetIndentedStatementFor(Token keywordToken)
         {
-            int oldIdent = this.IndentLevel;
+            int oldIndent = this.IndentLevel;
             // A Bra block does its own indenting. Any other statement on a later line than its
             // keyword is indented one level.
             Token nextToken = this.Lex.PeekToken();
@@ -864,7 +864,7 @@ namespace VenomIDE2
             this.GetStatement();
             // The indent is restored even when the body was on the same line, so nested bodies do
             // not build up extra levels.
-            this.IndentLevel = oldIdent;
+            this.IndentLevel = oldIndent;
         }
 
         private void IndentIfOnDifferentLines(Token keywordToken, Token newToken)
@@ -881,23 +881,20 @@ namespace VenomIDE2
             this.Lex.MustHaveToken(TokType.Case);
             this.GetExpression();
 
-            int oldIndent, selectIndnt;
+            int oldIndent;
 
             // Case lines sit one level deeper than Select; the level is then put back to what it
             // was.
             this.IndentLevel = (oldIndent = this.IndentLevel) + 1;
+            while (true)
             {
-                selectIndnt = oldIndent;
-                while (true)
-                {
-                    this.Lex.NextTokenIsStrict = true;
-                    if (this.Lex.TryForToken(TokType.Case))
-                        this.ParseCase(cases);
-                    else
-                        break;
-                }
+                this.Lex.NextTokenIsStrict = true;
+                if (this.Lex.TryForToken(TokType.Case))
+                    this.ParseCase(cases);
+                else
+                    break;
             }
-            this.IndentLevel = selectIndnt;
+            this.IndentLevel = oldIndent;
         }
 
         private void ParseCase(HashSet<int> cases)
@@ -1810,15 +1807,13 @@ namespace VenomIDE2
         {
             List<SymbolReference> refs = new List<SymbolReference>();
             SymbolReference definition = lookingFor.Definition;
-            SymbolReference var;
             if (definition != null)
             {
-                foreach (SymbolReference fromSet in this.Lex.UserSymbolList)
+                foreach (SymbolReference sr in this.Lex.UserSymbolList)
                 {
-                    var = fromSet;
-                    if (var.Definition == lookingFor.Definition)
+                    if (sr.Definition == lookingFor.Definition)
                     {
-                        refs.Add(var);
+                        refs.Add(sr);
                     }
                 }
             }
@@ -1828,13 +1823,12 @@ namespace VenomIDE2
                 // or with no definition at all, are still found.
                 if (lookingFor.TokenType == TokType.GlobalName)
                 {
-                    foreach (SymbolReference fromSet in this.Lex.UserSymbolList)
+                    foreach (SymbolReference sr in this.Lex.UserSymbolList)
                     {
-                        var = fromSet;
-                        if (var.TokenType == TokType.GlobalName)
-                            if (var.NameIs(lookingFor.Identifier))
+                        if (sr.TokenType == TokType.GlobalName)
+                            if (sr.NameIs(lookingFor.Identifier))
                             {
-                                refs.Add(var);
+                                refs.Add(sr);
                             }
                     }
                 }
@@ -1855,25 +1849,25 @@ namespace VenomIDE2
 
         internal List<SymbolReference> FindPossibleMatchesToLateBoundMessage(SymbolReference lateBound)
         {
-            List<SymbolReference> onFocus = new List<SymbolReference>();
+            List<SymbolReference> matches = new List<SymbolReference>();
             foreach (SymbolReference sr in this.Lex.UserSymbolList)
             {
                 if (sr.TokenType == TokType.MemberName)
                 {
                     if (sr.NameIs(lateBound.Identifier))
                     {
-                        onFocus.Add(sr);
+                        matches.Add(sr);
                     }
                 }
                 else if (sr.TokenType == TokType.LateBoundMessage)
                 {
                     if (sr.NameIs(lateBound.Identifier))
                     {
-                        onFocus.Add(sr);
+                        matches.Add(sr);
                     }
                 }
             }
-            return onFocus;
+            return matches;
         }
 
         /// <summary>Find definitions, if they exist, simple search, that liberal search on methods with equal name, not yet 'qualifed' as eg. declared in class</summary>
@@ -1881,7 +1875,7 @@ namespace VenomIDE2
         /// <returns>members as explained above.</returns>
         internal List<SymbolReference> FindMembersThatMatchLateBoundMessage(SymbolReference lateBound)
         {
-            List<SymbolReference> onFocus = new List<SymbolReference>();
+            List<SymbolReference> matches = new List<SymbolReference>();
             SymbolReference refMember;
             foreach (SymbolReference sr in this.Lex.UserSymbolList)
             {
@@ -1895,14 +1889,14 @@ namespace VenomIDE2
                         {
                             // Contains stops the same member being listed twice when several
                             // classes inherit it.
-                            if (!onFocus.Contains(refMember))
+                            if (!matches.Contains(refMember))
                                 // declared classes can be added multiple times
-                                onFocus.Add(refMember); // class could have been listed multiple source locations
+                                matches.Add(refMember); // class could have been listed multiple source locations
                         }
                     }
                 }
             }
-            return onFocus;
+            return matches;
         }
 
         internal List<SymbolReference> LateBoundMessagesNamed(string msgName)
