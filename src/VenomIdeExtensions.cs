@@ -73,20 +73,20 @@ namespace VenomIDE2
 		/// </summary>
 		public static Line LineAfter(this Scintilla scintilla, Line line)
 		{
-			int LineBefore = line.Index+1;
-			if (LineBefore >= scintilla.Lines.Count)
+			int nextIndex = line.Index+1;
+			if (nextIndex >= scintilla.Lines.Count)
 				 return null;
-			return  scintilla.Lines[LineBefore];
+			return  scintilla.Lines[nextIndex];
 		}
 		/// <summary>
 		/// Returns null on the first line, since index -1 would be out of range.
 		/// </summary>
 		public static Line LineBefore(this Scintilla scintilla, Line line)
 		{
-			int LineBefore = line.Index-1;
-			if (LineBefore < 0)
+			int previousIndex = line.Index-1;
+			if (previousIndex < 0)
 				 return null;
-			return  scintilla.Lines[LineBefore];
+			return  scintilla.Lines[previousIndex];
 		}
 
 		/// <summary>
@@ -94,10 +94,10 @@ namespace VenomIDE2
 		/// </summary>
 		public static Line Next(this Line line, Scintilla scintilla)
 		{
-			int LineBefore = line.Index+1;
-			if (LineBefore >= scintilla.Lines.Count)
+			int nextIndex = line.Index+1;
+			if (nextIndex >= scintilla.Lines.Count)
 				 return null;
-			return  scintilla.Lines[LineBefore];
+			return  scintilla.Lines[nextIndex];
 		}
 
 		/// <summary>
@@ -105,10 +105,10 @@ namespace VenomIDE2
 		/// </summary>
 		public static Line Previous(this Line line, Scintilla scintilla)
 		{
-			int LineBefore = line.Index-1;
-			if (LineBefore < 0)
+			int previousIndex = line.Index-1;
+			if (previousIndex < 0)
 				 return null;
-			return  scintilla.Lines[LineBefore];
+			return  scintilla.Lines[previousIndex];
 		}
 
 		/// <summary>
@@ -214,8 +214,7 @@ namespace VenomIDE2
 			{
                 var lhs = input.Substring(0, dashPos); 
 				var rhs = input.Substring(dashPos+1);
-				var rev = '-' + lhs + rhs; 
-				return rev;
+				return '-' + lhs + rhs;
 			}
 			return input;
 		}
@@ -288,8 +287,7 @@ namespace VenomIDE2
         /// </summary>
         public static Rectangle Inverted(this Rectangle r, int WorldHeight)
         {
-            var r2 = new Rectangle(r.Left, WorldHeight-(r.Top+r.Height), r.Width, r.Height);
-            return r2;
+            return new Rectangle(r.Left, WorldHeight-(r.Top+r.Height), r.Width, r.Height);
         }
 
         public static bool IsOneOf(this char c, string list)
@@ -560,8 +558,7 @@ namespace VenomIDE2
                 // The two-second timeout stops a pathological pattern from hanging the editor;
                 // exceeding it throws RegexMatchTimeoutException.
                 var regEx = new Regex(searchTerm, tgtFlags, TimeSpan.FromSeconds(2));
-		        Match m = regEx.Match(text, startAt);
-		        return m;
+		        return regEx.Match(text, startAt);
 		    }
 		    return null;
 		}
@@ -928,13 +925,8 @@ namespace VenomIDE2
 
         public static int WordStartPosExclRhs(this Scintilla scintilla, int pos)
         {
-            var wordStart = scintilla.WordStartPosition(pos, true);
-            var wordEnd = scintilla.WordEndPosition(pos, true);
-
-            // if pos is right at the end of a word, want to look up the preceding word.
-            if (pos == wordEnd)
-                return wordStart;
-            return wordStart;
+            // if pos is right at the end of a word, the preceding word is the one looked up.
+            return scintilla.WordStartPosition(pos, true);
         }
 
         public static void AddIfNotPresent(this Dictionary<string, SymbolReference> dictionary, SymbolReference sr)
@@ -1058,8 +1050,7 @@ namespace VenomIDE2
 			// The last visible line is taken as firstVisible plus LinesOnScreen. Near the end of
 			// the document this can index past the last line.
 			var lastVisible = firstVisible +linesOnScreen;
-			var rv = scintilla.GetRange(lines[firstVisible].Position, lines[lastVisible].EndPosition);
-			return rv;
+			return scintilla.GetRange(lines[firstVisible].Position, lines[lastVisible].EndPosition);
 		}
 
 		public static bool HasAnyOf<T>(this System.Enum value, T flags)
@@ -1119,8 +1110,7 @@ namespace VenomIDE2
             Line startLine = Editor.Lines[startLineNumber];
             Line endLine = Editor.Lines[endLineNumber];
             // The range ends at the start of endLine, so it does not include endLine's text.
-            Range range = Editor.GetRange(startLine.Position, endLine.Position);
-            return range;
+            return Editor.GetRange(startLine.Position, endLine.Position);
         }
 
         internal static string FileNameInQuotesIfNecessary(this string fileName)

@@ -182,66 +182,66 @@ namespace VenomIDE2
         {
             List<VenomCodeStyle> DefaultStyleList = new List<VenomCodeStyle>();
 
-            DefaultStyleList.Add(new VenomCodeStyle("Default text", (int)STYLE_DEFAULT, Color.Black, FontStyle.Regular));
+            DefaultStyleList.Add(new VenomCodeStyle("Default text", STYLE_DEFAULT, Color.Black, FontStyle.Regular));
 
             // Numbers
-            DefaultStyleList.Add(new VenomCodeStyle("Numbers", (int)NUMBER_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Numbers", NUMBER_STYLE,
                 Color.Red, FontStyle.Regular));
 
             // Venom keywords
-            DefaultStyleList.Add(new VenomCodeStyle("Venom Keywords", (int)VENOM_KEYWORD_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Venom Keywords", VENOM_KEYWORD_STYLE,
                 Color.Blue, FontStyle.Bold));
 
             // symbols
-            DefaultStyleList.Add(new VenomCodeStyle("Symbols", (int)SYMBOL_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Symbols", SYMBOL_STYLE,
                 Color.Blue, FontStyle.Bold));
 
             // classes
-            DefaultStyleList.Add(new VenomCodeStyle("Classes", (int)VENOM_CLASS_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Classes", VENOM_CLASS_STYLE,
                 Color.OrangeRed, FontStyle.Bold | FontStyle.Italic));
 
             // messages
-            DefaultStyleList.Add(new VenomCodeStyle("Messages", (int)VENOM_MESSAGE_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Messages", VENOM_MESSAGE_STYLE,
                 Color.OrangeRed, FontStyle.Bold));
 
             // User symbols
-            DefaultStyleList.Add(new VenomCodeStyle("User symbols", (int)USER_SYMBOL_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("User symbols", USER_SYMBOL_STYLE,
                 Color.Brown, FontStyle.Bold));
 
 
 
             // Quoted string
-            DefaultStyleList.Add(new VenomCodeStyle("Quoted text", (int)QUOTE_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Quoted text", QUOTE_STYLE,
                 Color.Gray, FontStyle.Regular));
 
             // Embedded text            
-            DefaultStyleList.Add(new VenomCodeStyle("Embedded text", (int)EMBEDDED_TEXT_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Embedded text", EMBEDDED_TEXT_STYLE,
                 Color.Black, FontStyle.Regular));
             // This patches the item just added, so it must stay right after the "Embedded text"
             // Add.
             DefaultStyleList[DefaultStyleList.Count - 1].BackArgb = Color.FromArgb(245, 245, 245).ToArgb();
 
             // Comments
-            DefaultStyleList.Add(new VenomCodeStyle("Comments", (int)COMMENT_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Comments", COMMENT_STYLE,
                 Color.Green, FontStyle.Italic));
 
             // Whitespace
-            DefaultStyleList.Add(new VenomCodeStyle("Whitespace (when visible)", (int)WHITESPACE_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("Whitespace (when visible)", WHITESPACE_STYLE,
                 Color.Gray, FontStyle.Regular));
 
              // Style for "disabled" text in a #If directive not in effect
-            DefaultStyleList.Add(new VenomCodeStyle("#If disabled region", (int)HASHIFOFF_STYLE,
+            DefaultStyleList.Add(new VenomCodeStyle("#If disabled region", HASHIFOFF_STYLE,
                 Color.Gray, FontStyle.Regular));
 
 
              // Brace matching
-            DefaultStyleList.Add(new VenomCodeStyle("Brace matching", (int)STYLE_BRACELIGHT,
+            DefaultStyleList.Add(new VenomCodeStyle("Brace matching", STYLE_BRACELIGHT,
                 Color.Blue, FontStyle.Bold));
             // Only the background colour differs from the defaults set by the constructor.
             DefaultStyleList[DefaultStyleList.Count - 1].BackArgb = Color.Yellow.ToArgb();
 
             // Brace mis matching
-            DefaultStyleList.Add(new VenomCodeStyle("Brace no match", (int)STYLE_BRACEBAD,
+            DefaultStyleList.Add(new VenomCodeStyle("Brace no match", STYLE_BRACEBAD,
                 Color.Blue, FontStyle.Bold));
             DefaultStyleList[DefaultStyleList.Count - 1].BackArgb = Color.FromArgb(255, 190, 190).ToArgb();
 
@@ -1018,9 +1018,7 @@ namespace VenomIDE2
             }
 
             // Get the recalced range.
-            Range range = scintilla.GetRange(start,initialRange.End);
-
-            return range;
+            return scintilla.GetRange(start,initialRange.End);
         }
 
 
@@ -1161,8 +1159,7 @@ namespace VenomIDE2
         /// <returns></returns>
         internal bool NonAutoCompleteStyleAt(int pos)
         {
-            int style = StyleAt(pos);
-            switch (style)
+            switch (StyleAt(pos))
             {
                 case NUMBER_STYLE:
                 case COMMENT_STYLE:
@@ -1185,8 +1182,7 @@ namespace VenomIDE2
         {
             // Unlike NonAutoCompleteStyleAt, numbers count here, so a bracket next to a number is
             // still matched.
-            int style = StyleAt(pos); 
-            switch (style)
+            switch (StyleAt(pos))
             {
              
                 case COMMENT_STYLE:
@@ -1205,8 +1201,7 @@ namespace VenomIDE2
         {
             // Only disabled and embedded text are ignored; comments and strings still count for
             // indenting.
-            var style = StyleAt(pos);
-            switch (style)
+            switch (StyleAt(pos))
             {               
                 case HASHIFOFF_STYLE:
                 case EMBEDDED_TEXT_STYLE:
