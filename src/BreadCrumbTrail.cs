@@ -212,7 +212,6 @@ namespace VenomIDE2
 
         public string CodeContextString()
         {
-            VenomIdeMDI MainForm = VenomIdeMDI.MainForm;
             SymbolReference currentClass = null;
             SymbolReference currentProcedure = null;
             GetScope(out currentClass, out currentProcedure);

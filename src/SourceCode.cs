@@ -171,9 +171,9 @@ namespace VenomIDE2
         internal string TextLines(int startLine, int nLines)
 		{
 			StringBuilder sb = new StringBuilder();
-			for (int l1 = startLine, l2 = 0; l2 < nLines; l1++, l2++)
+			for (int line = startLine, done = 0; done < nLines; line++, done++)
 			{
-				sb.Append(Line(l1));
+				sb.Append(Line(line));
 			}
 			return sb.ToString();
 		}
@@ -203,15 +203,13 @@ namespace VenomIDE2
         internal List<NavigationNode> NavigationNodeList()
 		{
 			List<NavigationNode> nnl = new List<NavigationNode>();
+			foreach (SymbolReference sr in SymbolList)
 			{
-				foreach (SymbolReference sr in SymbolList)
+				if (sr.IsMapCandidate())
 				{
-					if (sr.IsMapCandidate())
-					{
-						NavigationNode nn = new NavigationNode(sr);
-						nn.Text = sr.SourceLine();
-						nnl.Add(nn);
-					}
+					NavigationNode nn = new NavigationNode(sr);
+					nn.Text = sr.SourceLine();
+					nnl.Add(nn);
 				}
 			}
 			return nnl;
@@ -245,10 +243,9 @@ namespace VenomIDE2
             // another file pass the flag on, and the first such match is enough.
             if (NeedsDownloading)
                 return; // no change needed
-            bool directDependency;
             foreach (SymbolReference sr in SymbolList)
             {
-                directDependency = false;
+                bool directDependency = false;
                 SymbolReference otherSr = sr.Definition;
                 if (otherSr == null || otherSr.SourceCode == this)
                     continue; // no dependency on some other file
@@ -275,27 +272,26 @@ namespace VenomIDE2
 		{
 			TerminalForm termForm = VenomIdeMDI.MainForm.terminalForm;
 			// The open editor's text takes precedence over the cached disk text.
-			string Text = closedFileText;
+			string text = closedFileText;
 			// The flag is cleared before sending, so a failing send still leaves the file marked
 			// as downloaded.
 			NeedsDownloading = false;
 			if (EditorForm != null)
 			{
-				Text = EditorForm.Editor.Text;
+				text = EditorForm.Editor.Text;
 				EditorForm.SaveOnDownLoadCheck();
 			}
 			if (VenomIdeMDI.MainForm.StripCommentsBeforeDownload)
-				Text = StripCommentsFromText(Text);
+				text = StripCommentsFromText(text);
             VenomIdeMDI.VenomProgramPacketInfo vppi = new VenomIdeMDI.VenomProgramPacketInfo();
             vppi.DownloadFilePath = FilePathNameInProject(project);
-            vppi.DownloadText = Text;
+            vppi.DownloadText = text;
             vppi.StartLine = 0;
             vppi.LastFile = lastOne;
             vppi.FirstFile = firstOne;
             vppi.EchoProcNames = termForm.ShowProceduresDownloading;
             vppi.DeleteOldFile = true;
-            string s = VenomIdeMDI.MainForm.VenomProgramPacket(vppi);
-            termForm.SendString(s);
+            termForm.SendString(VenomIdeMDI.MainForm.VenomProgramPacket(vppi));
         }
         /// <summary>
         /// Removes comments line by line and rejoins each line with a trailing "\r".
@@ -314,16 +310,16 @@ namespace VenomIDE2
 				{
 					if (textAreaAt < DontStripTextPositions.Count)
 					{
-						LiteralTextArea av = DontStripTextPositions[textAreaAt];
-						if (line == av.Line)
+						LiteralTextArea area = DontStripTextPositions[textAreaAt];
+						if (line == area.Line)
 						{
 							// Together with the loop's own increment, this skips LinesLong lines.
 							// An area at line 4 that is 3 lines long skips lines 4, 5 and 6
 							// untouched, without trimming or "\r"; their lengths still count in the
 							// offsets of the comments after them.
-							for (int skipped = line; skipped < line + av.LinesLong; skipped++)
+							for (int skipped = line; skipped < line + area.LinesLong; skipped++)
 								offsetBeginningOfLine += textLines[skipped].Length + 1;
-							line += av.LinesLong - 1;
+							line += area.LinesLong - 1;
 							textAreaAt++;
 							continue;		// skip strings
 						}
@@ -351,8 +347,7 @@ namespace VenomIDE2
 					}
 					textLines[line] = textLines[line].Trim() + "\r";
 				}
-				string output = String.Concat(textLines);
-				return output;
+				return String.Concat(textLines);
 			}
 			catch (Exception)
 			{

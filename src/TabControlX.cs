@@ -58,7 +58,7 @@ namespace VenomIDE2
 			// Get the font for the title
 			Font titleFont = this.Font;
 			// Draw it
-			g.DrawString(strTitle, titleFont, b, new PointF((float)r.X, (float)r.Y));
+			g.DrawString(strTitle, titleFont, b, new PointF(r.X, r.Y));
 			b.Dispose();
 
 		} // protected override void OnDrawItem(DrawItemEventArgs e)
@@ -183,7 +183,7 @@ namespace VenomIDE2
 
 
 		/// <summary>
-		/// Get the index of the tab the MouseEvenet args is over
+		/// Get the index of the tab the MouseEventArgs is over
 		/// </summary>
 		private int CloseBoxIndex(MouseEventArgs e)
 		{

@@ -28,13 +28,13 @@ namespace VenomIDE2
 			var nodeFont = e.Node.NodeFont ?? e.Node.TreeView.Font;
 
 			Brush backgroundBrush;
-			Color antecedentTextColor;
+			Color textColor;
 
 			var drawBackground = false;
 
 			if (nodeState.HasAnyOf(TreeNodeStates.Focused | TreeNodeStates.Selected))
 			{
-				antecedentTextColor = SystemColors.HighlightText;
+				textColor = SystemColors.HighlightText;
 
 				// Node has focus, use highlight color
 				if (e.Node.TreeView.Focused && nodeState.HasFlag(TreeNodeStates.Selected))
@@ -51,10 +51,10 @@ namespace VenomIDE2
 			}
 			else
 			{
-				antecedentTextColor = e.Node.ForeColor;
+				textColor = e.Node.ForeColor;
 
 				// A node with no colour of its own inherits the tree's colour.
-				if (antecedentTextColor == Color.Empty) antecedentTextColor = e.Node.TreeView.ForeColor;
+				if (textColor == Color.Empty) textColor = e.Node.TreeView.ForeColor;
 
 				backgroundBrush = SystemBrushes.Window;
 			}
@@ -66,7 +66,7 @@ namespace VenomIDE2
 				e.Graphics.FillRectangle(backgroundBrush, e.Bounds);
 			}
 
-			TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, e.Bounds, antecedentTextColor, TextFormatFlags.Default);
+			TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, e.Bounds, textColor, TextFormatFlags.Default);
 		}
 		#endregion
 

@@ -108,7 +108,7 @@ namespace VenomIDE2 {
         void OpenProjectsFiles() {
             List<string> files = FilePathNames();
             List<string> pathNames = venomIdeMDI.PathNames();
-            int num = 0;
+            int missing = 0;
             foreach (string fpn in files) {
                 // Files already open in an editor are skipped, so opening or reconfiguring again
                 // creates no duplicate windows.
@@ -122,12 +122,12 @@ namespace VenomIDE2 {
                     }
                     else 
                     {
-                        num++;
+                        missing++;
                         // Only the first two missing files get their own message box and the third
                         // gives one summary, so a project with many missing files raises at most
                         // three boxes.
-                        if (num < 3) MessageBox.Show("Can't find file listed in project: " + fpn, "Project");
-                        else if (num == 3) MessageBox.Show("More files not found - not listed.", "Project");
+                        if (missing < 3) MessageBox.Show("Can't find file listed in project: " + fpn, "Project");
+                        else if (missing == 3) MessageBox.Show("More files not found - not listed.", "Project");
                     }
                 }
             }
@@ -139,13 +139,11 @@ namespace VenomIDE2 {
             warnBeforeSavingInNewFormat = false;
             try {
                 VenomIdeMDI.CheckFileExistsAbortRetryIgnore(projectFilePathName, "File does not exist: {0}", "Load project");
-                Type type = typeof(VenomProject);
-                Type[] extraTypes = new Type[] {
+                XmlSerializer serializer = new XmlSerializer(typeof(VenomProject), new Type[] {
                     typeof(TargetType)
-                };
-                XmlSerializer vs = new XmlSerializer(type, extraTypes);
+                });
                 using (TextReader tr = new StreamReader(projectFilePathName)) {
-                    VenomProject vp = (VenomProject)vs.Deserialize(tr);
+                    VenomProject vp = (VenomProject)serializer.Deserialize(tr);
                     // Deserializing creates a separate instance; only the persisted fields are
                     // copied, so this object keeps its editor window reference and path.
                     CopyFieldsFrom(vp);
@@ -268,15 +266,13 @@ namespace VenomIDE2 {
             }
         }
         public void Save() {
-            Type type = typeof(VenomProject);
-            Type[] extraTypes = new Type[] {
+            XmlSerializer serializer = new XmlSerializer(typeof(VenomProject), new Type[] {
                 typeof(TargetType)
-            };
-            XmlSerializer vs = new XmlSerializer(type, extraTypes);
+            });
             // ProjectFilePathName must be set before saving; Create assigns it before calling this
             // method.
-            using (TextWriter tr = new StreamWriter(ProjectFilePathName)) {
-                vs.Serialize(tr, this);
+            using (TextWriter writer = new StreamWriter(ProjectFilePathName)) {
+                serializer.Serialize(writer, this);
             }
             // After a successful XML save the file is in the current format, so no further
             // overwrite warning is needed, and the new write time is not treated as an outside
@@ -299,8 +295,7 @@ namespace VenomIDE2 {
         /// </summary>
         internal string FullPathName(string fileName) {
             string p = ProjectPath(); p += "\\"; p += fileName;
-            string fpn = Path.GetFullPath(p);
-            return fpn;
+            return Path.GetFullPath(p);
         }
         internal string ProjectPath() { return Path.GetDirectoryName(ProjectFilePathName); }        
         public void CloseProjectAndFiles() {
@@ -350,8 +345,7 @@ namespace VenomIDE2 {
             List<SourceCode> list = new List<SourceCode>();
             // Based on default project ordering
             List<string> fpns = FilePathNames();
-            int num = fpns.Count;
-            for (int index = 0; index < num; index++) {
+            for (int index = 0; index < fpns.Count; index++) {
                 // Orders are 1-based to match EditorForm.ProjectOrder: the third project file gets
                 // order 3.
                 SourceCode sc = new SourceCode(fpns[index], index+1);
@@ -382,17 +376,17 @@ namespace VenomIDE2 {
             List<SourceCode> scList = SourceCodeList;
             foreach (EditorForm ef in venomIdeMDI.EditorForms) { 
                 if (ef.IsInProject && !ef.FormHasBeenClosed) {
-                    // proj.order runs 1-n as does _sourceCodeList.Count, so match those
+                    // ef.ProjectOrder runs 1-n as does _sourceCodeList.Count, so match those
                     int idxInList = ef.ProjectOrder-1;
-                    SourceCode sc = ef.sourceCode; // sc should match _scList[idxInList]
-                    SourceCode obj = _sourceCodeList[idxInList];
-                    if (obj != sc) { // correct it
+                    SourceCode sc = ef.sourceCode; // sc should match _sourceCodeList[idxInList]
+                    SourceCode listed = _sourceCodeList[idxInList];
+                    if (listed != sc) { // correct it
                         _sourceCodeList[idxInList] = sc;
                         sc.Order = ef.ProjectOrder;
                         // The replaced entry's download flag is carried over so swapping in the
                         // editor's SourceCode does not lose whether the file still needs
                         // downloading.
-                        sc.NeedsDownloading = obj.NeedsDownloading;
+                        sc.NeedsDownloading = listed.NeedsDownloading;
                     }
                 }
             }
@@ -412,8 +406,7 @@ namespace VenomIDE2 {
         internal void AddFileToSpecificList(string fpn, List<string> list) {
             // Stored relative to the project folder so the project file still resolves after the
             // folder is moved.
-            string s = fpn.RelativeTo(ProjectPath());
-            list.Add(s);
+            list.Add(fpn.RelativeTo(ProjectPath()));
         }
 
     }
